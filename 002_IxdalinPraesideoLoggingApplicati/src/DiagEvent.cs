@@ -65,7 +65,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 this.originator = getOriginator(orginator);
                 // getOriginator has already read every string it needs, so the COM reference is
                 // released here at once instead of waiting for finalization.
-                Marshal.ReleaseComObject(orginator);
+                if (Marshal.IsComObject(orginator)) Marshal.ReleaseComObject(orginator);
             }
 
             //Set default second level of detail values

@@ -97,6 +97,16 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// The extension of the overflow files.
 		/// </summary>
 		public static string OVERFLOW_FILE_EXTENSION = "csv";
+
+		/// <summary>
+		/// The number of event groups: fault, general and call.
+		/// </summary>
+		public const int NUMBER_EVENT_GROUPS = (int)Library.EventGroup.NumberOfGroups;
+
+		/// <summary>
+		/// The number of bytes in a megabyte.
+		/// </summary>
+		public const int FROM_MB = 1024 * 1024;
 		#endregion
 
 		#region Attributes

@@ -70,7 +70,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		public void UpdateValue(Ixdalin.Praesideo.LoggingApplication.Library.EventGroup group, ExpirationColumns column, object newValue)
 		{
-			if(group != EventGroup.All)
+			if(group != EventGroup.NumberOfGroups)
 			{
 				Object[] after = dataSet.Tables[tableName].Rows[(int)group].ItemArray;
 				after[(int)column] = newValue;
@@ -78,8 +78,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			}
 			else
 			{
-				// EventGroup.All updates every row below its own numeric value.
-				for(int i = 0; i  < (int)EventGroup.All; i++)
+				// EventGroup.NumberOfGroups updates every row below its own numeric value.
+				for(int i = 0; i  < (int)EventGroup.NumberOfGroups; i++)
 				{
 					Object[] after = dataSet.Tables[tableName].Rows[i].ItemArray;
 					after[(int)column] = newValue;

@@ -20,7 +20,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
     private const string RCS = "Rcs";
     private const string OMNEO = "Omneo";
 
-    protected Library.EventState status;
+    protected EventState status;
     protected DateTime acknowledgeTime;
     protected string acknowledgeOriginator;
     protected DateTime resolveTime;
@@ -54,7 +54,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
         this.acknowledgeOriginator = DiagEvent.getOriginator(acknowledgeOriginatorObject);
         // Each originator COM object is released once its text has been copied out. The fault
         // event object itself is not released here, and that stays with the caller.
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(acknowledgeOriginatorObject);
+        if (System.Runtime.InteropServices.Marshal.IsComObject(acknowledgeOriginatorObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(acknowledgeOriginatorObject);
       }
 
       // Originator of the resolve fault
@@ -63,7 +63,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
       // Same rule as for acknowledge: with no resolve originator, ResolveOriginator stays null.
       if (resolveOriginatorObject != null) {
         this.resolveOriginator = DiagEvent.getOriginator(resolveOriginatorObject);
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(resolveOriginatorObject);
+        if (System.Runtime.InteropServices.Marshal.IsComObject(resolveOriginatorObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(resolveOriginatorObject);
       }
 
       // Originator of the reset fault
@@ -72,7 +72,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
       // Same rule as for acknowledge: with no reset originator, ResetOriginator stays null.
       if (resetOriginatorObject != null) {
         this.resetOriginator = DiagEvent.getOriginator(resetOriginatorObject);
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(resetOriginatorObject);
+        if (System.Runtime.InteropServices.Marshal.IsComObject(resetOriginatorObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(resetOriginatorObject);
       }
     }
 
@@ -83,10 +83,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
       // Every branch starts from string.Empty, so the result is never null unless a COM getter or
       // resource lookup itself returns null.
       switch (this.type) {
-        case Library.EventType.AmpOverheatMute:
+        case EventType.AmpOverheatMute:
           extraInfo = ServerApplication.getInstance().GetResourceString(FaultEvent.MUTED);
           break;
-        case Library.EventType.CallStationExtension:
+        case EventType.CallStationExtension:
           // The resource string must hold two placeholders, filled in as detected count first and
           // configured count second.
           extraInfo = string.Format(ServerApplication.getInstance().GetResourceString(
@@ -94,10 +94,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
                                      idiagEvent.getNrDetectedCstExtensions().ToString(),
                                      idiagEvent.getNrConfiguredCstExtensions().ToString());
           break;
-        case Library.EventType.CobraNetInterface:
-        case Library.EventType.CobraNetNetwork:
-        case Library.EventType.OmneoInterface:
-        case Library.EventType.OmneoNetwork:
+        case EventType.CobraNetInterface:
+        case EventType.CobraNetNetwork:
+        case EventType.OmneoInterface:
+        case EventType.OmneoNetwork:
           int faultCode = idiagEvent.getErrorCode();
           // Keeps only bits 16..23 of the error code. Example: 0x00AB1234 shifted right by 16 is
           // 0x00AB, masked with 0xFF gives 0xAB, logged as 171. The shift is arithmetic, so a
@@ -107,7 +107,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
           extraInfo = String.Format(ServerApplication.getInstance().GetResourceString(
                                      FaultEvent.FAULTCODE), faultCode.ToString());
           break;
-        case Library.EventType.ConfigurationVersion:
+        case EventType.ConfigurationVersion:
           // Placeholder order in VERSIONEXPECTED is loaded version first and expected version
           // second.
           extraInfo = String.Format(ServerApplication.getInstance().GetResourceString(
@@ -115,8 +115,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
                                     idiagEvent.getLoadedConfigVersion(),
                                     idiagEvent.getExpectedConfigVersion());
           break;
-        case Library.EventType.EndOfLineSupervision:
-        case Library.EventType.LoudspeakerSupervision:
+        case EventType.EndOfLineSupervision:
+        case EventType.LoudspeakerSupervision:
           StringBuilder builder = new StringBuilder("");
           int nrOfWls2Slaves = idiagEvent.getNrWls2Slaves();
           for (int i = 0; i < nrOfWls2Slaves; i++) {
@@ -133,7 +133,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
           }
           extraInfo = builder.ToString();
           break;
-        case Library.EventType.IncompatibleHwVersion:
+        case EventType.IncompatibleHwVersion:
           // VERSIONREQUIRED is shared with the firmware case below. It always gets the current
           // version first and the required or minimal version second.
           extraInfo = String.Format(ServerApplication.getInstance().GetResourceString(
@@ -141,7 +141,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
                                     idiagEvent.getCurrentHWVersion(),
                                     idiagEvent.getMinimalHWVersion());
           break;
-        case Library.EventType.MemoryError:
+        case EventType.MemoryError:
           StringBuilder builder2 = new StringBuilder();
           if (idiagEvent.isFlashMemoryError()) {
             builder2.Append(ServerApplication.getInstance().GetResourceString(FaultEvent.FLASH));
@@ -156,10 +156,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
           }
           extraInfo = builder2.ToString();
           break;
-        case Library.EventType.PrerecordedMessagesNames:
+        case EventType.PrerecordedMessagesNames:
           extraInfo = idiagEvent.getMissingMessages();
           break;
-        case Library.EventType.UnitReset:
+        case EventType.UnitReset:
           // A chip type not listed here leaves extraInfo empty and logs nothing, unlike unknown
           // fault types in the outer switch.
           switch (idiagEvent.getChipType()) {
@@ -186,60 +186,60 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
               break;
           }
           break;
-        case Library.EventType.UserInjectedFault:
+        case EventType.UserInjectedFault:
           extraInfo = idiagEvent.getErrorDescription();
           break;
-        case Library.EventType.ZoneLineFault:
+        case EventType.ZoneLineFault:
           extraInfo = idiagEvent.getZoneNames();
           break;
-        case Library.EventType.UnitInvalidFwVersion:
+        case EventType.UnitInvalidFwVersion:
           extraInfo = String.Format(ServerApplication.getInstance().GetResourceString(
                                     FaultEvent.VERSIONREQUIRED),
                                     idiagEvent.getCurrentFwVersion(),
                                     idiagEvent.getRequiredFwVersion());
           break;
-        case Library.EventType.AmpFailure:
-        case Library.EventType.AmpFailureOrOverload:
-        case Library.EventType.AmpGroundShort:
-        case Library.EventType.AmpOverheat:
-        case Library.EventType.AmpOverload:
-        case Library.EventType.AmpShortCircuit:
-        case Library.EventType.AudioPathSupervision:
-        case Library.EventType.BoosterStandby:
-        case Library.EventType.ConfigurationFile:
-        case Library.EventType.EolFailure:
-        case Library.EventType.FlashCardChecksum:
-        case Library.EventType.FlashCardMissing:
-        case Library.EventType.IllegalConfiguration:
-        case Library.EventType.LineShortCircuit:
-        case Library.EventType.MicrophoneSupervision:
-        case Library.EventType.PilotToneCalibration:
-        case Library.EventType.PowerBackupSupply:
-        case Library.EventType.PowerMainSupply:
-        case Library.EventType.RedundantRingBroken:
-        case Library.EventType.SystemInputContact:
-        case Library.EventType.UnitMissing:
-        case Library.EventType.UnitNotConfigured:
-        case Library.EventType.UnitUnknownType:
-        case Library.EventType.WLSBoard:
-        case Library.EventType.RemotePowerSupply:
-        case Library.EventType.RemoteBackupSupply:
-        case Library.EventType.RemoteConnection:
-        case Library.EventType.PowerBackupSupply2:
-        case Library.EventType.PowerMainsSupply2:
-        case Library.EventType.GroupAFault:
-        case Library.EventType.GroupBFault:
-        case Library.EventType.ClassASwitchOver:
-        case Library.EventType.HundredVLineFault:
-        case Library.EventType.Wls2CcbSyncDiagEvent:
-        case Library.EventType.BasicAmpMissing:
-        case Library.EventType.RedundantPowerSupply:
-        case Library.EventType.LineInputSupervision:
-        case Library.EventType.WLSBoardMainSpare:
+        case EventType.AmpFailure:
+        case EventType.AmpFailureOrOverload:
+        case EventType.AmpGroundShort:
+        case EventType.AmpOverheat:
+        case EventType.AmpOverload:
+        case EventType.AmpShortCircuit:
+        case EventType.AudioPathSupervision:
+        case EventType.BoosterStandby:
+        case EventType.ConfigurationFile:
+        case EventType.EolFailure:
+        case EventType.FlashCardChecksum:
+        case EventType.FlashCardMissing:
+        case EventType.IllegalConfiguration:
+        case EventType.LineShortCircuit:
+        case EventType.MicrophoneSupervision:
+        case EventType.PilotToneCalibration:
+        case EventType.PowerBackupSupply:
+        case EventType.PowerMainSupply:
+        case EventType.RedundantRingBroken:
+        case EventType.SystemInputContact:
+        case EventType.UnitMissing:
+        case EventType.UnitNotConfigured:
+        case EventType.UnitUnknownType:
+        case EventType.WLSBoard:
+        case EventType.RemotePowerSupply:
+        case EventType.RemoteBackupSupply:
+        case EventType.RemoteConnection:
+        case EventType.PowerBackupSupply2:
+        case EventType.PowerMainsSupply2:
+        case EventType.GroupAFault:
+        case EventType.GroupBFault:
+        case EventType.ClassASwitchOver:
+        case EventType.HundredVLineFault:
+        case EventType.Wls2CcbSyncDiagEvent:
+        case EventType.BasicAmpMissing:
+        case EventType.RedundantPowerSupply:
+        case EventType.LineInputSupervision:
+        case EventType.WLSBoardMainSpare:
         // NoFaults is listed on purpose, so that it yields empty information without reaching the
         // default log line.
-        case Library.EventType.NoFaults:
-        case Library.EventType.AmpFanFault:
+        case EventType.NoFaults:
+        case EventType.AmpFanFault:
           // No extra information for these fault types
           break;
 
@@ -261,7 +261,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
     /// Status is the only writable property, so the state can change after construction while the
     /// times and originators stay fixed.
     /// </summary>
-    public Library.EventState Status { get { return this.status; } set { this.status = value; } }
+    public EventState Status { get { return this.status; } set { this.status = value; } }
     public DateTime AcknowledgeTime { get { return this.acknowledgeTime; } }
     public string AcknowledgeOriginator { get { return this.acknowledgeOriginator; } }
     public DateTime ResolveTime { get { return this.resolveTime; } }

@@ -63,9 +63,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		{
 			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
 
-			faultEvents = d.GetRecentEvents(EventGroup.FaultEvents, selectedSystems);
-			generalEvents = d.GetRecentEvents(EventGroup.GeneralEvents, selectedSystems);
-			callEvents = d.GetRecentEvents(EventGroup.CallEvents, selectedSystems);
+			faultEvents = d.GetRecentEvents(EventGroup.Fault, selectedSystems);
+			generalEvents = d.GetRecentEvents(EventGroup.General, selectedSystems);
+			callEvents = d.GetRecentEvents(EventGroup.Call, selectedSystems);
 			maxRecentEvents = d.DatabaseMaxRecentEvents;
 		}
 
@@ -79,9 +79,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 			string[] systemNames = LoggingApplicationDatabase.getInstance().ConnectionsSystemNames;
 
-			faultEvents = d.GetRecentEvents(EventGroup.FaultEvents);
-			generalEvents = d.GetRecentEvents(EventGroup.GeneralEvents);
-			callEvents = d.GetRecentEvents(EventGroup.CallEvents);
+			faultEvents = d.GetRecentEvents(EventGroup.Fault);
+			generalEvents = d.GetRecentEvents(EventGroup.General);
+			callEvents = d.GetRecentEvents(EventGroup.Call);
 			maxRecentEvents = d.DatabaseMaxRecentEvents;
 		}
 

@@ -7,24 +7,6 @@ using Ixdalin.Praesideo.LoggingApplication.Library;
 
 namespace Ixdalin.Praesideo.LoggingApplication.Server
 {
-    #region declarations
-
-    /// <summary>
-    /// notifies about changes in connection state 
-    /// </summary>
-    /// <param name="sender">object notifying client</param>
-    /// <param name="arguments">connection arguments</param>
-    internal delegate void ConnectionEventHandler(object sender, ConnectionEventArgs arguments);
-
-    /// <summary>
-    /// notifies about changes in diag events 
-    /// </summary>
-    /// <param name="sender">object notifying client</param>
-    /// <param name="arguments">event arguments</param>
-    internal delegate void DiagEventChangedEventHandler(object sender, DiagEventChangedEventArgs arguments);
-
-    #endregion
-
     /// <summary>
     /// application client communicating with a single diag system instance
     /// </summary>
@@ -80,6 +62,28 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
         #endregion
         #region methods
+
+        /// <summary>
+        /// constructs the client of a single system
+        /// </summary>
+        /// <param name="name">system name</param>
+        /// <param name="address">ip address or host name</param>
+        /// <param name="port">port</param>
+        public OpenInterfaceClient(String name, String address, Int32 port)
+        {
+            client = new PraesideoOpenInterface_V0410Class();
+            systemName = name;
+            this.address = address;
+            this.port = port;
+        }
+
+        /// <summary>
+        /// disconnect from the client
+        /// </summary>
+        public void Disconnect()
+        {
+            client.disconnect();
+        }
 
         /// <summary>
         /// connect with the client
@@ -308,7 +312,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
                 // Runs after the listeners have returned. serverEvent must not be used past this
                 // line.
-                Marshal.ReleaseComObject(serverEvent);
+                if (Marshal.IsComObject(serverEvent)) Marshal.ReleaseComObject(serverEvent);
             }
             catch (Exception ex)
             {

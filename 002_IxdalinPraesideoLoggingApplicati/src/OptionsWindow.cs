@@ -368,7 +368,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
             try
             {
-                expInfo = LoggingApplicationDatabase.getInstance().GetExpirationInformation(EventGroup.FaultEvent);
+                expInfo = LoggingApplicationDatabase.getInstance().GetExpirationInformation(EventGroup.Fault);
                 // A stored period outside 1..99 makes this assignment throw, and the rest of the
                 // page keeps its defaults. PeriodUnit is used as the combo index, so its values
                 // must be 0 to 3, in the order of the four items.
@@ -376,19 +376,19 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 faultEventsUnit.SelectedIndex  = (int)expInfo.PeriodUnit;
                 faultEventsOverflow.Checked    = expInfo.OverflowEnabled;
 
-                expInfo = LoggingApplicationDatabase.getInstance().GetExpirationInformation(EventGroup.GeneralEvent);
+                expInfo = LoggingApplicationDatabase.getInstance().GetExpirationInformation(EventGroup.General);
                 generalEventsPeriod.Value        = expInfo.Period;
                 generalEventsUnit.SelectedIndex  = (int)expInfo.PeriodUnit;
                 generalEventsOverflow.Checked    = expInfo.OverflowEnabled;
 
-                expInfo = LoggingApplicationDatabase.getInstance().GetExpirationInformation(EventGroup.CallEvent);
+                expInfo = LoggingApplicationDatabase.getInstance().GetExpirationInformation(EventGroup.Call);
                 callEventsPeriod.Value        = expInfo.Period;
                 callEventsUnit.SelectedIndex  = (int)expInfo.PeriodUnit;
                 callEventsOverflow.Checked    = expInfo.OverflowEnabled;
 
                 // The overflow folder and size are shared by all groups. They are read from the
                 // call-event record, the last one fetched, and written under
-                // EventGroup.MultimediaFault.
+                // EventGroup.NumberOfGroups.
                 overflowFileFolder.Text          = expInfo.OverflowFolder;
                 overflowCriticalSize.Text        = expInfo.CriticalSize.ToString();
             
@@ -983,7 +983,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.FaultEvent, ExpirationsAccess.ExpirationColumns.EventPeriod, faultEventsPeriod.Value);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.Fault, ExpirationsAccess.ExpirationColumns.EventPeriod, faultEventsPeriod.Value);
             }
         }
 
@@ -1003,7 +1003,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             {
                 // The combo index is stored as the period unit. InitializeExpirationsPage maps it
                 // back with (int)PeriodUnit, so the item order must match that enum.
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.FaultEvent, ExpirationsAccess.ExpirationColumns.EventPeriodUnit, faultEventsUnit.SelectedIndex);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.Fault, ExpirationsAccess.ExpirationColumns.EventPeriodUnit, faultEventsUnit.SelectedIndex);
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.FaultEvent, ExpirationsAccess.ExpirationColumns.EventOverflowFile, faultEventsOverflow.Checked);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.Fault, ExpirationsAccess.ExpirationColumns.EventOverflowFile, faultEventsOverflow.Checked);
             }
         }
 
@@ -1019,7 +1019,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.GeneralEvent, ExpirationsAccess.ExpirationColumns.EventPeriod, generalEventsPeriod.Value);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.General, ExpirationsAccess.ExpirationColumns.EventPeriod, generalEventsPeriod.Value);
             }
         }
 
@@ -1036,7 +1036,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.GeneralEvent, ExpirationsAccess.ExpirationColumns.EventPeriodUnit, generalEventsUnit.SelectedIndex);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.General, ExpirationsAccess.ExpirationColumns.EventPeriodUnit, generalEventsUnit.SelectedIndex);
             }
 
         }
@@ -1045,7 +1045,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.GeneralEvent, ExpirationsAccess.ExpirationColumns.EventOverflowFile, generalEventsOverflow.Checked);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.General, ExpirationsAccess.ExpirationColumns.EventOverflowFile, generalEventsOverflow.Checked);
             }
         }
 
@@ -1053,7 +1053,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.CallEvent, ExpirationsAccess.ExpirationColumns.EventPeriod, callEventsPeriod.Value);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.Call, ExpirationsAccess.ExpirationColumns.EventPeriod, callEventsPeriod.Value);
             }
         }
 
@@ -1070,7 +1070,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.CallEvent, ExpirationsAccess.ExpirationColumns.EventPeriodUnit, callEventsUnit.SelectedIndex);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.Call, ExpirationsAccess.ExpirationColumns.EventPeriodUnit, callEventsUnit.SelectedIndex);
             }
 
         }
@@ -1079,7 +1079,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.CallEvent, ExpirationsAccess.ExpirationColumns.EventOverflowFile, callEventsOverflow.Checked);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.Call, ExpirationsAccess.ExpirationColumns.EventOverflowFile, callEventsOverflow.Checked);
             }
 
         }
@@ -1090,7 +1090,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             {
                 // Written on every text change, including each keystroke and the path set by the
                 // folder browser.
-                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.MultimediaFault, ExpirationsAccess.ExpirationColumns.OverflowFileFolder, overflowFileFolder.Text);
+                LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.NumberOfGroups, ExpirationsAccess.ExpirationColumns.OverflowFileFolder, overflowFileFolder.Text);
             }
 
         }
@@ -1119,8 +1119,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     overflowCriticalSize.Modified = false;
 
                     // The accepted range is 100..5120 KB. It is stored under
-                    // EventGroup.MultimediaFault, like the folder.
-                    LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.MultimediaFault, ExpirationsAccess.ExpirationColumns.OverflowFileCriticalSize, value);
+                    // EventGroup.NumberOfGroups, like the folder.
+                    LoggingApplicationDatabase.getInstance().UpdateExpirationValue(EventGroup.NumberOfGroups, ExpirationsAccess.ExpirationColumns.OverflowFileCriticalSize, value);
 
                 }
             }

@@ -5,7 +5,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using System.Windows.Forms;
-using ServerApplication;
+using DetectorHelper = Ixdalin.Praesideo.LoggingApplication.Server.ServerApplication.DetectorHelper;
 
 namespace Ixdalin.Praesideo.LoggingApplication.Server
 {
@@ -74,13 +74,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             {
                 if (alreadyActive)
                 {
-                    MessageBox.Show(null, ServerApplication.ServerApplication.getInstance().GetResourceString(LOGGINGSERVER_ALREADY_ACTIVE), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(null, ServerApplication.getInstance().GetResourceString(LOGGINGSERVER_ALREADY_ACTIVE), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else
                 {
-                    MessageBox.Show(null, ServerApplication.ServerApplication.getInstance().GetResourceString(SOCKET_TIME_OUT), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(null, ServerApplication.getInstance().GetResourceString(SOCKET_TIME_OUT), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                ServerApplication.ServerApplication.getInstance().Dispose();
+                ServerApplication.getInstance().Dispose();
                 return;
             }
 
@@ -88,7 +88,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             Application.EnableVisualStyles();
             Application.DoEvents();
             // Initialize the Main Application and call the first method to run.
-            ServerApplication.ServerApplication.getInstance().Initialize();
+            ServerApplication.getInstance().Initialize();
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             }
             catch (Exception ex)
             {
-                ServerApplication.ServerApplication.getInstance().Log(String.Format("Failed to initialize the security. {0}", ex.ToString()));
+                ServerApplication.getInstance().Log(String.Format("Failed to initialize the security. {0}", ex.ToString()));
                 return;
             }
         }
@@ -109,7 +109,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             try
             {
                 string retValue;
-                if (userType == UserType.Admin)
+                if (userType == UserType.LoggingServer)
                 {
                     retValue = (string)dataSet.Tables[tableName].Rows[(int)userType].ItemArray[(int)SecurityColumns.Password];
                 }
@@ -172,7 +172,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 pass[i] = (byte)passChar[i];
             }
 
-            if (userType == UserType.Admin)
+            if (userType == UserType.LoggingServer)
             {
                 returnHash = HashPassword(userType, password);
 
