@@ -11,7 +11,7 @@ using System.Reflection;
     Use MinimumColumnWidthForWrapping to expand rows by the average number of characters per column width.
 */
 
-namespace Ixdalin.Brivavia.LoggingApplication.Client
+namespace Ixdalin.Praesideo.LoggingApplication.Client
 {
   /// <summary>
   /// Sizes each grid row to the tallest wrapped cell across all columns. Every column in the first

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace Ixdalin.Brivavia.LoggingApplication.Client
+namespace Ixdalin.Praesideo.LoggingApplication.Client
 {
   /// <summary>
   /// Returned by ShowOptions.

@@ -87,7 +87,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 
 		// The only instance of the MainWindow singleton
 		private static MainWindow singleton = null;
-		private readonly string CONFIGURATION_FILE = string.Format ("{0}.config", Application.ExecutablePath.Replace (Application.StartupPath, "")).Trim (new char[]{ '\\' });
+		private readonly string CONFIGURATION_FILE = string.Format ("{0}.config", Application.ExecutablePath.Replace (Application.StartupPath, "")).Trim (new char[]{ '\\', '/' });
 
 		// general decleration
 		private LoggingStatusWindow logStatus;
@@ -602,7 +602,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				// retrieve the status of the logging server
 				bool status = false;
 				string[] statusReasons = null;
-				server.GetStatus (ref statusReasons, ref status);
+				server.GetStatus (out statusReasons, out status);
 				eventRepeater_StatusChanged (this, new StatusChangedEventArgs (statusReasons, status));
 			} catch {
 				factory = null;
