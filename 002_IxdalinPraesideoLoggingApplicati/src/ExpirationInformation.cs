@@ -19,10 +19,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		private const bool DEFAULT_OVERFLOW = true;
 		/// <summary>
 		/// Maps the executable folder under Program Files to the same path under common application
-		/// data, with a trailing separator.
+		/// data, with a trailing separator. Where there is no Program Files folder (Mono gives "") it
+		/// is the executable folder itself.
 		/// </summary>
 		private static string DEFAULT_FOLDER = 
-					Path.GetDirectoryName(Application.ExecutablePath).Replace(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) + @"\";
+					Path.GetDirectoryName(Application.ExecutablePath).Replace(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\") + @"\";
 		private const int DEFAULT_CRITICAL_SIZE = 1000;
 		#endregion
 
