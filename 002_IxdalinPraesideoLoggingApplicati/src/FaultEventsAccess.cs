@@ -572,17 +572,16 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 Boolean changed = false;
                 Object[] rowArray = row.ItemArray;
                 value = AcknowledgeTime(faultEvent);
-                // A time that is not set never clears a time already stored. Originator and status
-                // values, in contrast, always overwrite.
+                // A time that is not set never clears a time already stored, nor does an originator
+                // that is not given. Status values, in contrast, always overwrite.
                 if ((value != null) && (false == value.Equals(rowArray[(int)FaultEventColumns.AcknowledgeTime])))
                 {
                     changed = true;
                     rowArray[(int)FaultEventColumns.AcknowledgeTime] = value;
                 }
                 value = faultEvent.AcknowledgeOriginator;
-                // The originator is compared with Equals, so a null originator on the event would
-                // throw here.
-                if (false == value.Equals(rowArray[(int)FaultEventColumns.AcknowledgeOriginator]))
+                // A null originator (none given with the event) is skipped like an unset time.
+                if ((value != null) && (false == value.Equals(rowArray[(int)FaultEventColumns.AcknowledgeOriginator])))
                 {
                     changed = true;
                     rowArray[(int)FaultEventColumns.AcknowledgeOriginator] = faultEvent.AcknowledgeOriginator;
@@ -595,7 +594,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     rowArray[(int)FaultEventColumns.ResolveTime] = value;
                 }
                 value = faultEvent.ResolveOriginator;
-                if (false == value.Equals(rowArray[(int)FaultEventColumns.ResolveOriginator]))
+                if ((value != null) && (false == value.Equals(rowArray[(int)FaultEventColumns.ResolveOriginator])))
                 {
                     changed = true;
                     rowArray[(int)FaultEventColumns.ResolveOriginator] = faultEvent.ResolveOriginator;
@@ -608,7 +607,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     rowArray[(int)FaultEventColumns.ResetTime] = value;
                 }
                 value = faultEvent.ResetOriginator;
-                if (false == value.Equals(rowArray[(int)FaultEventColumns.ResetOriginator]))
+                if ((value != null) && (false == value.Equals(rowArray[(int)FaultEventColumns.ResetOriginator])))
                 {
                     changed = true;
                     rowArray[(int)FaultEventColumns.ResetOriginator] = faultEvent.ResetOriginator;

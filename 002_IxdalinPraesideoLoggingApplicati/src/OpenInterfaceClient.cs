@@ -75,6 +75,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             systemName = name;
             this.address = address;
             this.port = port;
+
+            // the only credentials stored for a system are those of the network controller user
+            SecurityAccess security = LoggingApplicationDatabase.getInstance().getSecurity();
+            userName = security.GetUserName(UserType.NetworkController);
+            password = security.GetPassword(UserType.NetworkController);
+
+            client.connectionBroken += client_connectionBroken;
+            client.diagEvent += client_diagEvent;
         }
 
         /// <summary>
@@ -82,6 +90,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// </summary>
         public void Disconnect()
         {
+            client.connectionBroken -= client_connectionBroken;
+            client.diagEvent -= client_diagEvent;
             client.disconnect();
         }
 
