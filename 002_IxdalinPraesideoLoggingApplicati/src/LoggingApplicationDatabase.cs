@@ -568,15 +568,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     bool result = false;
 
                     // Only the current file of each group is examined. The pattern "{0}.{1:D2}"
-                    // places the extension after the group name, e.g. "Fault.<ext>"; D2 affects
-                    // the extension only if OVERFLOW_FILE_EXTENSION is an integer.
+                    // places the extension after the group name in lower case, as the access classes write
+                    // it, e.g. "fault.<ext>"; D2 affects the extension only if OVERFLOW_FILE_EXTENSION is an integer.
                     DirectoryInfo di = new DirectoryInfo(expirations.OverflowFolder);
                     for (int i = 0; i < EventsAccess.NUMBER_EVENT_GROUPS; i++)
                     {
                         EventGroup group = (EventGroup)i;
                         ExpirationInformation info = expirations.GetExpirationInformation(group);
 
-                        FileInfo[] list = di.GetFiles(string.Format("{0}.{1:D2}", group.ToString(), EventsAccess.OVERFLOW_FILE_EXTENSION));
+                        FileInfo[] list = di.GetFiles(string.Format("{0}.{1:D2}", group.ToString().ToLowerInvariant(), EventsAccess.OVERFLOW_FILE_EXTENSION));
                         if (list.Length > 0)
                         {
                             // The limit is widened to long before multiplying, so large megabyte
