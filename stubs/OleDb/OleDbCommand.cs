@@ -69,7 +69,15 @@ namespace System.Data.OleDb
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
 			SqliteCommand command = Sqlite();
-			return new OleDbDataReader(command, OleDbException.Run(() => command.ExecuteReader(behavior)));
+			try
+			{
+				return new OleDbDataReader(command, OleDbException.Run(() => command.ExecuteReader(behavior)));
+			}
+			catch
+			{
+				command.Dispose();
+				throw;
+			}
 		}
 
 		/// <summary>The values are bound by position to the ? marks, as Jet does. Text holding a NUL

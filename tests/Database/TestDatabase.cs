@@ -10,7 +10,7 @@ namespace Tests.Database
 	/// A fresh log database made from the server's schema (logging.sql run by sqlite3, as the
 	/// server's build does) in a temp folder that is also its overflow folder, and the server's
 	/// LoggingApplicationDatabase singleton made anew on it the way the server finds its database
-	/// at start: through DatabaseOptions. The options live in an isolated store under the temp
+	/// at start: through DatabaseOptions. The options live in an isolated store in the tests' output
 	/// folder, not the user's. Dispose stops the singleton's update threads and removes the folder.
 	/// </summary>
 	internal sealed class TestDatabase : IDisposable
@@ -20,7 +20,7 @@ namespace Tests.Database
 		static TestDatabase()
 		{
 			// Mono keeps a user's isolated stores under XDG_CONFIG_HOME.
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "logging-options"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "options"));
 		}
 
 		/// <summary>A new database; sql, if given, runs on it before the server opens it.</summary>
@@ -75,8 +75,14 @@ namespace Tests.Database
 
 		public void Dispose()
 		{
-			Database.Dispose();
-			Directory.Delete(Folder, true);
+			try
+			{
+				Database.Dispose();
+			}
+			finally
+			{
+				Directory.Delete(Folder, true);
+			}
 		}
 	}
 }
