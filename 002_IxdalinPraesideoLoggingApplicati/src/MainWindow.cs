@@ -153,10 +153,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
-            if (systemShutdown)
+            if (systemShutdown || !Visible)
             {
                 // During a system shutdown the close is allowed, so the form does not hold up the
-                // session end.
+                // session end; so is closing the hidden window, which only Exit does (Mono's
+                // Application.Exit raises Closing and would be cancelled).
                 e.Cancel = false;
                 return;
             }

@@ -17,6 +17,8 @@ namespace Tests.Server
 		public const int PORT = 9401;
 		public string Answer = "OK";
 		public readonly BlockingCollection<string> Received = new BlockingCollection<string>();
+		/// <summary>Set when the server has closed the connection.</summary>
+		public readonly ManualResetEvent Closed = new ManualResetEvent(false);
 		private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, PORT);
 		private TcpClient connection;
 		private StreamWriter writer;
@@ -51,7 +53,7 @@ namespace Tests.Server
 						connection = client;
 						writer = output;
 					}
-					Thread read = new Thread(() => { try { while ((line = reader.ReadLine()) != null) Received.Add(line); } catch (IOException) {} });
+					Thread read = new Thread(() => { try { while ((line = reader.ReadLine()) != null) Received.Add(line); } catch (IOException) {} Closed.Set(); });
 					read.IsBackground = true;
 					read.Start();
 				}
