@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Ixdalin.Praesideo.LoggingApplication.Library;
 using Ixdalin.Praesideo.LoggingApplication.Server;
@@ -22,6 +23,27 @@ namespace Tests.Database
 				db.Database.DatabaseFile = db.File;
 				File.SetAttributes(db.File, FileAttributes.ReadOnly);
 				Assert.Equal(new[] { DatabaseAccessError.DatabaseNotAccessible }, Start(db));
+			}
+		}
+
+		[Fact]
+		public void AVersion10DatabaseIsConvertedOnce()
+		{
+			using (TestDatabase db = new TestDatabase("ALTER TABLE [Call Events] DROP COLUMN [CallID]", "UPDATE [Database Version] SET [Database Version] = '1.0'"))
+			{
+				Assert.Equal(new[] { DatabaseAccessError.VersionNotCompatible }, Start(db));
+				// As the main window's Convert database does.
+				Assert.Equal(new[] { "The database was converted; the original is kept as logging0.old.mdb, the converted one is logging.mdb." },
+					Status(() => db.Database.DatabaseVersionUpgrade()));
+				Assert.True(File.Exists(Path.Combine(db.Folder, "logging0.old.mdb")));
+				Assert.Equal(new[] { "The database conversion failed." }, Status(() => db.Database.DatabaseVersionUpgrade()));
+
+				// The converted file is current, its new column a 32-bit integer as Jet's LONG.
+				Assert.Empty(Start(db));
+				bool changed;
+				db.Database.UpdateEvent(Events.Call("Hall", 7, new DateTime(2026, 12, 3, 13, 4, 5)), out changed);
+				Events.Until(() => db.Database.GetHistoricalCount(EventGroup.Call, DateTime.MinValue, DateTime.MaxValue) == 1);
+				Assert.Equal(7, db.Database.GetHistoricalEvents(EventGroup.Call, DateTime.MinValue, DateTime.MaxValue).Tables[0].Rows[0][2]);
 			}
 		}
 
@@ -58,6 +80,32 @@ namespace Tests.Database
 			db.Database.Initialize();
 			closer.Dispose();
 			return causes.ToArray();
+		}
+
+		/// <summary>The server's status after action, with its main window there as at the server's
+		/// start; the status is put back to OK and the window taken away after.</summary>
+		private static string[] Status(Action action)
+		{
+			ServerApplication server = ServerApplication.getInstance();
+			FieldInfo mainWindow = typeof(ServerApplication).GetField("mainWindow", BindingFlags.NonPublic | BindingFlags.Instance);
+			FieldInfo status = typeof(ServerApplication).GetField("status", BindingFlags.NonPublic | BindingFlags.Instance);
+			using (MainWindow window = new MainWindow())
+			{
+				mainWindow.SetValue(server, window);
+				try
+				{
+					action();
+					string[] text;
+					bool error;
+					server.GetStatus(out text, out error);
+					return text;
+				}
+				finally
+				{
+					mainWindow.SetValue(server, null);
+					status.SetValue(server, Enum.ToObject(status.FieldType, 0));
+				}
+			}
 		}
 	}
 }
