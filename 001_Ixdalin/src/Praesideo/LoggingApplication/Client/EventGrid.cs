@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
 
 namespace Ixdalin.Praesideo.LoggingApplication.Client
@@ -41,6 +42,18 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		{
 			PerformLayout ();
 			Invalidate ();
+		}
+
+		/// <summary>
+		/// Mono's DataGrid edits the current cell on entering the grid, which fails while the
+		/// grid has no rows.
+		/// </summary>
+		protected override void OnEnter (EventArgs e)
+		{
+			DataView view = DataSource as DataView;
+			if (view == null || view.Count > 0) {
+				base.OnEnter (e);
+			}
 		}
 
 		protected override void OnCurrentCellChanged (EventArgs e)

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Channels;
+using System.Threading;
+using System.Windows.Forms;
+using Ixdalin.Praesideo.LoggingApplication.Client;
+using Xunit;
+
+namespace Tests.Viewer
+{
+	/// <summary>
+	/// The viewer's main window run as the program runs it, on its own UI thread, with its
+	/// remoting file where it looks for it; driven through its menus and dialogs.
+	/// </summary>
+	internal sealed class ViewerWindow : IDisposable
+	{
+		public readonly MainWindow Window;
+		private readonly Thread ui;
+		private readonly string previousFolder = Environment.CurrentDirectory;
+
+		public ViewerWindow(string serverName)
+		{
+			// The viewer reads "<exe>.config" from the current folder; here the exe is the test host.
+			string folder = Path.Combine(Path.GetTempPath(), "viewer-test");
+			Directory.CreateDirectory(folder);
+			string bin = AppDomain.CurrentDomain.BaseDirectory;
+			File.Copy(Path.Combine(bin, "Ixdalin.Praesideo.LoggingApplication.Client.exe.config"),
+				Path.Combine(folder, Path.GetFileName(Application.ExecutablePath) + ".config"), true);
+			Environment.CurrentDirectory = folder;
+			PersistentSettings.getInstance().ServerName = serverName;
+			MainWindow window = null;
+			ManualResetEvent created = new ManualResetEvent(false);
+			Exception failure = null;
+			ui = new Thread(() => {
+				try { window = MainWindow.getInstance(); } catch (Exception e) { failure = e; }
+				created.Set();
+				if (window != null) Application.Run(window);
+			});
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+			created.WaitOne();
+			if (failure != null) throw failure;
+			Window = window;
+			Until(() => Window.IsHandleCreated);
+		}
+
+		/// <summary>The rows shown by a grid.</summary>
+		public int Rows(string grid)
+		{
+			return On(() => { DataView view = (DataView)Get<EventGrid>(grid).DataSource; return view == null ? 0 : view.Count; });
+		}
+
+		/// <summary>The shown values of a column of a grid, in the grid's order.</summary>
+		public string[] Column(string grid, int column)
+		{
+			return On(() => ((DataView)Get<EventGrid>(grid).DataSource).Cast<DataRowView>().Select(row => row[column].ToString()).ToArray());
+		}
+
+		/// <summary>The text of a status bar panel, button or menu item.</summary>
+		public string Text(string name)
+		{
+			return On(() => { object item = Get<object>(name); return item is StatusBarPanel ? ((StatusBarPanel)item).Text : item is Control ? ((Control)item).Text : ((ToolStripItem)item).Text; });
+		}
+
+		/// <summary>The items of the Systems menu before its separator.</summary>
+		public string[] Systems()
+		{
+			return On(() => Get<ToolStripMenuItem>("menuSystem").DropDownItems.Cast<ToolStripItem>().TakeWhile(i => !(i is ToolStripSeparator)).Select(i => i.Text).ToArray());
+		}
+
+		/// <summary>Clicks an item of the Systems menu.</summary>
+		public void ClickSystem(string text)
+		{
+			Window.Invoke((MethodInvoker)(() => Get<ToolStripMenuItem>("menuSystem").DropDownItems.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick()));
+		}
+
+		/// <summary>The lines of the logging status window, opened and closed as the user does.</summary>
+		public string[] StatusLines()
+		{
+			Click("loggingStatus");
+			LoggingStatusWindow window = Dialog<LoggingStatusWindow>();
+			string[] lines = On(() => ((ListBox)window.Controls["statusList"]).Items.Cast<string>().ToArray());
+			Window.Invoke((MethodInvoker)window.Close);
+			Until(() => !window.Visible);
+			return lines;
+		}
+
+		/// <summary>The text of the message box the viewer shows, answered with OK.</summary>
+		public string Notice()
+		{
+			Form box = Dialog<Form>(f => f.GetType().Name == "MessageBoxForm");
+			string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+			Window.Invoke((MethodInvoker)(() => box.DialogResult = DialogResult.OK));
+			return text;
+		}
+
+		/// <summary>A private field of the main window.</summary>
+		public T Get<T>(string name)
+		{
+			return (T)typeof(MainWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window);
+		}
+
+		/// <summary>Runs f on the UI thread.</summary>
+		public T On<T>(Func<T> f)
+		{
+			return (T)Window.Invoke(f);
+		}
+
+		/// <summary>Runs an action on the UI thread without waiting (it may open a modal dialog).</summary>
+		public void Later(Action action)
+		{
+			Window.BeginInvoke(action);
+		}
+
+		/// <summary>Clicks a menu item or button without waiting (it may open a modal dialog).</summary>
+		public void Click(string name)
+		{
+			Window.BeginInvoke((MethodInvoker)(() => {
+				object item = Get<object>(name);
+				if (item is ToolStripItem) ((ToolStripItem)item).PerformClick(); else ((Button)item).PerformClick();
+			}));
+		}
+
+		/// <summary>The open dialog of type T, waiting for it.</summary>
+		public T Dialog<T>(Func<T, bool> which = null) where T : Form
+		{
+			T dialog = null;
+			Until(() => (dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f != Window && (which == null || which(f)))) != null);
+			return dialog;
+		}
+
+		/// <summary>Waits until the UI thread is idle and condition holds.</summary>
+		public void Until(Func<bool> condition, int milliseconds = 30000)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!(Window.IsHandleCreated && On(condition)))
+			{
+				Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out");
+				Thread.Sleep(100);
+			}
+		}
+
+		/// <summary>
+		/// Closes the viewer as the user does, leaves no channel, window or thread behind and then
+		/// fails if a message box was left open.
+		/// </summary>
+		public void Dispose()
+		{
+			Thread keepAlive = Get<Thread>("keepAlive");
+			List<string> notices = new List<string>();
+			// Dialogs first: each modal loop must end before the main window can close.
+			Form dialog;
+			while ((dialog = On(() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f != Window))) != null)
+			{
+				FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (text != null) notices.Add((string)text.GetValue(dialog));
+				Window.Invoke((MethodInvoker)dialog.Close);
+				Thread.Sleep(200);
+			}
+			Window.Invoke((MethodInvoker)Window.Close);
+			ui.Join();
+			if (keepAlive != null) keepAlive.Join();
+			typeof(MainWindow).GetField("singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			foreach (IChannel channel in ChannelServices.RegisteredChannels.Where(c => c.ChannelName == "tcp"))
+				ChannelServices.UnregisterChannel(channel);
+			Environment.CurrentDirectory = previousFolder;
+			Assert.Empty(notices);
+		}
+	}
+}
