@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Ixdalin.Praesideo.LoggingApplication.Server;
+using Ixdalin.Praesideo.LoggingApplication.Library;
 using Client = Ixdalin.Praesideo.LoggingApplication.Client;
 using Tests.Server;
 using Tests.ServerProgram;
@@ -103,12 +105,8 @@ namespace Tests.Viewer
 			{
 				viewer.Until(() => viewer.Systems().Length == 2);
 				viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 2);
-				viewer.Click("menuHistoricalEvents");
-				Client.DateSelectionWindow dates = viewer.Dialog<Client.DateSelectionWindow>();
 				// Start after end: swapped.
-				viewer.On(() => dates.StartDate = T.AddHours(3));
-				viewer.On(() => dates.EndDate = T);
-				viewer.Later(((Button)dates.AcceptButton).PerformClick);
+				ShowHistory(viewer, T.AddHours(3), T);
 				viewer.Dialog<Client.ProgressWindow>();
 				viewer.Until(() => viewer.Text("blockPanel") == "Showing events 1 - 10000");
 				Assert.Equal("Historical events: 10001", viewer.Text("recordsPanel"));
@@ -119,6 +117,224 @@ namespace Tests.Viewer
 				Assert.False(viewer.On(() => viewer.Get<Button>("nextBlockButton").Enabled));
 				viewer.Click("previousBlockButton");
 				viewer.Until(() => viewer.Text("blockPanel") == "Showing events 1 - 10000");
+			}
+		}
+	
+		/// <summary>Chooses the period of the historical events as the user does.</summary>
+		private static void ShowHistory(ViewerWindow viewer, DateTime start, DateTime end)
+		{
+			viewer.Click("menuHistoricalEvents");
+			Client.DateSelectionWindow dates = viewer.Dialog<Client.DateSelectionWindow>();
+			viewer.On(() => dates.StartDate = start);
+			viewer.On(() => dates.EndDate = end);
+			viewer.Later(((Button)dates.AcceptButton).PerformClick);
+		}
+
+		// Job 4
+
+		[Fact]
+		public void SystemsMenuFiltersRecentAndRequeriesHistoricalEvents()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system, General("Hall", 1, "10:00:00")))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 2);
+				viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 2);
+				viewer.ClickSystem("&1 Logging Server");
+				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 1);
+				Assert.Equal(new[] { "Hall" }, viewer.Column("viewGeneralEvents", 0));
+				ShowHistory(viewer, T, DateTime.Now.AddHours(1));
+				viewer.Until(() => viewer.Text("recordsPanel") == "Historical events: 1");
+				viewer.Click("menuAllSystems");
+				viewer.Until(() => viewer.Text("recordsPanel") == "Historical events: 2");
+				Assert.Equal(2, viewer.Rows("viewGeneralEvents"));
+			}
+		}
+
+		// Job 5
+
+		/// <summary>The next command the system gets, its subscriptions aside.</summary>
+		private static string Command(PlayedSystem system)
+		{
+			string line;
+			while ((line = system.Next()) != null && line.StartsWith("SUBSCRIBE"))
+			{
+			}
+			return line;
+		}
+
+		/// <summary>Fills the log on window and clicks its OK; true when it closed.</summary>
+		private static bool LogOn(ViewerWindow viewer, string userName, string password)
+		{
+			Client.LogOnWindow window = viewer.Dialog<Client.LogOnWindow>();
+			viewer.On(() => window.Controls["userName"].Text = userName);
+			viewer.On(() => window.Controls["password"].Text = password);
+			viewer.Later(((Button)window.AcceptButton).PerformClick);
+			return viewer.On(() => window.DialogResult == DialogResult.OK);
+		}
+
+		[Fact]
+		public void AcknowledgeAndResetAskForTheViewerUserUntilLogOff()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				server.Run(host => LoggingApplicationDatabase.getInstance().UpdateUserNamePassword(UserType.NetworkController, "operator", "secret"));
+				viewer.Until(() => viewer.Systems().Length == 2);
+				viewer.Click("menuAcknowledge");
+				Assert.False(LogOn(viewer, "operator", "wrong"));
+				Assert.True(LogOn(viewer, "operator", "secret"));
+				Assert.Equal("ACKALL", Command(system));
+				viewer.Click("menuReset");
+				Assert.Equal("RESETALL", Command(system));
+
+				// Hall gone: its command fails.
+				system.Dispose();
+				viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == Color.Red);
+				viewer.Click("menuReset");
+				Assert.Equal("Not all fault events could be reset.", viewer.Notice());
+
+				viewer.Click("menuLogOff");
+				viewer.Click("menuAcknowledge");
+				Assert.False(LogOn(viewer, "operator", "wrong"));
+			}
+		}
+	
+		// Job 6
+
+		[Fact]
+		public void ShowActiveFaultsHidesResetFaults()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system, Fault("Hall", 1, "New", "10:00:00"), Fault("Hall", 2, "Reset", "10:01:00")))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Rows("viewFaultEvents") == 2);
+				viewer.Click("hideShowEventButton");
+				viewer.Until(() => viewer.Rows("viewFaultEvents") == 1);
+				Assert.Equal(new[] { "New" }, viewer.Column("viewFaultEvents", 1));
+				Assert.Equal("Show all faults", viewer.Text("hideShowEventButton"));
+				viewer.Click("menuAllSystems");
+				viewer.Until(() => viewer.On(() => viewer.Get<ToolStripMenuItem>("menuAllSystems").Checked));
+				Assert.Equal(1, viewer.Rows("viewFaultEvents"));
+				viewer.Click("hideShowEventButton");
+				viewer.Until(() => viewer.Rows("viewFaultEvents") == 2);
+				Assert.Equal("Show active faults", viewer.Text("hideShowEventButton"));
+			}
+		}
+
+		// Job 7
+
+		[Fact]
+		public void ExportWritesTheVisibleTabAsCsv()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "viewer-export.csv");
+			File.Delete(file);
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system, Fault("Hall", 1, "New", "10:00:00"), Call("Hall", 2, "10:01:00")))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Rows("viewCallEvents") == 1);
+				viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 1);
+				viewer.Click("menuExport");
+				Form dialog = viewer.Dialog<Form>(form => form.Text == "Save As");
+				// Mono's save dialog: its file name box and its Save button.
+				FileDialog save = ViewerWindow.Field<FileDialog>(dialog, "owner");
+				viewer.On(() => ViewerWindow.Field<ComboBox>(save, "fileNameComboBox").Text = file);
+				viewer.Later(ViewerWindow.Field<Button>(save, "openSaveButton").PerformClick);
+				viewer.Until(() => File.Exists(file) && !dialog.Visible);
+				// The UI thread is done writing.
+				viewer.On(() => 0);
+				Assert.Equal(new[] { string.Join(",", new[] { "Hall", "Call start", "2", T.AddMinutes(1).ToString(), "Desk", "Priority 100" }.Select(v => "\"" + v + "\"")) },
+					File.ReadAllLines(file));
+			}
+		}
+
+		// Job 8
+
+		[Fact]
+		public void LoggingStatusListsTheServersStatusLines()
+		{
+			using (ServerHost server = ServerHost.Start(new[] { HALL }))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == Color.Red && viewer.Systems().Length == 2);
+				Assert.Equal(new[] { "No connection with system Hall." }, viewer.StatusLines());
+				using (PlayedSystem system = new PlayedSystem())
+				{
+					viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == SystemColors.Control);
+					Assert.Equal(new[] { "Logging server and viewer are OK." }, viewer.StatusLines());
+				}
+			}
+		}
+
+		// Job 9
+
+		/// <summary>Enters a server name in the options window and clicks its OK.</summary>
+		private static void Options(ViewerWindow viewer, string serverName)
+		{
+			viewer.Click("menuOptions");
+			Form options = viewer.Dialog<Form>(form => form.Name == "OptionsWindow");
+			viewer.On(() => options.Controls["textServer"].Text = serverName);
+			viewer.Later(((Button)options.AcceptButton).PerformClick);
+		}
+
+		[Fact]
+		public void OptionsKeepANewServerNameAndReconnect()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 1);
+				Options(viewer, "localhost:9452");
+				viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == Color.Red && viewer.Rows("viewGeneralEvents") == 0);
+				Assert.Equal("localhost:9452", Client.PersistentSettings.getInstance().ServerName);
+				Options(viewer, "127.0.0.1:9451");
+				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 1);
+				Assert.Equal(SystemColors.Control, viewer.Get<Button>("loggingStatus").BackColor);
+			}
+		}
+
+		// Job 10
+
+		[Fact]
+		public void WindowColumnsAndSystemsAreKeptForTheNextStart()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system))
+			{
+				using (ViewerWindow viewer = new ViewerWindow("localhost"))
+				{
+					viewer.Until(() => viewer.Rows("viewGeneralEvents") == 1);
+					viewer.On(() => viewer.Window.Bounds = new Rectangle(10, 20, 800, 600));
+					viewer.On(() => viewer.Get<Client.EventGrid>("viewGeneralEvents").TableStyles[0].GridColumnStyles[0].Width = 123);
+					viewer.ClickSystem("&1 Logging Server");
+					viewer.Until(() => viewer.Rows("viewGeneralEvents") == 0);
+				}
+				using (ViewerWindow viewer = new ViewerWindow("localhost", false))
+				{
+					viewer.Until(() => viewer.Systems().Length == 2 && viewer.Window.Bounds == new Rectangle(10, 20, 800, 600));
+					Assert.Equal(0, viewer.Rows("viewGeneralEvents"));
+					Assert.Equal(123, viewer.On(() => viewer.Get<Client.EventGrid>("viewGeneralEvents").TableStyles[0].GridColumnStyles[0].Width));
+				}
+			}
+		}
+
+		// Job 11
+
+		[Fact]
+		public void AboutShowsTheProduct()
+		{
+			using (ViewerWindow viewer = new ViewerWindow("localhost:9452"))
+			{
+				viewer.Click("menuAbout");
+				AboutWindow about = viewer.Dialog<AboutWindow>();
+				Assert.StartsWith(BrandInfo.getInstance().ProductName + "\nVersion ", viewer.On(() => about.Controls["product"].Text));
+				viewer.Later(((Button)about.AcceptButton).PerformClick);
+				viewer.Until(() => !about.Visible);
 			}
 		}
 	}

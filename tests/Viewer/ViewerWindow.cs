@@ -23,7 +23,17 @@ namespace Tests.Viewer
 		private readonly Thread ui;
 		private readonly string previousFolder = Environment.CurrentDirectory;
 
-		public ViewerWindow(string serverName)
+		static ViewerWindow()
+		{
+			// The viewer's settings, like the server's options, in the tests' output folder.
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "options"));
+		}
+
+		/// <summary>
+		/// Starts the viewer; fresh: with settings that hold only the server name, as after a first
+		/// start, else with the settings the last viewer left.
+		/// </summary>
+		public ViewerWindow(string serverName, bool fresh = true)
 		{
 			// The viewer reads "<exe>.config" from the current folder; here the exe is the test host.
 			string folder = Path.Combine(Path.GetTempPath(), "viewer-test");
@@ -32,7 +42,14 @@ namespace Tests.Viewer
 			File.Copy(Path.Combine(bin, "Ixdalin.Praesideo.LoggingApplication.Client.exe.config"),
 				Path.Combine(folder, Path.GetFileName(Application.ExecutablePath) + ".config"), true);
 			Environment.CurrentDirectory = folder;
-			PersistentSettings.getInstance().ServerName = serverName;
+			if (fresh)
+			{
+				foreach (string file in Directory.GetFiles(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "client_v340.xml", SearchOption.AllDirectories))
+					File.Delete(file);
+				NewSettings();
+				PersistentSettings.getInstance().ServerName = serverName;
+			}
+			NewSettings();
 			MainWindow window = null;
 			ManualResetEvent created = new ManualResetEvent(false);
 			Exception failure = null;
@@ -47,6 +64,12 @@ namespace Tests.Viewer
 			if (failure != null) throw failure;
 			Window = window;
 			Until(() => Window.IsHandleCreated);
+		}
+
+		/// <summary>The settings read anew from their file, as at a start of the program.</summary>
+		private static void NewSettings()
+		{
+			typeof(PersistentSettings).GetField("singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(PersistentSettings), true));
 		}
 
 		/// <summary>The rows shown by a grid.</summary>
@@ -76,7 +99,7 @@ namespace Tests.Viewer
 		/// <summary>Clicks an item of the Systems menu.</summary>
 		public void ClickSystem(string text)
 		{
-			Window.Invoke((MethodInvoker)(() => Get<ToolStripMenuItem>("menuSystem").DropDownItems.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick()));
+			Later(() => Get<ToolStripMenuItem>("menuSystem").DropDownItems.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick());
 		}
 
 		/// <summary>The lines of the logging status window, opened and closed as the user does.</summary>
@@ -102,7 +125,17 @@ namespace Tests.Viewer
 		/// <summary>A private field of the main window.</summary>
 		public T Get<T>(string name)
 		{
-			return (T)typeof(MainWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window);
+			return Field<T>(Window, name);
+		}
+
+		/// <summary>A private field of an object, looked up in its class and the ones it derives from.</summary>
+		public static T Field<T>(object target, string name)
+		{
+			for (Type type = target.GetType(); ; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+				if (field != null) return (T)field.GetValue(target);
+			}
 		}
 
 		/// <summary>Runs f on the UI thread.</summary>

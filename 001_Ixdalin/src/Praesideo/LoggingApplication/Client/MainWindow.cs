@@ -1446,7 +1446,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (dataCallEvents != null && dataFaultEvents != null && dataGeneralEvents != null) {
 				if (menuAllSystems.Checked) {
 					dataCallEvents.Tables[0].DefaultView.RowFilter = "";
-					dataFaultEvents.Tables[0].DefaultView.RowFilter = "";
+					dataFaultEvents.Tables[0].DefaultView.RowFilter = showResetEvent ? "" : "(status <> '" + server.translateResetStatus () + "')";
 					dataGeneralEvents.Tables[0].DefaultView.RowFilter = "";
 				} else {
 					StringBuilder filter = new StringBuilder ("");
