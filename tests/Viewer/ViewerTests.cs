@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Ixdalin.Praesideo.LoggingApplication.Server;
 using Ixdalin.Praesideo.LoggingApplication.Library;
@@ -54,6 +55,8 @@ namespace Tests.Viewer
 			{
 				viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == Color.Red);
 				Assert.Equal(new[] { NO_CONTACT }, viewer.StatusLines());
+				// The keep-alive thread tries the server again after a minute, quietly.
+				Thread.Sleep(65000);
 				using (PlayedSystem system = new PlayedSystem())
 				using (ServerHost server = StartServer(system, Fault("Hall", 1, "New", "10:00:00"), Call("Hall", 2, "10:01:00"), General("Hall", 3, "10:02:00")))
 				{

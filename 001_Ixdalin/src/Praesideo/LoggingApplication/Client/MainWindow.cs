@@ -555,6 +555,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					ServerNotOk ();
 				} catch (RemotingException) {
 					ServerNotOk ();
+				} catch (TargetInvocationException) {
+					// Mono's Invoke wraps what ReInitializeServer throws: the server is still not reached.
+					ServerNotOk ();
 				} catch (Exception) {
 					ShowMessageBox (GetResourceString (GENERAL_SERVER_ERROR), MessageBoxIcon.Exclamation);
 				}
