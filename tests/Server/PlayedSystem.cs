@@ -41,17 +41,21 @@ namespace Tests.Server
 					StreamReader reader = new StreamReader(client.GetStream(), Encoding.UTF8);
 					StreamWriter output = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { NewLine = "\n", AutoFlush = true };
 					string line = reader.ReadLine();
-					Received.Add(line);
-					output.WriteLine(Answer);
 					if (Answer != "OK")
 					{
+						Received.Add(line);
+						output.WriteLine(Answer);
 						client.Close();
 						continue;
 					}
+					// The writer is kept before the LOGIN line is seen and answered, so that a test
+					// may send events as soon as it has seen it.
 					lock (this)
 					{
 						connection = client;
 						writer = output;
+						Received.Add(line);
+						output.WriteLine(Answer);
 					}
 					Thread read = new Thread(() => { try { while ((line = reader.ReadLine()) != null) Received.Add(line); } catch (IOException) {} Closed.Set(); });
 					read.IsBackground = true;
