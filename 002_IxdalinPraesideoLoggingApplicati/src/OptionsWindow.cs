@@ -334,6 +334,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 DataGridTextBoxColumn systemIPColumnStyle = (DataGridTextBoxColumn)(viewConnections.TableStyles[connections].GridColumnStyles[2]);
                 systemIPColumnStyle.TextBox.MaxLength = SYSTEM_NAME_OR_IP_ADDRESS_MAX_LENGTH;
                 systemIPColumnStyle.HeaderText = ServerApplication.getInstance().GetResourceString(SYSTEM_NAME_OR_IP_ADDRESS);
+
+                // Mono's check box column starts as if row 0 were being edited, unchecked, and
+                // commits that on the first cell move or EndEdit, clearing the first system's
+                // Enabled: that edit is aborted first.
+                viewConnections.EndEdit(enabledColumnStyle, 0, true);
             }
             catch (Exception exception)
             {

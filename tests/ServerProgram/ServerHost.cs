@@ -69,13 +69,13 @@ namespace Tests.ServerProgram
 			return null;
 		}
 
+		/// <summary>
+		/// Stops the server and unloads its domain; a server that would not stop (after a failed
+		/// test) is left to end with the test process.
+		/// </summary>
 		public void Dispose()
 		{
-			try
-			{
-				inside.Stop();
-			}
-			finally
+			if (inside.Stop())
 			{
 				AppDomain.Unload(domain);
 			}
@@ -112,6 +112,7 @@ namespace Tests.ServerProgram
 				AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, EXE), args);
 			});
 			main.SetApartmentState(ApartmentState.STA);
+			main.IsBackground = true;
 			main.Start();
 			// Serving once both types are registered: Application.Run follows at once.
 			Wait(() => !main.IsAlive || (pump != null && RemotingConfiguration.GetRegisteredWellKnownServiceTypes().Length == 2));
@@ -225,35 +226,39 @@ namespace Tests.ServerProgram
 			}
 		}
 
-		public void Stop()
+		public bool Stop()
 		{
 			closeWindows = true;
-			foreach (Form form in windows)
-			{
-				form.BeginInvoke((MethodInvoker)(() => form.Close()));
-			}
 			try
 			{
 				if (main.IsAlive && pump != null)
 				{
-					// As the File menu's Exit does after its confirmation.
+					// As the File menu's Exit does after its confirmation; windows a failed test
+					// left open go first, unasked.
 					pump.BeginInvoke((MethodInvoker)(() =>
 					{
+						foreach (Form form in new ArrayList(Application.OpenForms))
+						{
+							if (!(form is MainWindow))
+							{
+								form.Dispose();
+							}
+						}
 						Field<MainWindow>(ServerApplication.getInstance(), "mainWindow").Hide();
 						ServerApplication.getInstance().Exit();
 					})).AsyncWaitHandle.WaitOne(20000);
 				}
-				main.Join(20000);
+				return main.Join(20000);
 			}
 			finally
 			{
 				watching = false;
 				Environment.CurrentDirectory = directory;
-				Directory.Delete(Database.Folder, true);
 				foreach (IChannel channel in ChannelServices.RegisteredChannels)
 				{
 					ChannelServices.UnregisterChannel(channel);
 				}
+				Directory.Delete(Database.Folder, true);
 			}
 		}
 

@@ -248,6 +248,264 @@ namespace Tests.ServerProgram
 			}
 		}
 
+		// Job 5
+
+		[Fact]
+		public void OptionsAreStoredAndRaiseOptionsChanged()
+		{
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA, "INSERT INTO [Configured Systems] VALUES (1, 'Beta', 'beta')" }))
+			{
+				host.Run(server =>
+				{
+					bool contentChanged = false;
+					Application.DatabaseContentChanged += (sender, arguments) => contentChanged = true;
+					Click(server, "menuOptions");
+					OptionsWindow options = (OptionsWindow)server.Next();
+					DataSet connections = ServerHost.Field<DataSet>(options, "dataConnections");
+					DataTable table = connections.Tables[connections.DataSetName];
+					string configured = "SELECT [System Name] FROM [Configured Systems] ORDER BY 1";
+					server.Ui(() =>
+					{
+						// As the grid does: the Delete key on a row, typing in a cell, typing in its
+						// last line, which makes a new row.
+						CurrencyManager rows = (CurrencyManager)options.BindingContext[connections, connections.DataSetName];
+						rows.RemoveAt(1);
+						table.Rows[0][1] = "Echo";
+						rows.AddNew();
+						((DataRowView)rows.Current)[1] = "Delta";
+						rows.EndCurrentEdit();
+					});
+					ServerHost.Wait(() => Query(server.Database.File, configured) == "Delta\nEcho\n");
+
+					server.Ui(() =>
+					{
+						ServerHost.Field<NumericUpDown>(options, "callEventsPeriod").Value = 5;
+						ServerHost.Field<ComboBox>(options, "callEventsUnit").SelectedIndex = (int)ExpirationUnit.Week;
+						ServerHost.Field<CheckBox>(options, "callEventsOverflow").Checked = false;
+						ServerHost.Field<TextBox>(options, "overflowFileFolder").Text = "/tmp/";
+						ServerHost.Field<TextBox>(options, "overflowCriticalSize").Text = "2000";
+						ServerHost.Field<TextBox>(options, "overflowCriticalSize").Modified = true;
+						ServerHost.Field<TextBox>(options, "criticalSize").Text = "300";
+						ServerHost.Field<TextBox>(options, "criticalSize").Modified = true;
+						ServerHost.Field<TextBox>(options, "maxRecentEvents").Text = "500";
+						ServerHost.Field<TextBox>(options, "maxRecentEvents").Modified = true;
+					});
+
+					Page(server, options, "databasePage");
+					server.UiLater(() => ServerHost.Field<Button>(options, "flushEvents").PerformClick());
+					Notice(server, Text("FlushEventsConfirmation"), DialogResult.Yes);
+					ServerHost.Wait(() => contentChanged);
+
+					Page(server, options, "securityPage");
+					server.UiLater(() => ServerHost.Field<Button>(options, "viewerUserNamePassword").PerformClick());
+					Form viewer = server.Next();
+					Assert.StartsWith("Viewer ", viewer.Text);
+					Fill(server, viewer, "viewer", "secret1", "secret1");
+					server.UiLater(() => ServerHost.Field<CheckBox>(options, "useAuthentication").Checked = true);
+					Fill(server, server.Next(), "admin", "secret2", "secret2");
+					ServerHost.Wait(() => Database.getSecurity().GetUserName(UserType.LoggingServer) == "admin");
+					Assert.Equal("viewer", Database.getSecurity().GetUserName(UserType.NetworkController));
+					Assert.Equal("secret1", Database.getSecurity().GetPassword(UserType.NetworkController));
+
+					server.Ui(() => options.AcceptButton.PerformClick());
+					ServerHost.Wait(() => !options.Visible);
+					ExpirationInformation call = Database.GetExpirationInformation(EventGroup.Call);
+					Assert.Equal(new object[] { 5, ExpirationUnit.Week, false, "/tmp/", 2000 },
+						new object[] { call.Period, call.PeriodUnit, call.OverflowEnabled, call.OverflowFolder, call.CriticalSize });
+					Assert.Equal(new[] { 300, 500 }, new[] { Database.DatabaseCriticalSize, Database.DatabaseMaxRecentEvents });
+					// Leaving the grid's first cell keeps the first system enabled.
+					Assert.Equal(new[] { "Logging Server", "Echo", "Delta" }, Database.ConnectionsSystemNames);
+					bool error;
+					Assert.Contains(Text("SM_OptionsChanged"), Status(out error));
+				});
+			}
+		}
+
+		[Fact]
+		public void OptionsRefuseEmptyDuplicateAndOutOfRangeValues()
+		{
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA, "INSERT INTO [Configured Systems] VALUES (1, 'Beta', 'beta')" }))
+			{
+				host.Run(server =>
+				{
+					Click(server, "menuOptions");
+					OptionsWindow options = (OptionsWindow)server.Next();
+					DataSet connections = ServerHost.Field<DataSet>(options, "dataConnections");
+					DataTable table = connections.Tables[connections.DataSetName];
+					server.UiLater(() => table.Rows[0][1] = "");
+					Notice(server, Text("ErrorConnectionsValueEmpty", Text("SystemName")));
+					server.UiLater(() => table.Rows[0][2] = "beta");
+					Notice(server, Text("ErrorConnectionsValueNotUnique", Text("SystemNameOrIpAddress")));
+					Assert.Equal(new object[] { "Alpha", "localhost" }, new[] { table.Rows[0][1], table.Rows[0][2] });
+
+					// Checked on closing, in this order; the recent events are shared by the server and
+					// the two systems.
+					string[] fields = { "overflowCriticalSize", "criticalSize", "maxRecentEvents" };
+					string[] wrong = { "99", "2049", "10001" };
+					string[] notices = { Text("InvalidOverFlowFileValues", 100, 5120), Text("InvalidDataBaseFileValues", 100, 2048), Text("InvalidMaxRecentEventsValues", 1, 10000 / 3) };
+					for (int i = 0; i < fields.Length; i++)
+					{
+						server.Ui(() =>
+						{
+							ServerHost.Field<TextBox>(options, fields[i]).Text = wrong[i];
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
+						});
+					}
+					for (int i = 0; i < fields.Length; i++)
+					{
+						server.UiLater(() => options.AcceptButton.PerformClick());
+						Notice(server, notices[i]);
+						Assert.True(options.Visible);
+						server.Ui(() =>
+						{
+							ServerHost.Field<TextBox>(options, fields[i]).Text = "1000";
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
+						});
+					}
+					server.Ui(() => options.AcceptButton.PerformClick());
+					ServerHost.Wait(() => !options.Visible);
+					Assert.Equal(1000, Database.DatabaseCriticalSize);
+				});
+			}
+		}
+
+		[Fact]
+		public void UserNamePasswordWindowRefusesShortOrUnequalPasswords()
+		{
+			using (ServerHost host = ServerHost.Start(new string[0]))
+			{
+				host.Run(server =>
+				{
+					UserNamePasswordWindow window = null;
+					Button ok = null;
+					server.Ui(() =>
+					{
+						window = new UserNamePasswordWindow("Server ");
+						ok = (Button)window.AcceptButton;
+					});
+					Assert.Equal("Server User Name and Password", window.Text);
+					string[][] refused = { new[] { "adm", "secret", "secret" }, new[] { "admin", "secr", "secr" }, new[] { "admin", "secret", "secreT" } };
+					foreach (string[] input in refused)
+					{
+						server.Ui(() => { ServerHost.Field<TextBox>(window, "userName").Text = input[0]; ServerHost.Field<TextBox>(window, "password").Text = input[1]; ServerHost.Field<TextBox>(window, "verifyPassword").Text = input[2]; });
+						Assert.False(ok.Enabled);
+					}
+					// Equal to the culture's eyes, not to the character: OK opens, and the click refuses.
+					server.Ui(() => { ServerHost.Field<TextBox>(window, "password").Text = "caf\u00e9s"; ServerHost.Field<TextBox>(window, "verifyPassword").Text = "cafe\u0301s"; });
+					Assert.True(ok.Enabled);
+					server.UiLater(() => window.ShowDialog());
+					Assert.Same(window, server.Next());
+					server.UiLater(() => ok.PerformClick());
+					Notice(server, Text("Unequal_Passwords"));
+					Assert.True(window.Visible);
+					server.Answer(window, DialogResult.Cancel);
+				});
+			}
+		}
+
+		// Job 6
+
+		[Fact]
+		public void ViewersAreServedOverTcpAndGetChangesPushed()
+		{
+			Hashtable properties = new Hashtable();
+			properties["port"] = 0;
+			BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
+			provider.TypeFilterLevel = TypeFilterLevel.Full;
+			TcpChannel channel = new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), provider);
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA }))
+			{
+				ChannelServices.RegisterChannel(channel, false);
+				try
+				{
+					ILoggingApplicationServer viewer = Viewer();
+					EventRepeater repeater = new EventRepeater();
+					BlockingCollection<object> pushed = new BlockingCollection<object>();
+					repeater.StatusChangedLocally += (sender, arguments) => pushed.Add(arguments);
+					repeater.EventChangedLocally += (sender, arguments) => pushed.Add(arguments);
+					repeater.DatabaseContentChangedLocally += (sender, arguments) => pushed.Add("content");
+					viewer.StatusChanged += repeater.StatusChangedEventHandler;
+					viewer.EventChanged += repeater.EventChangedEventHandler;
+					viewer.DatabaseContentChanged += repeater.DatabaseContentChangedEventHandler;
+
+					Assert.Equal(new[] { "Logging Server", "Alpha" }, viewer.SystemNames);
+					viewer.KeepAlive();
+					string[] status;
+					bool error;
+					viewer.GetStatus(out status, out error);
+					Assert.False(error);
+					host.Run(server => Database.UpdateUserNamePassword(UserType.NetworkController, "viewer", "secret1"));
+					object change;
+					Assert.True(pushed.TryTake(out change, 10000));
+					Assert.Contains("The options have changed", ((StatusChangedEventArgs)change).Status[0]);
+					SHA1 sha1 = new SHA1CryptoServiceProvider();
+					Assert.True(viewer.LogOn("viewer", sha1.ComputeHash(Encoding.ASCII.GetBytes("secret1"))));
+					Assert.False(viewer.LogOn("viewer", sha1.ComputeHash(Encoding.ASCII.GetBytes("secret2"))));
+					Assert.Equal("Reset", viewer.translateResetStatus());
+
+					DataSet general, call, fault;
+					int maxRecentEvents, count, blockSize;
+					viewer.GetRecentEvents(out general, out call, out fault, out maxRecentEvents);
+					Assert.Equal(1, general.Tables[0].Rows.Count);
+					viewer.GetHistoricalCount(DateTime.Today, DateTime.Now.AddMinutes(1), EventGroup.General, out count, out blockSize);
+					viewer.GetHistoricalEvents(EventGroup.General, DateTime.Today, DateTime.Now.AddMinutes(1), out general);
+					Assert.Equal(new[] { 1, 1 }, new[] { count, general.Tables[0].Rows.Count });
+
+					Assert.StartsWith("LOGIN", system.Next());
+					viewer.AcknowledgeAllFaultEvents();
+					viewer.ResetAllFaultEvents();
+					string line;
+					while ((line = system.Next()) != "ACKALL")
+					{
+						Assert.StartsWith("SUBSCRIBE", line);
+					}
+					Assert.Equal("RESETALL", system.Next());
+
+					host.Run(server => Application.DatabaseContentHasChanged());
+					Assert.True(pushed.TryTake(out change, 10000));
+					Assert.Equal("content", change);
+					system.Event("1", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_FAULT", "eventType=deAmpOverheatMute", "eventState=deNew");
+					Assert.True(pushed.TryTake(out change, 10000));
+					EventChangedEventArgs pushedEvent = Assert.Single((EventChangedEventArgs[])change);
+					Assert.Equal(EventGroup.Fault, pushedEvent.Group);
+					((IDisposable)viewer).Dispose();
+				}
+				finally
+				{
+					ChannelServices.UnregisterChannel(channel);
+				}
+			}
+		}
+
+		// Job 7
+
+		[Fact]
+		public void AboutAndExitAfterConfirmation()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA }))
+			{
+				Assert.StartsWith("LOGIN", system.Next());
+				host.Run(server =>
+				{
+					DoubleClickTray(server);
+					ServerHost.Wait(() => Window.Visible);
+					Click(server, "menuAbout");
+					server.Answer(Assert.IsType<AboutWindow>(server.Next()), DialogResult.OK);
+
+					Click(server, "menuExit");
+					Notice(server, Text("ExitConfirmation"), DialogResult.No);
+					Assert.True(server.Running);
+					Click(server, "menuExit");
+					Notice(server, Text("ExitConfirmation"), DialogResult.Yes);
+					ServerHost.Wait(() => !server.Running);
+					Assert.EndsWith("Logging Server stopped", Query(server.Database.File, "SELECT [Event Type] FROM [General Events] ORDER BY [Event Time], [ID]").Trim());
+				});
+				Assert.True(system.Closed.WaitOne(10000));
+			}
+		}
+
 		private static string Query(string file, string sql)
 		{
 			ProcessStartInfo start = new ProcessStartInfo("sqlite3", string.Format("\"{0}\" \"{1}\"", file, sql));
