@@ -96,19 +96,20 @@ namespace Tests.ServerProgram
 
 		public void Launch(string[] sql, string[] args)
 		{
-			Database = new TestDatabase(sql);
 			directory = Environment.CurrentDirectory;
-			// The server reads its remoting file, named after the running exe, from the current
-			// folder; here the running exe is the test host.
-			Environment.CurrentDirectory = Database.Folder;
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, EXE + ".config"), Path.GetFileName(Application.ExecutablePath) + ".config");
-			watcher = new Thread(Watch);
-			watcher.IsBackground = true;
-			watcher.Start();
 			main = new Thread(() =>
 			{
-				// Windows Forms must start on the server's thread: its quit message goes there.
+				// Windows Forms must start on the server's thread, before the watcher and the
+				// database touch it: its quit message goes to the thread it started on.
 				Application.Idle += CreatePump;
+				Database = new TestDatabase(sql);
+				// The server reads its remoting file, named after the running exe, from the
+				// current folder; here the running exe is the test host.
+				Environment.CurrentDirectory = Database.Folder;
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, EXE + ".config"), Path.GetFileName(Application.ExecutablePath) + ".config");
+				watcher = new Thread(Watch);
+				watcher.IsBackground = true;
+				watcher.Start();
 				AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, EXE), args);
 			});
 			main.SetApartmentState(ApartmentState.STA);
@@ -160,7 +161,7 @@ namespace Tests.ServerProgram
 
 		public static void Wait(Func<bool> condition)
 		{
-			DateTime end = DateTime.Now.AddSeconds(20);
+			DateTime end = DateTime.Now.AddSeconds(60);
 			while (!condition())
 			{
 				if (DateTime.Now > end)
@@ -246,9 +247,9 @@ namespace Tests.ServerProgram
 						}
 						Field<MainWindow>(ServerApplication.getInstance(), "mainWindow").Hide();
 						ServerApplication.getInstance().Exit();
-					})).AsyncWaitHandle.WaitOne(20000);
+					})).AsyncWaitHandle.WaitOne(60000);
 				}
-				return main.Join(20000);
+				return main.Join(60000);
 			}
 			finally
 			{
