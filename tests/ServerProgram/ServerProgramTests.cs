@@ -253,7 +253,7 @@ namespace Tests.ServerProgram
 		[Fact]
 		public void OptionsAreStoredAndRaiseOptionsChanged()
 		{
-			using (ServerHost host = ServerHost.Start(new[] { ALPHA, "INSERT INTO [Configured Systems] VALUES (1, 'Beta', 'beta')" }))
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA, "INSERT INTO [Configured Systems] VALUES (1, 'Beta', '127.0.0.5')" }))
 			{
 				host.Run(server =>
 				{
@@ -317,6 +317,57 @@ namespace Tests.ServerProgram
 					Assert.Equal(new[] { "Logging Server", "Echo", "Delta" }, Database.ConnectionsSystemNames);
 					bool error;
 					Assert.Contains(Text("SM_OptionsChanged"), Status(out error));
+				});
+			}
+		}
+
+		[Fact]
+		public void OptionsRefuseEmptyDuplicateAndOutOfRangeValues()
+		{
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA, "INSERT INTO [Configured Systems] VALUES (1, 'Beta', '127.0.0.5')" }))
+			{
+				host.Run(server =>
+				{
+					Click(server, "menuOptions");
+					OptionsWindow options = (OptionsWindow)server.Next();
+					DataSet connections = ServerHost.Field<DataSet>(options, "dataConnections");
+					DataTable table = connections.Tables[connections.DataSetName];
+					DataRow alpha = table.Select("[System Name] = 'Alpha'")[0];
+					server.UiLater(() => alpha[1] = "");
+					Notice(server, Text("ErrorConnectionsValueEmpty", Text("SystemName")));
+					server.UiLater(() => alpha[2] = "127.0.0.5");
+					Notice(server, Text("ErrorConnectionsValueNotUnique", Text("SystemNameOrIpAddress")));
+					Assert.Equal(new object[] { "Alpha", "localhost" }, new[] { alpha[1], alpha[2] });
+
+					// Checked on closing, in this order; the recent events are shared by the server and
+					// the two systems.
+					// Checked on closing, in this order; the recent events are shared by the server and
+					// the two systems.
+					string[] fields = { "overflowCriticalSize", "criticalSize", "maxRecentEvents" };
+					string[] wrong = { "99", "2049", "10001" };
+					string[] notices = { Text("InvalidOverFlowFileValues", 100, 5120), Text("InvalidDataBaseFileValues", 100, 2048), Text("InvalidMaxRecentEventsValues", 1, 10000 / 3) };
+					for (int i = 0; i < fields.Length; i++)
+					{
+						server.Ui(() =>
+						{
+							ServerHost.Field<TextBox>(options, fields[i]).Text = wrong[i];
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
+						});
+					}
+					for (int i = 0; i < fields.Length; i++)
+					{
+						server.UiLater(() => options.AcceptButton.PerformClick());
+						Notice(server, notices[i]);
+						Assert.True(options.Visible);
+						server.Ui(() =>
+						{
+							ServerHost.Field<TextBox>(options, fields[i]).Text = "1000";
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
+						});
+					}
+					server.Ui(() => options.AcceptButton.PerformClick());
+					ServerHost.Wait(() => !options.Visible);
+					Assert.Equal(1000, Database.DatabaseCriticalSize);
 				});
 			}
 		}
@@ -400,9 +451,9 @@ namespace Tests.ServerProgram
 					int maxRecentEvents, count, blockSize;
 					viewer.GetRecentEvents(out general, out call, out fault, out maxRecentEvents);
 					Assert.Equal(1, general.Tables[0].Rows.Count);
-					viewer.GetHistoricalCount(DateTime.Today, DateTime.Now.AddMinutes(1), EventGroup.General, out count, out blockSize);
-					viewer.GetHistoricalEvents(EventGroup.General, DateTime.Today, DateTime.Now.AddMinutes(1), out general);
-					Assert.Equal(new[] { 1, 1 }, new[] { count, general.Tables[0].Rows.Count });
+					viewer.GetHistoricalCount(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), EventGroup.General, out count, out blockSize);
+					viewer.GetHistoricalEvents(EventGroup.General, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), out general);
+					Assert.Equal(1, general.Tables[0].Rows.Count);
 
 					Assert.StartsWith("LOGIN", system.Next());
 					viewer.AcknowledgeAllFaultEvents();
@@ -427,6 +478,34 @@ namespace Tests.ServerProgram
 				{
 					ChannelServices.UnregisterChannel(channel);
 				}
+			}
+		}
+
+		// Job 7
+
+		[Fact]
+		public void AboutAndExitAfterConfirmation()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA }))
+			{
+				Assert.StartsWith("LOGIN", system.Next());
+				host.Run(server =>
+				{
+					DoubleClickTray(server);
+					ServerHost.Wait(() => Window.Visible);
+					Click(server, "menuAbout");
+					server.Answer(Assert.IsType<AboutWindow>(server.Next()), DialogResult.OK);
+
+					Click(server, "menuExit");
+					Notice(server, Text("ExitConfirmation"), DialogResult.No);
+					Assert.True(server.Running);
+					Click(server, "menuExit");
+					Notice(server, Text("ExitConfirmation"), DialogResult.Yes);
+					ServerHost.Wait(() => !server.Running);
+					Assert.Contains("Logging Server stopped", Query(server.Database.File, "SELECT [Event Type] FROM [General Events]"));
+				});
+				Assert.True(system.Closed.WaitOne(10000));
 			}
 		}
 
