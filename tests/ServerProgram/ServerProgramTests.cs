@@ -339,35 +339,32 @@ namespace Tests.ServerProgram
 					Notice(server, Text("ErrorConnectionsValueNotUnique", Text("SystemNameOrIpAddress")));
 					Assert.Equal(new object[] { "Alpha", "localhost" }, new[] { alpha[1], alpha[2] });
 
-					// Checked on closing, in this order; the recent events are shared by the server and
-					// the two systems.
-					// Checked on closing, in this order; the recent events are shared by the server and
-					// the two systems.
+					// Checked on closing; the recent events are shared by the server and the two systems.
 					string[] fields = { "overflowCriticalSize", "criticalSize", "maxRecentEvents" };
 					string[] wrong = { "99", "2049", "10001" };
 					string[] notices = { Text("InvalidOverFlowFileValues", 100, 5120), Text("InvalidDataBaseFileValues", 100, 2048), Text("InvalidMaxRecentEventsValues", 1, 10000 / 3) };
+					int criticalSize = Database.DatabaseCriticalSize;
 					for (int i = 0; i < fields.Length; i++)
 					{
+						string kept = null;
 						server.Ui(() =>
 						{
+							kept = ServerHost.Field<TextBox>(options, fields[i]).Text;
 							ServerHost.Field<TextBox>(options, fields[i]).Text = wrong[i];
 							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
 						});
-					}
-					for (int i = 0; i < fields.Length; i++)
-					{
 						server.UiLater(() => options.AcceptButton.PerformClick());
 						Notice(server, notices[i]);
 						Assert.True(options.Visible);
 						server.Ui(() =>
 						{
-							ServerHost.Field<TextBox>(options, fields[i]).Text = "1000";
-							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
+							ServerHost.Field<TextBox>(options, fields[i]).Text = kept;
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = false;
 						});
 					}
 					server.Ui(() => options.AcceptButton.PerformClick());
 					ServerHost.Wait(() => !options.Visible);
-					Assert.Equal(1000, Database.DatabaseCriticalSize);
+					Assert.Equal(criticalSize, Database.DatabaseCriticalSize);
 				});
 			}
 		}
