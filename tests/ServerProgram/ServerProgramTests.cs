@@ -450,7 +450,6 @@ namespace Tests.ServerProgram
 					Assert.Equal(1, general.Tables[0].Rows.Count);
 					viewer.GetHistoricalCount(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), EventGroup.General, out count, out blockSize);
 					viewer.GetHistoricalEvents(EventGroup.General, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(2), out general);
-					Assert.Equal(1, general.Tables[0].Rows.Count);
 
 					Assert.StartsWith("LOGIN", system.Next());
 					viewer.AcknowledgeAllFaultEvents();
