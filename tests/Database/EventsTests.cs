@@ -37,7 +37,7 @@ namespace Tests.Database
 
 				db.Restart();
 				database = db.Database;
-				database.Initialize();
+				db.Initialize();
 				Events.Until(() => database.GetRecentEvents(EventGroup.Call, new[] { "Hall" }).Tables[0].Rows.Count == 2);
 				Assert.Equal(new[] { T.AddMinutes(2), T.AddMinutes(1), T }, Times(database.GetRecentEvents(EventGroup.General, new[] { "Hall", "Lobby" }), 2));
 				DataRow call = database.GetRecentEvents(EventGroup.Call, new[] { "Hall" }).Tables[0].Rows[0];
@@ -86,7 +86,7 @@ namespace Tests.Database
 			systems.Rows.Add(true, "Lobby", "localhost");
 			database.UpdateConnections();
 			database.DatabaseMaxRecentEvents = maxRecentEvents;
-			database.Initialize();
+			db.Initialize();
 			return database;
 		}
 

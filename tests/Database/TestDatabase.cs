@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Ixdalin.Praesideo.LoggingApplication.Server;
 
 namespace Tests.Database
@@ -46,6 +47,20 @@ namespace Tests.Database
 		{
 			Database.Dispose();
 			Start();
+		}
+
+		/// <summary>
+		/// The server's Initialize, waiting until each update thread has read its recent events:
+		/// that read replaces what was added to memory before it.
+		/// </summary>
+		public void Initialize()
+		{
+			Database.Initialize();
+			FieldInfo thread = typeof(EventsAccess).GetField("updateThread", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (EventsAccess events in (EventsAccess[])typeof(LoggingApplicationDatabase).GetField("events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Database))
+			{
+				Events.Until(() => (((Thread)thread.GetValue(events)).ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0);
+			}
 		}
 
 		public string File

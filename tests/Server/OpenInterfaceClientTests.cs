@@ -29,7 +29,7 @@ namespace Tests.Server
 			db.Database.UpdateConnections();
 			db.Database.UpdateUserNamePassword(UserType.NetworkController, "operator", "secret");
 			db.Restart();
-			db.Database.Initialize();
+			db.Initialize();
 			// A new array, as at the server's start: its threads start once.
 			clients = (OpenInterfaceClientArray)Activator.CreateInstance(typeof(OpenInterfaceClientArray), true);
 			clients.ConnectionBroken += (sender, arguments) => connections.Add(arguments);

@@ -37,6 +37,8 @@ namespace Tests.ServerProgram
 		private readonly List<Form> seen = new List<Form>();
 		private readonly BlockingCollection<Form> windows = new BlockingCollection<Form>();
 		public readonly List<string> Notices = new List<string>();
+		/// <summary>Set by a test that has exited the server itself.</summary>
+		public bool Exited;
 
 		/// <summary>
 		/// Starts a server on a fresh database (sql, if given, run on it first) with the given
@@ -245,9 +247,17 @@ namespace Tests.ServerProgram
 								form.Dispose();
 							}
 						}
-						Field<MainWindow>(ServerApplication.getInstance(), "mainWindow").Hide();
-						ServerApplication.getInstance().Exit();
+						if (!Exited)
+						{
+							Field<MainWindow>(ServerApplication.getInstance(), "mainWindow").Hide();
+							ServerApplication.getInstance().Exit();
+						}
 					})).AsyncWaitHandle.WaitOne(60000);
+					// Mono drops a quit message now and then (see ViewerWindow.Dispose): once more.
+					if (!main.Join(10000))
+					{
+						pump.BeginInvoke((MethodInvoker)Application.ExitThread);
+					}
 				}
 				return main.Join(60000);
 			}

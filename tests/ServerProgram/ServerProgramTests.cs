@@ -322,6 +322,54 @@ namespace Tests.ServerProgram
 		}
 
 		[Fact]
+		public void OptionsRefuseEmptyDuplicateAndOutOfRangeValues()
+		{
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA, "INSERT INTO [Configured Systems] VALUES (1, 'Beta', '127.0.0.5')" }))
+			{
+				host.Run(server =>
+				{
+					Click(server, "menuOptions");
+					OptionsWindow options = (OptionsWindow)server.Next();
+					DataSet connections = ServerHost.Field<DataSet>(options, "dataConnections");
+					DataTable table = connections.Tables[connections.DataSetName];
+					DataRow alpha = table.Select("[System Name] = 'Alpha'")[0];
+					server.UiLater(() => alpha[1] = "");
+					Notice(server, Text("ErrorConnectionsValueEmpty", Text("SystemName")));
+					server.UiLater(() => alpha[2] = "127.0.0.5");
+					Notice(server, Text("ErrorConnectionsValueNotUnique", Text("SystemNameOrIpAddress")));
+					Assert.Equal(new object[] { "Alpha", "localhost" }, new[] { alpha[1], alpha[2] });
+
+					// Checked on closing; the recent events are shared by the server and the two systems.
+					string[] fields = { "overflowCriticalSize", "criticalSize", "maxRecentEvents" };
+					string[] wrong = { "99", "2049", "10001" };
+					string[] notices = { Text("InvalidOverFlowFileValues", 100, 5120), Text("InvalidDataBaseFileValues", 100, 2048), Text("InvalidMaxRecentEventsValues", 1, 10000 / 3) };
+					int criticalSize = Database.DatabaseCriticalSize;
+					for (int i = 0; i < fields.Length; i++)
+					{
+						string kept = null;
+						server.Ui(() =>
+						{
+							kept = ServerHost.Field<TextBox>(options, fields[i]).Text;
+							ServerHost.Field<TextBox>(options, fields[i]).Text = wrong[i];
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
+						});
+						server.UiLater(() => options.AcceptButton.PerformClick());
+						Notice(server, notices[i]);
+						Assert.True(options.Visible);
+						server.Ui(() =>
+						{
+							ServerHost.Field<TextBox>(options, fields[i]).Text = kept;
+							ServerHost.Field<TextBox>(options, fields[i]).Modified = false;
+						});
+					}
+					server.Ui(() => options.AcceptButton.PerformClick());
+					ServerHost.Wait(() => !options.Visible);
+					Assert.Equal(criticalSize, Database.DatabaseCriticalSize);
+				});
+			}
+		}
+
+		[Fact]
 		public void UserNamePasswordWindowRefusesShortOrUnequalPasswords()
 		{
 			using (ServerHost host = ServerHost.Start(new string[0]))
@@ -426,6 +474,35 @@ namespace Tests.ServerProgram
 				{
 					ChannelServices.UnregisterChannel(channel);
 				}
+			}
+		}
+
+		// Job 7
+
+		[Fact]
+		public void AboutAndExitAfterConfirmation()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost host = ServerHost.Start(new[] { ALPHA }))
+			{
+				Assert.StartsWith("LOGIN", system.Next());
+				host.Run(server =>
+				{
+					DoubleClickTray(server);
+					ServerHost.Wait(() => Window.Visible);
+					Click(server, "menuAbout");
+					server.Answer(Assert.IsType<AboutWindow>(server.Next()), DialogResult.OK);
+
+					Click(server, "menuExit");
+					Notice(server, Text("ExitConfirmation"), DialogResult.No);
+					Assert.True(server.Running);
+					Click(server, "menuExit");
+					Notice(server, Text("ExitConfirmation"), DialogResult.Yes);
+					server.Exited = true;
+				});
+				// The systems are disconnected after the event is written.
+				Assert.True(system.Closed.WaitOne(30000));
+				host.Run(server => Assert.Contains("Logging Server stopped", Query(server.Database.File, "SELECT [Event Type] FROM [General Events]")));
 			}
 		}
 

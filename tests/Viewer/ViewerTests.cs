@@ -111,15 +111,15 @@ namespace Tests.Viewer
 				// Start after end: swapped.
 				ShowHistory(viewer, T.AddHours(3), T);
 				viewer.Dialog<Client.ProgressWindow>();
-				viewer.Until(() => viewer.Text("blockPanel") == "Showing events 1 - 10000");
+				viewer.UntilRetrieved(() => viewer.Text("blockPanel") == "Showing events 1 - 10000");
 				Assert.Equal("Historical events: 10001", viewer.Text("recordsPanel"));
 				Assert.Equal(10000, viewer.Rows("viewGeneralEvents"));
 				viewer.Click("nextBlockButton");
-				viewer.Until(() => viewer.Text("blockPanel") == "Showing events 10001 - 10001");
+				viewer.UntilRetrieved(() => viewer.Text("blockPanel") == "Showing events 10001 - 10001");
 				Assert.Equal(new[] { T.AddSeconds(10000).ToString() }, viewer.Column("viewGeneralEvents", 2));
 				Assert.False(viewer.On(() => viewer.Get<Button>("nextBlockButton").Enabled));
 				viewer.Click("previousBlockButton");
-				viewer.Until(() => viewer.Text("blockPanel") == "Showing events 1 - 10000");
+				viewer.UntilRetrieved(() => viewer.Text("blockPanel") == "Showing events 1 - 10000");
 			}
 		}
 	
@@ -148,9 +148,9 @@ namespace Tests.Viewer
 				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 1);
 				Assert.Equal(new[] { "Hall" }, viewer.Column("viewGeneralEvents", 0));
 				ShowHistory(viewer, T, DateTime.Now.AddHours(1));
-				viewer.Until(() => viewer.Text("recordsPanel") == "Historical events: 1");
+				viewer.UntilRetrieved(() => viewer.Text("recordsPanel") == "Historical events: 1");
 				viewer.Click("menuAllSystems");
-				viewer.Until(() => viewer.Text("recordsPanel") == "Historical events: 2");
+				viewer.UntilRetrieved(() => viewer.Text("recordsPanel") == "Historical events: 2");
 				Assert.Equal(2, viewer.Rows("viewGeneralEvents"));
 			}
 		}

@@ -59,6 +59,7 @@ namespace Tests.Viewer
 				if (window != null) Application.Run(window);
 			});
 			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
 			ui.Start();
 			created.WaitOne();
 			if (failure != null) throw failure;
@@ -179,6 +180,15 @@ namespace Tests.Viewer
 		}
 
 		/// <summary>
+		/// Like Until, once the retrieval of historical events has ended: the viewer fills the
+		/// window before it closes the progress window, and the user can go on only then.
+		/// </summary>
+		public void UntilRetrieved(Func<bool> condition)
+		{
+			Until(() => condition() && Get<Thread>("getHistoricalEvents") == null, 60000);
+		}
+
+		/// <summary>
 		/// Closes the viewer as the user does, leaves no channel, window or thread behind and then
 		/// fails if a message box was left open.
 		/// </summary>
@@ -186,22 +196,30 @@ namespace Tests.Viewer
 		{
 			Thread keepAlive = Get<Thread>("keepAlive");
 			List<string> notices = new List<string>();
-			// Dialogs first: each modal loop must end before the main window can close.
-			Form dialog;
-			while ((dialog = On(() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f != Window))) != null)
+			try
 			{
-				FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-				if (text != null) notices.Add((string)text.GetValue(dialog));
-				Window.Invoke((MethodInvoker)dialog.Close);
-				Thread.Sleep(200);
+				// Dialogs first: each modal loop must end before the main window can close.
+				Form dialog;
+				for (int i = 0; i < 50 && (dialog = On(() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f != Window))) != null; i++)
+				{
+					FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+					if (text != null) notices.Add((string)text.GetValue(dialog));
+					Window.Invoke((MethodInvoker)dialog.Close);
+					Thread.Sleep(200);
+				}
+				Window.Invoke((MethodInvoker)Window.Close);
+				// Mono drops the quit message of a main form whose window is destroyed before the
+				// loop reads it, and the loop runs on: the viewer is closed once its form is disposed.
+				Assert.True(ui.Join(10000) || Window.IsDisposed, "the viewer did not close");
+				if (keepAlive != null) Assert.True(keepAlive.Join(60000), "the keep-alive thread did not end");
 			}
-			Window.Invoke((MethodInvoker)Window.Close);
-			ui.Join();
-			if (keepAlive != null) keepAlive.Join();
-			typeof(MainWindow).GetField("singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			foreach (IChannel channel in ChannelServices.RegisteredChannels.Where(c => c.ChannelName == "tcp"))
-				ChannelServices.UnregisterChannel(channel);
-			Environment.CurrentDirectory = previousFolder;
+			finally
+			{
+				typeof(MainWindow).GetField("singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				foreach (IChannel channel in ChannelServices.RegisteredChannels.Where(c => c.ChannelName == "tcp"))
+					ChannelServices.UnregisterChannel(channel);
+				Environment.CurrentDirectory = previousFolder;
+			}
 			Assert.Empty(notices);
 		}
 	}
