@@ -353,7 +353,9 @@ namespace Tests.ServerProgram
 							ServerHost.Field<TextBox>(options, fields[i]).Text = wrong[i];
 							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
 						});
-						server.UiLater(() => options.AcceptButton.PerformClick());
+						// Clicked as soon as the notice before has gone, while PerformClick may still
+						// find the window disabled by it.
+						server.UiLater(() => ServerHost.Call(options.AcceptButton, "OnClick", EventArgs.Empty));
 						Notice(server, notices[i]);
 						Assert.True(options.Visible);
 						server.Ui(() =>
@@ -362,7 +364,7 @@ namespace Tests.ServerProgram
 							ServerHost.Field<TextBox>(options, fields[i]).Modified = false;
 						});
 					}
-					server.Ui(() => options.AcceptButton.PerformClick());
+					server.Ui(() => ServerHost.Call(options.AcceptButton, "OnClick", EventArgs.Empty));
 					ServerHost.Wait(() => !options.Visible);
 					Assert.Equal(criticalSize, Database.DatabaseCriticalSize);
 				});
