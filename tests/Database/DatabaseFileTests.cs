@@ -77,7 +77,7 @@ namespace Tests.Database
 			closer.Interval = 100;
 			closer.Tick += (sender, arguments) => { foreach (Form form in Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToArray()) form.Close(); };
 			closer.Start();
-			db.Database.Initialize();
+			db.Initialize();
 			closer.Dispose();
 			return causes.ToArray();
 		}

@@ -50,8 +50,8 @@ namespace Tests.Database
 		}
 
 		/// <summary>
-		/// The server's Initialize, waiting until each update thread has read its recent events:
-		/// that read replaces what was added to memory before it.
+		/// The server's Initialize, waiting until each update thread it starts has read its recent
+		/// events: that read replaces what was added to memory before it.
 		/// </summary>
 		public void Initialize()
 		{
@@ -59,7 +59,11 @@ namespace Tests.Database
 			FieldInfo thread = typeof(EventsAccess).GetField("updateThread", BindingFlags.NonPublic | BindingFlags.Instance);
 			foreach (EventsAccess events in (EventsAccess[])typeof(LoggingApplicationDatabase).GetField("events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Database))
 			{
-				Events.Until(() => (((Thread)thread.GetValue(events)).ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0);
+				Thread update = events == null ? null : (Thread)thread.GetValue(events);
+				if (update != null)
+				{
+					Events.Until(() => (update.ThreadState & (System.Threading.ThreadState.WaitSleepJoin | System.Threading.ThreadState.Stopped)) != 0);
+				}
 			}
 		}
 

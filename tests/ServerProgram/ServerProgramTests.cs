@@ -100,7 +100,7 @@ namespace Tests.ServerProgram
 					window.Controls["verifyPassword"].Text = verify;
 				}
 			});
-			server.UiLater(() => ((Button)window.AcceptButton).PerformClick());
+			server.UiLater(() => ServerHost.Call(window.AcceptButton, "OnClick", EventArgs.Empty));
 		}
 
 		// Job 1
