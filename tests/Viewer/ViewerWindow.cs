@@ -189,7 +189,7 @@ namespace Tests.Viewer
 		}
 
 		/// <summary>
-		/// Closes the viewer as the user does, leaves no channel, window or thread behind and then
+		/// Closes the viewer as the user does, leaves no channel or window behind and then
 		/// fails if a message box was left open.
 		/// </summary>
 		public void Dispose()
