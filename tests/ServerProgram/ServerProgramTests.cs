@@ -339,7 +339,9 @@ namespace Tests.ServerProgram
 					Notice(server, Text("ErrorConnectionsValueNotUnique", Text("SystemNameOrIpAddress")));
 					Assert.Equal(new object[] { "Alpha", "localhost" }, new[] { alpha[1], alpha[2] });
 
-					// Checked on closing; the recent events are shared by the server and the two systems.
+					// Checked on leaving each box, as the Tab key does; a refused box stays modified,
+					// which keeps the window open. The recent events are shared by the server and the
+					// two systems.
 					string[] fields = { "overflowCriticalSize", "criticalSize", "maxRecentEvents" };
 					string[] wrong = { "99", "2049", "10001" };
 					string[] notices = { Text("InvalidOverFlowFileValues", 100, 5120), Text("InvalidDataBaseFileValues", 100, 2048), Text("InvalidMaxRecentEventsValues", 1, 10000 / 3) };
@@ -353,16 +355,16 @@ namespace Tests.ServerProgram
 							ServerHost.Field<TextBox>(options, fields[i]).Text = wrong[i];
 							ServerHost.Field<TextBox>(options, fields[i]).Modified = true;
 						});
-						// Clicked as soon as the notice before has gone, while PerformClick may still
-						// find the window disabled by it.
-						server.UiLater(() => ServerHost.Call(options.AcceptButton, "OnClick", EventArgs.Empty));
+						server.UiLater(() => ServerHost.Call(options, fields[i] + "_Leave", options, EventArgs.Empty));
 						Notice(server, notices[i]);
-						Assert.True(options.Visible);
+						bool refused = false;
 						server.Ui(() =>
 						{
+							refused = ServerHost.Field<TextBox>(options, fields[i]).Modified;
 							ServerHost.Field<TextBox>(options, fields[i]).Text = kept;
 							ServerHost.Field<TextBox>(options, fields[i]).Modified = false;
 						});
+						Assert.True(refused);
 					}
 					server.Ui(() => ServerHost.Call(options.AcceptButton, "OnClick", EventArgs.Empty));
 					ServerHost.Wait(() => !options.Visible);
