@@ -100,7 +100,7 @@ namespace Tests.ServerProgram
 					window.Controls["verifyPassword"].Text = verify;
 				}
 			});
-			server.UiLater(() => ServerHost.Call(window.AcceptButton, "OnClick", EventArgs.Empty));
+			server.UiLater(() => ((Button)window.AcceptButton).PerformClick());
 		}
 
 		// Job 1
@@ -366,7 +366,7 @@ namespace Tests.ServerProgram
 						});
 						Assert.True(refused);
 					}
-					server.Ui(() => ServerHost.Call(options.AcceptButton, "OnClick", EventArgs.Empty));
+					server.Ui(() => options.AcceptButton.PerformClick());
 					ServerHost.Wait(() => !options.Visible);
 					Assert.Equal(criticalSize, Database.DatabaseCriticalSize);
 				});
