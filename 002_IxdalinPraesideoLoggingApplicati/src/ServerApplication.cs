@@ -726,6 +726,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             components = new System.ComponentModel.Container();
             notifyIcon = new NotifyIcon(this.components);
+            // Mono's NotifyIcon(IContainer) does not add itself: without this, disposing components
+            // leaves the icon to a finalizer that runs after the message loop is gone.
+            components.Add(notifyIcon);
 
             // Update notify icon
             this.notifyIcon.Text = "";

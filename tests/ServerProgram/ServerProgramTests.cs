@@ -3,16 +3,20 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Data;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Ixdalin.Praesideo.LoggingApplication.Library;
 using Ixdalin.Praesideo.LoggingApplication.Server;
+using Tests.Database;
 using Tests.Server;
 using Xunit;
 
@@ -510,9 +514,63 @@ namespace Tests.ServerProgram
 			}
 		}
 
+		[Fact]
+		public void ExitEndsTheServersOwnProcessAndFreesItsPort()
+		{
+			// As a user runs it: its own process, its icon in a tray, clicked with xdotool.
+			using (TestDatabase database = new TestDatabase())
+			using (Process tray = Process.Start("trayer", "--edge top --align left --widthtype pixel --width 40 --heighttype pixel --height 40"))
+			{
+				string bin = AppDomain.CurrentDomain.BaseDirectory;
+				File.Copy(Path.Combine(bin, ServerHost.EXE + ".config"), Path.Combine(database.Folder, ServerHost.EXE + ".config"));
+				ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, ServerHost.EXE) + "\"");
+				start.UseShellExecute = false;
+				start.WorkingDirectory = database.Folder;
+				start.RedirectStandardError = true;
+				// Windows an earlier test left open, with the names the server's windows take.
+				string[] old = Windows("^PA Logging Application");
+				using (Process server = Process.Start(start))
+				{
+					Task<string> errors = server.StandardError.ReadToEndAsync();
+					try
+					{
+						// The icon shows once the server runs; its double-click opens the status window.
+						string window = null;
+						ServerHost.Wait(() => Output("xdotool", "search --name ^panel$ windowraise mousemove 14 14 click --repeat 2 --delay 80 1") != null &&
+							(window = Windows("^PA Logging Application V").Except(old).FirstOrDefault()) != null);
+						Output("xdotool", "windowfocus --sync " + window + " key --delay 300 alt+f x");
+						ServerHost.Wait(() => Windows("^PA Logging Application$").Except(old).Any());
+						Output("xdotool", "key Return");
+						Assert.True(server.WaitForExit(20000), "the server did not end");
+						Assert.Equal(0, server.ExitCode);
+						Assert.Equal("", errors.Result);
+						Assert.Throws<SocketException>(() => new TcpClient("localhost", 9451));
+					}
+					finally
+					{
+						if (!server.HasExited)
+						{
+							server.Kill();
+						}
+						tray.Kill();
+					}
+				}
+			}
+		}
+
+		private static string[] Windows(string name)
+		{
+			return Output("xdotool", "search --onlyvisible --name \"" + name + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		}
+
 		private static string Query(string file, string sql)
 		{
-			ProcessStartInfo start = new ProcessStartInfo("sqlite3", string.Format("\"{0}\" \"{1}\"", file, sql));
+			return Output("sqlite3", string.Format("\"{0}\" \"{1}\"", file, sql));
+		}
+
+		private static string Output(string program, string arguments)
+		{
+			ProcessStartInfo start = new ProcessStartInfo(program, arguments);
 			start.UseShellExecute = false;
 			start.RedirectStandardOutput = true;
 			using (Process sqlite = Process.Start(start))

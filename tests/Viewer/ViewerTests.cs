@@ -1,7 +1,11 @@
 using System;
+using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Drawing;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Ixdalin.Praesideo.LoggingApplication.Server;
@@ -51,15 +55,20 @@ namespace Tests.Viewer
 		[Fact]
 		public void StartShowsNoContactThenRefreshConnectsAndShowsRecentEvents()
 		{
-			using (ViewerWindow viewer = new ViewerWindow("localhost:9451"))
+			// The server in this process stops after the viewer has closed: unloading its domain
+			// would fail the viewer's calls with AppDomainUnloadedException, which a viewer in a
+			// process of its own never gets.
+			ServerHost server = null;
+			try
 			{
-				viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == Color.Red);
-				Assert.Equal(new[] { NO_CONTACT }, viewer.StatusLines());
-				// The keep-alive thread tries the server again after a minute, quietly.
-				Thread.Sleep(65000);
 				using (PlayedSystem system = new PlayedSystem())
-				using (ServerHost server = StartServer(system, Fault("Hall", 1, "New", "10:00:00"), Call("Hall", 2, "10:01:00"), General("Hall", 3, "10:02:00")))
+				using (ViewerWindow viewer = new ViewerWindow("localhost:9451"))
 				{
+					viewer.Until(() => viewer.Get<Button>("loggingStatus").BackColor == Color.Red);
+					Assert.Equal(new[] { NO_CONTACT }, viewer.StatusLines());
+					// The keep-alive thread tries the server again after a minute, quietly.
+					Thread.Sleep(65000);
+					server = StartServer(system, Fault("Hall", 1, "New", "10:00:00"), Call("Hall", 2, "10:01:00"), General("Hall", 3, "10:02:00"));
 					viewer.Click("menuRefresh");
 					viewer.Until(() => viewer.Rows("viewCallEvents") == 1);
 					Assert.Equal(SystemColors.Control, viewer.Get<Button>("loggingStatus").BackColor);
@@ -69,6 +78,13 @@ namespace Tests.Viewer
 					Assert.Equal(2, viewer.Rows("viewGeneralEvents"));
 					Assert.Equal("Recent events: 1", viewer.Text("blockPanel"));
 					Assert.Equal(new[] { "Logging server and viewer are OK." }, viewer.StatusLines());
+				}
+			}
+			finally
+			{
+				if (server != null)
+				{
+					server.Dispose();
 				}
 			}
 		}
@@ -88,9 +104,17 @@ namespace Tests.Viewer
 					system.Event("7", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_GENERAL", "eventType=deNCStartup", "eventAddTime=2026-12-13T10:02:00");
 					system.Event("8", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_FAULT", "eventType=deAmpOverload", "eventState=deNew", "eventAddTime=2026-12-13T10:03:00");
 					viewer.Until(() => viewer.Rows("viewFaultEvents") == 1);
+					// The first row of a grid is shown too.
+					Assert.Equal(1, viewer.On(() => viewer.Get<Client.EventGrid>("viewFaultEvents").VisibleRowCount));
 					// Newest first; Hall's oldest has gone, the server's start is another system's.
 					Assert.Equal(new[] { "Logging Server", "Hall", "Hall" }, viewer.Column("viewGeneralEvents", 0));
 					Assert.Equal(new[] { T.AddMinutes(2).ToString(), T.AddMinutes(1).ToString() }, viewer.Column("viewGeneralEvents", 2).Skip(1));
+					// A changed row is drawn again: the grid shows what it shows after a full redraw.
+					system.Event("8", "actAcknowledged", "eventGroup=TOI_DIAGEVENTGROUP_FAULT", "eventType=deAmpOverload", "eventState=deAcknowledged", "eventAddTime=2026-12-13T10:03:00", "eventAckTime=2026-12-13T10:04:00");
+					viewer.Until(() => viewer.Column("viewFaultEvents", 1)[0] == "Acknowledged");
+					byte[] shown = viewer.Shown("viewFaultEvents");
+					viewer.On(() => { viewer.Get<Client.EventGrid>("viewFaultEvents").Invalidate(); return 0; });
+					Assert.True(shown.SequenceEqual(viewer.Shown("viewFaultEvents")), "the changed row was not drawn again");
 				}
 			}
 		}
@@ -253,6 +277,66 @@ namespace Tests.Viewer
 				Assert.Equal(new[] { string.Join(",", new[] { "Hall", "Call start", "2", T.AddMinutes(1).ToString(), "Desk", "Priority 100" }.Select(v => "\"" + v + "\"")) },
 					File.ReadAllLines(file));
 			}
+		}
+
+		// Job 12
+
+		[Fact]
+		public void PrintWritesTheVisibleTabOverAsManyPagesAsItNeeds()
+		{
+			// 150 events of Hall, more than a page holds; the PDF printer writes each print to ~/PDF.
+			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+			Directory.CreateDirectory(folder);
+			string[] before = Directory.GetFiles(folder);
+			new DatabaseOptions().MaxRecentEvents = 1000;
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system, "WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 150) " +
+				"INSERT INTO [General Events] SELECT 'Hall', 'Evacuation set', datetime('2026-12-13 10:00:00', '+' || i || ' seconds'), NULL, NULL, i FROM n"))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 151);
+				viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 2);
+				// What the grid shows: its caption, the headers and rows of its visible columns.
+				string[] shown = viewer.On(() => {
+					Client.EventGrid grid = viewer.Get<Client.EventGrid>("viewGeneralEvents");
+					DataGridColumnStyle[] columns = grid.TableStyles[0].GridColumnStyles.Cast<DataGridColumnStyle>().Where(column => column.Width > 0).ToArray();
+					return new[] { "PA Logging Application - General", grid.CaptionText }.Concat(columns.Select(column => column.HeaderText))
+						.Concat(((DataView)grid.DataSource).Cast<DataRowView>().Select(row => string.Concat(columns.Select(column => row[column.MappingName].ToString())))).ToArray();
+				});
+				viewer.Click("menuPrint");
+				Form dialog = viewer.Dialog<Form>(form => form.Text == "Print");
+				viewer.Later(((Button)dialog.AcceptButton).PerformClick);
+				// In the PDF's text, in drawing order, with a column's wrapped lines joined.
+				string text = "";
+				ServerHost.Wait(() => Directory.GetFiles(folder).Except(before).Any(file => (text = PdfText(file)).Contains(Strip(shown.Last()))));
+				int at = 0;
+				foreach (string line in shown)
+				{
+					at = text.IndexOf(Strip(line), at);
+					Assert.True(at >= 0, line);
+				}
+				Assert.True(text.Count(c => c == '\f') > 1, "one page");
+				Assert.True(viewer.On(() => viewer.Window.Enabled));
+			}
+		}
+
+		private static string PdfText(string file)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("pdftotext", string.Format("-raw \"{0}\" -", file));
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			using (Process pdftotext = Process.Start(start))
+			{
+				string text = pdftotext.StandardOutput.ReadToEnd();
+				pdftotext.WaitForExit();
+				return Strip(text.Normalize(NormalizationForm.FormKC));
+			}
+		}
+
+		/// <summary>Text without its white space, the form feeds between pages aside.</summary>
+		private static string Strip(string text)
+		{
+			return Regex.Replace(text, @"[^\S\f]", "");
 		}
 
 		// Job 8

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -83,6 +85,24 @@ namespace Tests.Viewer
 		public string[] Column(string grid, int column)
 		{
 			return On(() => ((DataView)Get<EventGrid>(grid).DataSource).Cast<DataRowView>().Select(row => row[column].ToString()).ToArray());
+		}
+
+		/// <summary>The pixels a control shows on the screen, once its pending drawing is done.</summary>
+		public byte[] Shown(string control)
+		{
+			return On(() => {
+				Control target = Get<Control>(control);
+				target.Update();
+				Rectangle area = target.RectangleToScreen(target.ClientRectangle);
+				using (Bitmap image = new Bitmap(area.Width, area.Height))
+				using (Graphics graphics = Graphics.FromImage(image))
+				using (MemoryStream pixels = new MemoryStream())
+				{
+					graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
+					image.Save(pixels, ImageFormat.Bmp);
+					return pixels.ToArray();
+				}
+			});
 		}
 
 		/// <summary>The text of a status bar panel, button or menu item.</summary>

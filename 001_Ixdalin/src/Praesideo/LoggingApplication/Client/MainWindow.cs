@@ -1352,6 +1352,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				if (row != null) {
 					// update the row
 					row.ItemArray = items;
+					// Mono's DataGrid does not draw a row again when its values change.
+					grid.Invalidate ();
 				} else {
 					int eventCount = 0;
 
@@ -1389,6 +1391,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 
 					// no row found = so add a new one
 					dataSet.Tables[0].Rows.Add (items);
+					// Mono's DataGrid does not show the first row added to an empty grid.
+					if (grid.IsHandleCreated && ((DataView)grid.DataSource).Count == 1) {
+						((CurrencyManager)BindingContext[grid.DataSource]).Refresh ();
+					}
 				}
 			}
 		}
@@ -2023,7 +2029,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// <param name="e">The print page arguments that contains number of pages expected</param>
 		private void printDocument_PrintPage (object sender, System.Drawing.Printing.PrintPageEventArgs e)
 		{
-			PrinterHelper printerHelper = new PrinterHelper (e.Graphics, TOP_MARGIN, printerYPosition);
+			PrinterHelper printerHelper = new PrinterHelper (e.Graphics, TOP_MARGIN, printerYPosition, e.PageBounds);
 			Font fieldHeaderFont = new Font ("Arial", 8, FontStyle.Bold | FontStyle.Underline);
 			Font rowFont         = new Font ("Arial", 8, FontStyle.Regular);
 			EventGrid grid       = null;

@@ -15,6 +15,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         private Graphics graphics;
         private float topMargin;
         private float initialYOffset;
+        private RectangleF visibleClipBounds;
 
         /// <summary>
         /// Constructor
@@ -23,11 +24,20 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         /// <param name="graphics"></param>
         /// <param name="topMargin"></param>
         /// <param name="initialYOffset"></param>
-        public PrinterHelper(Graphics graphics, float topMargin, float initialYOffset)
+        /// <param name="pageBounds">The page, in 1/100 inch</param>
+        public PrinterHelper(Graphics graphics, float topMargin, float initialYOffset, Rectangle pageBounds)
         {
             this.graphics = graphics;
+            this.visibleClipBounds = graphics.VisibleClipBounds;
+            if (this.visibleClipBounds.IsEmpty)
+            {
+                // Mono's printer Graphics has no visible clip bounds and draws in points whatever its
+                // PageUnit; set to points, it also clips text in them. The whole page is printable.
+                graphics.PageUnit = GraphicsUnit.Point;
+                this.visibleClipBounds = new RectangleF(0, 0, pageBounds.Width * 0.72F, pageBounds.Height * 0.72F);
+            }
             // Drawing starts below the top margin, measured from the top of the printable area.
-            this.yPosition = this.graphics.VisibleClipBounds.Top + (float)topMargin;
+            this.yPosition = this.visibleClipBounds.Top + (float)topMargin;
             this.topMargin = topMargin;
             this.initialYOffset = initialYOffset;
         }
@@ -70,7 +80,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         /// <param name="font">DataGrid header font</param>
         public void PrintPageNumber(int pageNumber, Font font)
         {
-            RectangleF rect = this.graphics.VisibleClipBounds;
+            RectangleF rect = this.visibleClipBounds;
             float width = rect.Width;
             // Example: page 3 prints as "-3-".
             string sNumber = string.Format("-{0}-", pageNumber.ToString());
@@ -79,7 +89,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             // origin.
             float x = (width - size.Width) / 2;
             // Placed just above the top margin, in the band that row drawing leaves free.
-            float y = this.graphics.VisibleClipBounds.Top + (float)this.topMargin - size.Height;
+            float y = this.visibleClipBounds.Top + (float)this.topMargin - size.Height;
             RectangleF layOutRectangle = new RectangleF(x, y, size.Width, size.Height);
             this.graphics.DrawString(sNumber, font, System.Drawing.Brushes.Black, layOutRectangle);
         }
@@ -229,12 +239,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 maxSize = MeasureStringArrayOnPrinter(values, dataFont, fieldWidths, true);
                 // The row is compared with the page height, not its bottom. A row that does not
                 // fit is measured again on a fresh page without moving i.
-                if (height + maxSize.Height > this.graphics.VisibleClipBounds.Height)
+                if (height + maxSize.Height > this.visibleClipBounds.Height)
                 {
                     firstPage = true;
                     // A later page starts from the top margin, while page one started from the
                     // starting offset.
-                    height = this.graphics.VisibleClipBounds.Top + this.topMargin;
+                    height = this.visibleClipBounds.Top + this.topMargin;
                     page++;
                 }
                 else
@@ -269,7 +279,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             string text, Font font, int fieldNumber, float[] fieldWidths, 
             bool incrementYPos, bool measureOnly, bool wrapping)
         {
-            float pageWidth = this.graphics.VisibleClipBounds.Width;
+            float pageWidth = this.visibleClipBounds.Width;
             // fieldWidths holds fractions of the page. Example: 0.25 on an 800-unit-wide page
             // gives a 200-unit column.
             float fieldWidth = (float)(pageWidth * fieldWidths[fieldNumber]);
@@ -450,10 +460,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 {
                     string[] values = GetRowValues(tableStyle, nrColumns, dataRow);
                     maxSize = MeasureStringArrayOnPrinter(values, dataFont, fieldWidths, true);
-                    if (height + maxSize.Height > this.graphics.VisibleClipBounds.Height)
+                    if (height + maxSize.Height > this.visibleClipBounds.Height)
                     {
                         firstPage = true;
-                        height = this.graphics.VisibleClipBounds.Top + this.topMargin;
+                        height = this.visibleClipBounds.Top + this.topMargin;
                         page++;
                         // Returns the row that did not fit, which becomes the first row on the
                         // requested page.
