@@ -103,9 +103,13 @@ namespace Tests.Viewer
 					viewer.Until(() => viewer.Rows("viewGeneralEvents") == 3);
 					system.Event("7", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_GENERAL", "eventType=deNCStartup", "eventAddTime=2026-12-13T10:02:00");
 					system.Event("8", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_FAULT", "eventType=deAmpOverload", "eventState=deNew", "eventAddTime=2026-12-13T10:03:00");
-					viewer.Until(() => viewer.Rows("viewFaultEvents") == 1);
-					// The first row of a grid is shown too.
+					system.Event("9", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_CALL", "callId=5", "eventAddTime=2026-12-13T10:03:30");
+					viewer.Until(() => viewer.Rows("viewFaultEvents") == 1 && viewer.Rows("viewCallEvents") == 1);
+					// The first row of a grid is shown too, also in a tab not shown before.
 					Assert.Equal(1, viewer.On(() => viewer.Get<Client.EventGrid>("viewFaultEvents").VisibleRowCount));
+					viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 1);
+					Assert.Equal(1, viewer.On(() => viewer.Get<Client.EventGrid>("viewCallEvents").VisibleRowCount));
+					viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 0);
 					// Newest first; Hall's oldest has gone, the server's start is another system's.
 					Assert.Equal(new[] { "Logging Server", "Hall", "Hall" }, viewer.Column("viewGeneralEvents", 0));
 					Assert.Equal(new[] { T.AddMinutes(2).ToString(), T.AddMinutes(1).ToString() }, viewer.Column("viewGeneralEvents", 2).Skip(1));

@@ -1391,9 +1391,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 
 					// no row found = so add a new one
 					dataSet.Tables[0].Rows.Add (items);
-					// Mono's DataGrid does not show the first row added to an empty grid.
-					if (grid.IsHandleCreated && ((DataView)grid.DataSource).Count == 1) {
-						((CurrencyManager)BindingContext[grid.DataSource]).Refresh ();
+					// Mono's DataGrid makes no row of its own for the first row added to an empty
+					// grid, so it neither shows the row nor can be entered: the grid is bound anew.
+					DataView shown = (DataView)grid.DataSource;
+					if (shown.Count == 1) {
+						grid.DataSource = null;
+						grid.DataSource = shown;
 					}
 				}
 			}
