@@ -305,6 +305,9 @@ namespace Tests.ServerProgram
 					Form viewer = server.Next();
 					Assert.StartsWith("Viewer ", viewer.Text);
 					Fill(server, viewer, "viewer", "secret1", "secret1");
+					// Closed before the next click, as for a user: Mono's modal loop would run that
+					// click, and the window it opens, before the viewer user is stored.
+					ServerHost.Wait(() => !viewer.Visible);
 					server.UiLater(() => ServerHost.Field<CheckBox>(options, "useAuthentication").Checked = true);
 					Fill(server, server.Next(), "admin", "secret2", "secret2");
 					ServerHost.Wait(() => Database.getSecurity().GetUserName(UserType.LoggingServer) == "admin");
