@@ -546,7 +546,8 @@ namespace Tests.ServerProgram
 						Output("xdotool", "key Return");
 						Assert.True(server.WaitForExit(20000), "the server did not end");
 						Assert.Equal(0, server.ExitCode);
-						Assert.Equal("", errors.Result);
+						// Nothing but the line Mono's X11 driver writes at some starts.
+						Assert.Equal("", errors.Result.Replace("Could not set X locale modifiers\n", ""));
 						Assert.Throws<SocketException>(() => new TcpClient("localhost", 9451));
 					}
 					finally
