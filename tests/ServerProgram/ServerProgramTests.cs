@@ -572,15 +572,16 @@ namespace Tests.ServerProgram
 			return Output("sqlite3", string.Format("\"{0}\" \"{1}\"", file, sql));
 		}
 
-		private static string Output(string program, string arguments)
+		/// <summary>What a program writes to its standard output.</summary>
+		internal static string Output(string program, string arguments)
 		{
 			ProcessStartInfo start = new ProcessStartInfo(program, arguments);
 			start.UseShellExecute = false;
 			start.RedirectStandardOutput = true;
-			using (Process sqlite = Process.Start(start))
+			using (Process process = Process.Start(start))
 			{
-				string output = sqlite.StandardOutput.ReadToEnd();
-				sqlite.WaitForExit();
+				string output = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
 				return output;
 			}
 		}

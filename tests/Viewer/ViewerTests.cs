@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Drawing;
 using System.Linq;
@@ -326,15 +325,7 @@ namespace Tests.Viewer
 
 		private static string PdfText(string file)
 		{
-			ProcessStartInfo start = new ProcessStartInfo("pdftotext", string.Format("-raw \"{0}\" -", file));
-			start.UseShellExecute = false;
-			start.RedirectStandardOutput = true;
-			using (Process pdftotext = Process.Start(start))
-			{
-				string text = pdftotext.StandardOutput.ReadToEnd();
-				pdftotext.WaitForExit();
-				return Strip(text.Normalize(NormalizationForm.FormKC));
-			}
+			return Strip(ServerProgramTests.Output("pdftotext", string.Format("-raw \"{0}\" -", file)).Normalize(NormalizationForm.FormKC));
 		}
 
 		/// <summary>Text without its white space, the form feeds between pages aside.</summary>
