@@ -100,6 +100,12 @@ namespace Tests.Viewer
 				using (ViewerWindow viewer = new ViewerWindow("localhost"))
 				{
 					viewer.Until(() => viewer.Rows("viewGeneralEvents") == 3);
+					// Shown again and again, the recent events are still sent to the viewer once.
+					viewer.Click("menuRefresh");
+					viewer.Click("menuRecentEvents");
+					viewer.Until(() => viewer.Rows("viewGeneralEvents") == 3);
+					server.Run(host => Assert.All(ServerHost.Field<System.Collections.ArrayList>(LoggingApplicationServerArray.getInstance(), "servers").Cast<LoggingApplicationServer>(),
+						each => Assert.Single(ServerHost.Field<MultiEventChangedEventHandler>(each, "EventChanged").GetInvocationList())));
 					system.Event("7", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_GENERAL", "eventType=deNCStartup", "eventAddTime=2026-12-13T10:02:00");
 					system.Event("8", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_FAULT", "eventType=deAmpOverload", "eventState=deNew", "eventAddTime=2026-12-13T10:03:00");
 					system.Event("9", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_CALL", "callId=5", "eventAddTime=2026-12-13T10:03:30");
@@ -287,10 +293,9 @@ namespace Tests.Viewer
 		[Fact]
 		public void PrintWritesTheVisibleTabOverAsManyPagesAsItNeeds()
 		{
-			// 150 events of Hall, more than a page holds; the PDF printer writes each print to ~/PDF.
-			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
-			Directory.CreateDirectory(folder);
-			string[] before = Directory.GetFiles(folder);
+			// 150 events of Hall, more than a page holds.
+			// In the tests' store of options, where the server reads them, also when this test runs first.
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Tests.Database.TestDatabase).TypeHandle);
 			new DatabaseOptions().MaxRecentEvents = 1000;
 			using (PlayedSystem system = new PlayedSystem())
 			using (ServerHost server = StartServer(system, "WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 150) " +
@@ -306,12 +311,7 @@ namespace Tests.Viewer
 					return new[] { "PA Logging Application - General", grid.CaptionText }.Concat(columns.Select(column => column.HeaderText))
 						.Concat(((DataView)grid.DataSource).Cast<DataRowView>().Select(row => string.Concat(columns.Select(column => row[column.MappingName].ToString())))).ToArray();
 				});
-				viewer.Click("menuPrint");
-				Form dialog = viewer.Dialog<Form>(form => form.Text == "Print");
-				viewer.Later(((Button)dialog.AcceptButton).PerformClick);
-				// In the PDF's text, in drawing order, with a column's wrapped lines joined.
-				string text = "";
-				ServerHost.Wait(() => Directory.GetFiles(folder).Except(before).Any(file => (text = PdfText(file)).Contains(Strip(shown.Last()))));
+				string text = Print(viewer, shown.Last());
 				int at = 0;
 				foreach (string line in shown)
 				{
@@ -321,6 +321,41 @@ namespace Tests.Viewer
 				Assert.True(text.Count(c => c == '\f') > 1, "one page");
 				Assert.True(viewer.On(() => viewer.Window.Enabled));
 			}
+		}
+
+		[Fact]
+		public void PrintCutsARowTallerThanAPageOffAtThePagesEnd()
+		{
+			// Extra information that, wrapped in its column, is taller than a page.
+			string tall = string.Join(" ", Enumerable.Range(1, 3000).Select(i => "w" + i));
+			using (PlayedSystem system = new PlayedSystem())
+			using (ServerHost server = StartServer(system, "INSERT INTO [General Events] VALUES ('Hall', 'Evacuation set', '2026-12-13 10:00:00', NULL, '" + tall + "', 1)"))
+			using (ViewerWindow viewer = new ViewerWindow("localhost"))
+			{
+				viewer.Until(() => viewer.Rows("viewGeneralEvents") == 2);
+				viewer.On(() => viewer.Get<TabControl>("mainPage").SelectedIndex = 2);
+				// On a page of its own, after the server's start on the first.
+				Assert.Matches(@"LoggingServerstarted.*\f-2-.*HallEvacuationset.*w1w2w3", Print(viewer, "w1w2w3"));
+				Assert.True(viewer.On(() => viewer.Window.Enabled));
+			}
+		}
+
+		/// <summary>
+		/// Prints the visible tab through File, Print and the dialog's OK; the text of the PDF the
+		/// PDF printer writes to ~/PDF, once it holds last: in drawing order, with a column's
+		/// wrapped lines joined.
+		/// </summary>
+		private static string Print(ViewerWindow viewer, string last)
+		{
+			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+			Directory.CreateDirectory(folder);
+			string[] before = Directory.GetFiles(folder);
+			viewer.Click("menuPrint");
+			Form dialog = viewer.Dialog<Form>(form => form.Text == "Print");
+			viewer.Later(((Button)dialog.AcceptButton).PerformClick);
+			string text = "";
+			ServerHost.Wait(() => Directory.GetFiles(folder).Except(before).Any(file => (text = PdfText(file)).Contains(Strip(last))));
+			return text;
 		}
 
 		private static string PdfText(string file)

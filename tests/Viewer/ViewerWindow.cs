@@ -32,8 +32,8 @@ namespace Tests.Viewer
 		}
 
 		/// <summary>
-		/// Starts the viewer; fresh: with settings that hold only the server name, as after a first
-		/// start, else with the settings the last viewer left.
+		/// Starts the viewer; fresh: with no settings file, as at a first start, and the server name
+		/// entered in that run; else with the settings the last viewer left.
 		/// </summary>
 		public ViewerWindow(string serverName, bool fresh = true)
 		{
@@ -51,7 +51,8 @@ namespace Tests.Viewer
 				NewSettings();
 				PersistentSettings.getInstance().ServerName = serverName;
 			}
-			NewSettings();
+			else
+				NewSettings();
 			MainWindow window = null;
 			ManualResetEvent created = new ManualResetEvent(false);
 			Exception failure = null;

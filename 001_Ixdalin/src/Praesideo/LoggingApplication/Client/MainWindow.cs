@@ -817,7 +817,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				// determine the minimum time that is required for the query
 				if (progress != null) {
 					TimeSpan diff = DateTime.Now - begin;
-					progress.ProgressMaximum = (int)(diff.TotalSeconds * COUNT_QUERY_FACTOR);
+					Invoke (new EventHandler ((param0, param1) =>
+						{
+							progress.ProgressMaximum = (int)(diff.TotalSeconds * COUNT_QUERY_FACTOR);
+						}
+					));
 				}
 				// retrieve all the historical events from the after having counted them
 				switch (group) {
@@ -842,14 +846,6 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// </summary>
 		private void CountAndRetrieveHistoricalCallEvents ()
 		{
-			MethodInvoker mi = null;
-			if (InvokeRequired) {
-				if (mi == null) {
-					mi = new MethodInvoker (() => { CountAndRetrieveHistoricalCallEvents (); } );
-				}
-				this.Invoke (mi);
-				return;
-			}
 			CountAndRetrieveHistoricalEvents (EventGroup.Call, out this.countHistoricalCallEvents);
 		}
 
@@ -1749,6 +1745,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 
 			try {
 				if (server != null) {
+					this.server.EventChanged -= new MultiEventChangedEventHandler (eventRepeater.EventChangedEventHandler);
 					this.server.EventChanged += new MultiEventChangedEventHandler (eventRepeater.EventChangedEventHandler);
 				}
 				GetRecentEventsFromServer ();
@@ -1844,8 +1841,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					}
 				} catch(IOException ex) {
 					ShowMessageBox (String.Format (GetResourceString (EXPORT_FAILED), ex.Message), MessageBoxIcon.Exclamation);
-				} catch (Exception) {
-					// ignore any other exception
+				} catch (Exception ex) {
+					// any other failure, such as a denied access, is told as well
+					ShowMessageBox (String.Format (GetResourceString (EXPORT_FAILED), ex.Message), MessageBoxIcon.Exclamation);
 				} finally {
 					if (writer != null) {
 						try {

@@ -84,8 +84,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             get
             {
                 string retVal = DEFAULT_SERVER_NAME;
-                // After a failed read, the getter returns the default even if a setter has since
-                // filled in a row, because the flag is only cleared by a successful Read().
+                // After a failed read, the getter returns the default until a setter has written
+                // the settings, because the flag is only cleared by a successful Read() or Write().
                 if (!m_bDataFileCorrupt)
                 {
                     try
@@ -322,7 +322,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 }
             }
             // This writes even when m_bDataFileCorrupt is set. The file then holds only what was
-            // set in this session, and those values are not read back until the next start.
+            // set in this session, and those values are read back from then on.
             Write();
         }
 
@@ -404,13 +404,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(
                     FILE_NAME, FileMode.Open, FileAccess.Read, isoStore);
 
-                StreamReader reader   = new StreamReader(isoStream);
-                // ReadXml merges into the dataset created in the constructor.
-                data.ReadXml(reader);
-                // Closing the reader also closes the isolated storage stream under it.
-                reader.Close();
-                // Cleared only here, so any failure, whether a missing file or bad XML, forces
-                // defaults for every getter.
+                // Closing the reader also closes the isolated storage stream under it, also when
+                // the XML is bad.
+                using (StreamReader reader = new StreamReader(isoStream))
+                {
+                    // ReadXml merges into the dataset created in the constructor.
+                    data.ReadXml(reader);
+                }
+                // Cleared here and by Write(), so any failure, whether a missing file or bad XML,
+                // forces defaults for every getter until the settings are written.
                 m_bDataFileCorrupt = false;
             }
             catch (Exception)
@@ -441,10 +443,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(
                     FILE_NAME, FileMode.Create, FileAccess.Write, isoStore);
                 
-                StreamWriter writer = new StreamWriter(isoStream);
-                data.WriteXml(writer);
-                // If WriteXml throws, the writer is not closed and the file may be left truncated.
-                writer.Close();
+                // If WriteXml throws, the writer is still closed, though the file may be left
+                // truncated.
+                using (StreamWriter writer = new StreamWriter(isoStream))
+                {
+                    data.WriteXml(writer);
+                }
+                // The file now holds the settings in memory, so the getters read them.
+                m_bDataFileCorrupt = false;
             }
             catch (Exception)
             {

@@ -143,8 +143,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             }
 
             // Pagination is recomputed from the first row on every page, so the cost grows with
-            // the page number.
+            // the page number. It counts from the offset saved on page one, as
+            // GetRowIndexAtStartOfPage does, not from the top margin of a later page.
+            float yPositionOnPage = this.yPosition;
+            this.yPosition = this.initialYOffset;
             int requiredPages = CalculateGridRequiredPages(grid, headerFont, dataFont, tableStyle, printRange);
+            this.yPosition = yPositionOnPage;
 
             int nrColumns = tableStyle.GridColumnStyles.Count;
             float[] fieldWidths = GetRelativeFieldWidths(grid, tableStyle);
@@ -213,6 +217,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             int page = 1;
             DataView dataView = (DataView)grid.DataSource;
             bool firstPage = true;
+            // A later page that holds no row yet; a row that does not fit on it is printed there,
+            // cut off at the bottom, as no page would hold it.
+            bool emptyPage = false;
 
             while(i < dataView.Count)
             {
@@ -239,9 +246,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 maxSize = MeasureStringArrayOnPrinter(values, dataFont, fieldWidths, true);
                 // The row is compared with the page height, not its bottom. A row that does not
                 // fit is measured again on a fresh page without moving i.
-                if (height + maxSize.Height > this.visibleClipBounds.Height)
+                if (height + maxSize.Height > this.visibleClipBounds.Height && !emptyPage)
                 {
                     firstPage = true;
+                    emptyPage = true;
                     // A later page starts from the top margin, while page one started from the
                     // starting offset.
                     height = this.visibleClipBounds.Top + this.topMargin;
@@ -251,6 +259,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 {
                     height += maxSize.Height;
                     i++;
+                    emptyPage = false;
                 }
             }
             else
@@ -304,9 +313,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 }
                 else
                 {
-                    StringFormat format = new StringFormat();
-                    format.FormatFlags = StringFormatFlags.NoWrap;
-                    stringSize = this.graphics.MeasureString(text, font, layOutSize, format);
+                    using (StringFormat format = new StringFormat())
+                    {
+                        format.FormatFlags = StringFormatFlags.NoWrap;
+                        stringSize = this.graphics.MeasureString(text, font, layOutSize, format);
+                    }
                 }
                 // The drawing rectangle uses the measured size, so a NoWrap string wider than its
                 // column is clipped to the measured width.
@@ -437,6 +448,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             int page = 1;
             DataView dataView = (DataView)grid.DataSource;
             bool firstPage = true;
+            // As in CalculateGridRequiredPages: a row that does not fit on an empty later page
+            // stays on it.
+            bool emptyPage = false;
             do
             {
                 // This assumes the view has at least one row. An empty view throws here for any
@@ -460,9 +474,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 {
                     string[] values = GetRowValues(tableStyle, nrColumns, dataRow);
                     maxSize = MeasureStringArrayOnPrinter(values, dataFont, fieldWidths, true);
-                    if (height + maxSize.Height > this.visibleClipBounds.Height)
+                    if (height + maxSize.Height > this.visibleClipBounds.Height && !emptyPage)
                     {
                         firstPage = true;
+                        emptyPage = true;
                         height = this.visibleClipBounds.Top + this.topMargin;
                         page++;
                         // Returns the row that did not fit, which becomes the first row on the
@@ -477,6 +492,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                     {
                         height += maxSize.Height;
                         indexDataView++;
+                        emptyPage = false;
                     }
                 }
                 else
