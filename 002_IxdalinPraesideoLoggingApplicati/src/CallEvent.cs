@@ -309,10 +309,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                         callId &= 0x7fffffff;
 
                         // Only Failed, plus the completed states not listed here, reach the
-                        // resource lookup and the database. Active, Starting, Undefined and
-                        // CompletedUnsatisfactory are all logged as Failed.
+                        // resource lookup and the database. Active, Starting and Undefined are
+                        // all logged as Failed.
                         if (endState == PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallState.toCallStateActive ||
-                              endState == PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallState.toCallStateCompletedUnsatisfactory ||
                               endState == PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallState.toCallStateStarting ||
                               endState == PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallState.toCallStateUndefined) // no illegal reasoncodes in the DB
 

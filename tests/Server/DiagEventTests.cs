@@ -30,6 +30,8 @@ namespace Tests.Server
 					system.Event("3", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_GENERAL", "eventType=deBoosterSpareSwitch",
 						"spareBoosterName=Spare 1", "spareBoosterSerialNr=4660");
 					system.Event("4", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_GENERAL", "eventType=9999");
+					system.Event("5", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_CALL", "eventType=deCallEndV2",
+						"callStateCompleted=toCallStateCompletedUnsatisfactory");
 
 					FaultEvent fault = Assert.IsType<FaultEvent>(Take(events));
 					Assert.Equal("Amplifier overheat mute", TranslateEventItem.Type(fault.Type));
@@ -46,6 +48,7 @@ namespace Tests.Server
 					Assert.Equal("Spare 1 (SN 1234)", general.ExtraInformation);
 
 					Assert.Equal("Unknown event type", TranslateEventItem.Type(Take(events).Type));
+					Assert.Equal("Ended, completed unsatisfactorily", Take(events).ExtraInformation);
 				}
 				finally
 				{
