@@ -124,6 +124,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             }
             catch
             {
+                connection.Close();
             }
             return returnValue;
         }
@@ -155,7 +156,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // Create backup file filename #
             do
             {
-                backupFile = databaseOriginalFilename.Replace(".mdb", backupNumber.ToString() + ".old.mdb");
+                backupFile = Path.ChangeExtension(databaseOriginalFilename, null) + backupNumber.ToString() + ".old" + Path.GetExtension(databaseOriginalFilename);
                 backupNumber++;
             } while (File.Exists(backupFile));
 

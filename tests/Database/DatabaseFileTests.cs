@@ -44,6 +44,14 @@ namespace Tests.Database
 				db.Database.UpdateEvent(Events.Call("Hall", 7, new DateTime(2026, 12, 3, 13, 4, 5)), out changed);
 				Events.Until(() => db.Database.GetHistoricalCount(EventGroup.Call, DateTime.MinValue, DateTime.MaxValue) == 1);
 				Assert.Equal(7, db.Database.GetHistoricalEvents(EventGroup.Call, DateTime.MinValue, DateTime.MaxValue).Tables[0].Rows[0][2]);
+
+				// A file whose extension is in capitals gets its backup the same way.
+				db.Sql("UPDATE [Database Version] SET [Database Version] = '1.0'");
+				File.Copy(db.File, Path.Combine(db.Folder, "LOG.MDB"));
+				db.Database.DatabaseFile = Path.Combine(db.Folder, "LOG.MDB");
+				Assert.Equal(new[] { "The database was converted; the original is kept as LOG0.old.MDB, the converted one is LOG.MDB." },
+					Status(() => db.Database.DatabaseVersionUpgrade()));
+				db.Database.DatabaseFile = db.File;
 			}
 		}
 
