@@ -112,10 +112,18 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             public void Dispose()
             {
                 // Every slot is filled by the constructor, so no null check is needed here. The
-                // watchers are not disposed here and keep raising events after this returns.
+                // watchers exist only once Initialize has run.
                 for (int i = 0; i < EventsAccess.NUMBER_EVENT_GROUPS; i++)
                 {
                     events[i].Dispose();
+                }
+                if (databaseWatcher != null)
+                {
+                    databaseWatcher.Dispose();
+                }
+                if (overflowFilesWatcher != null)
+                {
+                    overflowFilesWatcher.Dispose();
                 }
             }
 
