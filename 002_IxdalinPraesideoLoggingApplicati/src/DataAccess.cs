@@ -51,7 +51,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		public DataSet GetData()
 		{
 			// All access to the adapter is serialized on this object, because the shared dataSet
-			// and the command parameters are not safe to use from several threads at once.
+			// and the command parameters are not safe to use from several threads at once. The
+			// shared dataSet is locked as well, as its other users lock it.
+			lock(dataSet)
 			lock(dataAdapter)
 			{
 				// The set is cleared before each refill so that repeated calls replace the rows
@@ -79,6 +81,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		public virtual void UpdateData()
 		{
+			lock(dataSet)
 			lock(dataAdapter)
 			{
 				dataAdapter.Update(dataSet, tableName);

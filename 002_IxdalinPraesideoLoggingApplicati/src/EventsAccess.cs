@@ -193,8 +193,6 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// </summary>
 		public void Dispose()
 		{
-			base.Dispose();
-
 			stopUpdate = true;
 			if (updateThread != null && updateThread.IsAlive)
 			{
@@ -202,6 +200,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 				// finish.
 				updateThread.Join(2000);
 			}
+
+			base.Dispose();
 		}
 
 		#endregion Implementation of System.IDisposable
@@ -408,6 +408,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					}
 				}
 			}
+			else
+			{
+				// No systems selected: a condition no row meets, so nothing is found.
+				whereClause.Append("1 = 0");
+			}
 
 			whereClause.Append(")");
 			
@@ -498,6 +503,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 						sb.Append(" OR ");
 					}
 				}
+			}
+			else
+			{
+				// No systems selected: a condition no row meets, so none is counted.
+				sb.Append("1 = 0");
 			}
 
 			sb.Append("))");
@@ -614,8 +624,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 				OleDbConnection connection = new OleDbConnection(this.connection.ConnectionString);
 				OleDbCommand command = new OleDbCommand(query, connection);
 				connection.Open();
-				int numberOfRows = (int)command.ExecuteScalar();
-				connection.Close();
+				int numberOfRows;
+				try
+				{
+					numberOfRows = (int)command.ExecuteScalar();
+				}
+				finally
+				{
+					connection.Close();
+				}
 				// This is an estimate, not measured storage. For example, 1000 rows give 1000 *
 				// 215 = 215000 bytes.
 				return numberOfRows * EVENT_RECORD_SIZE;
@@ -638,7 +655,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		public bool Synchronized 
 		{
 			get {return synchronized;}
-			set {synchronized = true;}
+			set {synchronized = value;}
 		}
 	
 		
@@ -757,11 +774,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// <param name="dateTime"></param>
 		protected virtual void RemoveExpiredEvents(DateTime dateTime)
 		{
+			FileStream fileStream = null;
+			StreamWriter streamWriter = null;
 			try
 			{
 				bool fileFlag = false;
-				FileStream fileStream = null;
-				StreamWriter streamWriter = null;
 			
 				if (overflowEnabled)
 				{
@@ -894,7 +911,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 								ServerApplication.getInstance().Log(ex.ToString());
 							}
 						}
-						else
+						else if (!overflowEnabled)
 						{
 							//if no overflow is enabled, just remove the events from the events list
 							RemoveEvents(events);
@@ -949,6 +966,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			catch (Exception ex)
 			{
 				ServerApplication.getInstance().Log(ex.ToString());
+				// The file is closed also when the removal failed.
+				if (streamWriter != null)
+					streamWriter.Close();
 			}
 		}
 
@@ -988,10 +1008,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			catch(System.IO.IOException ioe)
 			{
 				ServerApplication.getInstance().Log(ioe.ToString());
+				return false;
 			}
 
-			// This always returns true. Write failures surface only as exceptions, which the
-			// caller catches per row.
+			// A failed flush returns false, and other write failures surface as exceptions,
+			// which the caller catches per row.
 			return true;
 		}
 
@@ -1092,13 +1113,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		{
 			// The <= comparison includes events at exactly the given time, matching the latest
 			// expired row of the chunk.
-			string deleteCommandText = "DELETE FROM [{0}] WHERE ([{1}] <= #{2}/{3}/{4} {5}#)";
+			string deleteCommandText = "DELETE FROM [{0}] WHERE ([{1}] <= ?)";
 
 			OleDbCommand command = new OleDbCommand(
-				String.Format(deleteCommandText, tableName, columns[(int)EventColumns.EventTime].Name,
-				dateTime.Month.ToString(), dateTime.Day.ToString(),
-				dateTime.Year.ToString(), dateTime.ToLongTimeString()),
+				String.Format(deleteCommandText, tableName, columns[(int)EventColumns.EventTime].Name),
 				connection);
+			command.Parameters.AddWithValue("@dateTime", dateTime);
 
 			lock(dataAdapter)
 			{
@@ -1125,11 +1145,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					DataRowCollection rows = expiredEvents.Tables[tableName].Rows;
 
 					DataSet eventsClone = new DataSet();
-					eventsClone.Tables.Add(tableName);
+					eventsClone.Tables.Add(expiredEvents.Tables[tableName].Clone());
 
+					// The rows left were not written to the file but were deleted above, so they
+					// are added back to the database as new rows.
 					for (int i = 0; i < numberRecords; i++)
 					{
-						eventsClone.Tables[tableName].Rows.Add(rows[i]);
+						eventsClone.Tables[tableName].Rows.Add(rows[i].ItemArray);
 					}
 					base.UpdateData(eventsClone);
 				}

@@ -204,8 +204,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 OleDbCommand command = new OleDbCommand(sizeCommand, connection);
 
                 connection.Open();
-                int numberOfEvents = (int)command.ExecuteScalar();
-                connection.Close();
+                int numberOfEvents;
+                try
+                {
+                    numberOfEvents = (int)command.ExecuteScalar();
+                }
+                finally
+                {
+                    connection.Close();
+                }
 
                 return numberOfEvents * FAULT_EVENT_RECORD_SIZE;
             }
@@ -375,38 +382,40 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// <param name="expiredEvents">A data set that contains the all events before expiry date.</param>
         protected override void BatchDeleteEventsFromDB(DateTime lastEventTime, DataSet expiredEvents)
         {
-            // Access date literal in month/day/year order. Only reset events up to the last saved
-            // time are deleted, so active faults are kept.
-            String deleteCommand = "DELETE FROM [{0}] WHERE ([{1}] <= #{2}/{3}/{4} {5}#) AND ([{6}] = '{7}')";
-            Object[] columnValues = new Object[8];
+            // Only reset events up to the last saved time are deleted, so active faults are kept.
+            String deleteCommand = "DELETE FROM [{0}] WHERE ([{1}] <= ?) AND ([{2}] = '{3}')";
+            Object[] columnValues = new Object[4];
             columnValues[0] = tableName;
             columnValues[1] = columns[(int)FaultEventColumns.Time].Name;
-            columnValues[2] = lastEventTime.Month.ToString();
-            columnValues[3] = lastEventTime.Day.ToString();
-            columnValues[4] = lastEventTime.Year.ToString();
-            columnValues[5] = lastEventTime.ToLongTimeString();
-            columnValues[6] = columns[(int)FaultEventColumns.Status].Name;
-            columnValues[7] = TranslateEventItem.Status(EventState.Reset);
+            columnValues[2] = columns[(int)FaultEventColumns.Status].Name;
+            columnValues[3] = TranslateEventItem.Status(EventState.Reset);
             OleDbCommand deleteCommand2 = new OleDbCommand(String.Format(deleteCommand, columnValues), connection);
+            deleteCommand2.Parameters.AddWithValue("@lastEventTime", lastEventTime);
             lock (dataAdapter)
             {
                 connection.Open();
-                deleteCommand2.ExecuteNonQuery();
-                connection.Close();
-                // Marks the expired rows as unchanged, so the following update does not delete
-                // them again.
+                try
+                {
+                    deleteCommand2.ExecuteNonQuery();
+                }
+                finally
+                {
+                    connection.Close();
+                }
+                // Drops the rows marked deleted. The rows left were not written to the file but
+                // were deleted above, so they are added back to the database as new rows.
                 expiredEvents.AcceptChanges();
                 Int32 count = expiredEvents.Tables[tableName].Rows.Count;
                 if (count > 0)
                 {
                     DataRowCollection rows = expiredEvents.Tables[tableName].Rows;
                     DataSet backToDb = new DataSet();
-                    backToDb.Tables.Add(tableName);
+                    backToDb.Tables.Add(expiredEvents.Tables[tableName].Clone());
                     for (int i = 0; i < count; i++)
                     {
-                        backToDb.Tables[tableName].Rows.Add(rows[i]);
+                        backToDb.Tables[tableName].Rows.Add(rows[i].ItemArray);
                     }
-                    UpdateData(expiredEvents);
+                    UpdateData(backToDb);
                 }
             }
         }

@@ -64,6 +64,7 @@ namespace Tests.Database
 				Assert.Equal(10002, database.GetHistoricalCount(EventGroup.General, T, end));
 				Assert.Equal(10002, database.GetHistoricalCount(EventGroup.General, T, end, new[] { "Hall", "Lobby" }));
 				Assert.Equal(1, database.GetHistoricalCount(EventGroup.General, T, end, new[] { "Lobby" }));
+				Assert.Equal(0, database.GetHistoricalCount(EventGroup.General, T, end, new string[0]));
 				Assert.Equal(0, database.GetHistoricalCount(EventGroup.Fault, T, end));
 
 				// The viewer asks for the next block from the last time of the one before.
@@ -74,6 +75,7 @@ namespace Tests.Database
 				Assert.Equal(block.OrderBy(time => time), block);
 				Assert.Equal(new[] { end.AddSeconds(-2), end.AddSeconds(-1), end }, Times(database.GetHistoricalEvents(EventGroup.General, block[9999], end), 2));
 				Assert.Equal("Lobby", database.GetHistoricalEvents(EventGroup.General, T, end, new[] { "Lobby" }).Tables[0].Rows.Cast<DataRow>().Single()[0]);
+				Assert.Empty(database.GetHistoricalEvents(EventGroup.General, T, end, new string[0]).Tables[0].Rows);
 			}
 		}
 

@@ -46,6 +46,25 @@ namespace Tests.Database
 			}
 		}
 
+		[Fact]
+		public void AnExpiredFaultWhoseDeleteFailedIsRemovedTheNextTime()
+		{
+			using (TestDatabase db = new TestDatabase(
+				FAULT + "('Hall', 'Reset', 'Amplifier overload', '2020-01-02 03:04:05', 'old reset', 4, 1)",
+				"CREATE TRIGGER KeepFaults BEFORE DELETE ON [Fault Events] BEGIN SELECT RAISE(ABORT, 'locked'); END"))
+			{
+				LoggingApplicationDatabase database = db.Database;
+				FaultEventsAccess faults = new FaultEventsAccess(database.DataSource, database.GetExpirationInformation(EventGroup.Fault));
+				faults.RemoveExpiredEvents();
+				Assert.Equal(new[] { "old reset" }, Left(database, EventGroup.Fault, 11));
+
+				// The next removal, once the database takes the delete again, removes it.
+				db.Sql("DROP TRIGGER KeepFaults");
+				faults.RemoveExpiredEvents();
+				Assert.Empty(Left(database, EventGroup.Fault, 11));
+			}
+		}
+
 		/// <summary>The extra information of each line of an overflow file: quoted fields, the
 		/// culture's list separator between them.</summary>
 		private static string[] Kept(TestDatabase db, string file, int column)
