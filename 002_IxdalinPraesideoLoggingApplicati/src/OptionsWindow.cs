@@ -522,7 +522,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     overflowCriticalSize_Leave(this, new EventArgs());
                 }
 
-                // Still modified means empty or out of range, and the caller cancels closing.
+                // Still modified means empty, no number or out of range, and the caller cancels
+                // closing.
                 if (overflowCriticalSize.Modified)
                 {
                     validated = false;
@@ -534,7 +535,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
         /// <summary>
         /// Check if the critical size can be validated without changing focus.
-        /// if not set the focus back to overflowFileFolder and leave OptionWindow in modified state.
+        /// if not move the focus to OKbutton (on every page) and leave OptionWindow in modified state.
         /// </summary>
         /// <returns></returns>
         private bool DatabaseCriticalSizeValid()
@@ -547,7 +548,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 // criticalSize's Leave.
                 if (criticalSize.Focused)
                 {
-                    overflowFileFolder.Focus();
+                    OKbutton.Focus();
                 }
                 else
                 {
@@ -565,7 +566,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
         /// <summary>
         /// Check if the maximum recent events can be validated without changing focus.
-        /// if not set the focus back to overflowFileFolder and leave OptionWindow in modified state.
+        /// if not move the focus to OKbutton (on every page) and leave OptionWindow in modified state.
         /// </summary>
         /// <returns></returns>
         private bool MaxRecentEventsValid()
@@ -578,7 +579,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 // maxRecentEvents's Leave.
                 if (maxRecentEvents.Focused)
                 {
-                    overflowFileFolder.Focus();
+                    OKbutton.Focus();
                 }
                 else
                 {
@@ -1112,9 +1113,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 }
                 else
                 {
-                    int value = Int32.Parse(overflowCriticalSize.Text);
+                    int value;
 
-                    if (value < MINIMUM_OVERFLOW_CRITICAL_SIZE || value > MAXIMUM_OVERFLOW_CRITICAL_SIZE)
+                    // Pasted text passes the key filter; a text that is no number is refused too.
+                    if (!Int32.TryParse(overflowCriticalSize.Text, out value) || value < MINIMUM_OVERFLOW_CRITICAL_SIZE || value > MAXIMUM_OVERFLOW_CRITICAL_SIZE)
                     {
                         OverflowCriticalSizeError();
                         return;
@@ -1220,10 +1222,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 }
                 else
                 {
-                    int value = Int32.Parse(criticalSize.Text);
+                    int value;
 
-                    // The accepted range is 100..2048 MB.
-                    if (value < MINIMUM_DB_CRITICAL_SIZE || value > MAXIMUM_DB_CRITICAL_SIZE)
+                    // The accepted range is 100..2048 MB; a pasted text that is no number is refused.
+                    if (!Int32.TryParse(criticalSize.Text, out value) || value < MINIMUM_DB_CRITICAL_SIZE || value > MAXIMUM_DB_CRITICAL_SIZE)
                     {
                         CriticalSizeError();
                         return;
@@ -1266,11 +1268,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 }
                 else
                 {
-                    int value = Int32.Parse(maxRecentEvents.Text);
+                    int value;
 
                     // The upper bound depends on the connection count, for example 1..5000 with 2
-                    // connections.
-                    if (value < MIN_RECENT_EVENTS || value > MaxRecentEvents)
+                    // connections. A pasted text that is no number is refused.
+                    if (!Int32.TryParse(maxRecentEvents.Text, out value) || value < MIN_RECENT_EVENTS || value > MaxRecentEvents)
                     {
                         MaxRecentEventsSizeError();
                         return;

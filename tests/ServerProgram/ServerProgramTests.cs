@@ -348,11 +348,13 @@ namespace Tests.ServerProgram
 
 					// Checked on leaving each box, as the Tab key does; a refused box stays modified,
 					// which keeps the window open. The recent events are shared by the server and the
-					// two systems.
+					// two systems. Pasted text passes the key filter: a text that is no number is
+					// refused like a number out of range.
 					string[] fields = { "overflowCriticalSize", "criticalSize", "maxRecentEvents" };
-					string[] wrong = { "99", "2049", "10001" };
+					string[][] wrongs = { new[] { "99", "2049", "10001" }, new[] { "1OO", "2 GB", "all" } };
 					string[] notices = { Text("InvalidOverFlowFileValues", 100, 5120), Text("InvalidDataBaseFileValues", 100, 2048), Text("InvalidMaxRecentEventsValues", 1, 10000 / 3) };
 					int criticalSize = Database.DatabaseCriticalSize;
+					foreach (string[] wrong in wrongs)
 					for (int i = 0; i < fields.Length; i++)
 					{
 						string kept = null;
