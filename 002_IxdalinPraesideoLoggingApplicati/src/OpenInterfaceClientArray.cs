@@ -334,7 +334,16 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
                     if (diagEventArgument != null)
                     {
-                        ProcessDiagEventChanged(diagEventArgument);
+                        // An event the database fails on must not end this thread and with it
+                        // all later events.
+                        try
+                        {
+                            ProcessDiagEventChanged(diagEventArgument);
+                        }
+                        catch (Exception ex)
+                        {
+                            ServerApplication.getInstance().Log(String.Format("Failed to process diag event. {0}", ex.ToString()));
+                        }
                     }
                     else
                     {

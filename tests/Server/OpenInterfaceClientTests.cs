@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Data;
+using System.IO;
 using Ixdalin.Praesideo.LoggingApplication.Library;
 using Ixdalin.Praesideo.LoggingApplication.Server;
 using Tests.Database;
@@ -135,6 +136,28 @@ namespace Tests.Server
 				DataTable faults = db.Database.GetRecentEvents(EventGroup.Fault).Tables[0];
 				Assert.Equal("Reset", faults.Rows[0][1]);
 				Assert.Equal(1, db.Database.GetRecentEvents(EventGroup.Call).Tables[0].Rows.Count);
+			}
+		}
+
+		[Fact]
+		public void EventsStillReachListenersAfterOneFailsToBeStored()
+		{
+			using (PlayedSystem system = new PlayedSystem())
+			{
+				Start(false, "localhost");
+				AssertConnection("Hall", ConnectionReason.Established);
+				// The database file is away: the resync's first fault reads it and fails.
+				File.Move(db.File, db.File + ".away");
+				try
+				{
+					system.Event("1", "actExisting", "eventGroup=TOI_DIAGEVENTGROUP_FAULT", "eventType=deAmpOverload", ADDED);
+					system.Event("2", "actNew", "eventGroup=TOI_DIAGEVENTGROUP_GENERAL", "eventType=deNCStartup", ADDED);
+					Assert.Equal(EventGroup.General, Take(changes).Group);
+				}
+				finally
+				{
+					File.Move(db.File + ".away", db.File);
+				}
 			}
 		}
 
