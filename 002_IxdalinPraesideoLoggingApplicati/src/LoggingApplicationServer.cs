@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Threading;
+using System.Runtime.Remoting.Lifetime;
 using System.Reflection.Emit;
 using Ixdalin.Praesideo.LoggingApplication.Library;
 
@@ -10,7 +11,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 	/// <summary>
 	/// Implementation of the Logging Application Server object.
 	/// </summary>
-	internal class LoggingApplicationServer : MarshalByRefObject, ILoggingApplicationServer, IDisposable
+	internal class LoggingApplicationServer : MarshalByRefObject, ILoggingApplicationServer, IDisposable, ISponsor
 	{
 		ArrayList eventChanges;
 		bool alive = false;
@@ -48,10 +49,22 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		}
 
 
+		/// <summary>
+		/// A viewer's calls, KeepAlive among them, renew the lease; a server left without calls,
+		/// by a viewer gone without Dispose, expires and is disposed by Renewal.
+		/// </summary>
 		public override Object InitializeLifetimeService() 
 		{ 
-			return null; 
+			ILease lease = (ILease)base.InitializeLifetimeService();
+			lease.Register(this);
+			return lease; 
 		} 
+
+		public TimeSpan Renewal(ILease lease)
+		{
+			Dispose();
+			return TimeSpan.Zero;
+		}
 
 
 
@@ -212,11 +225,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		public void LoggingApplicationServerArray_StatusChanged(object sender, StatusChangedEventArgs arguments)
 		{
-			if (this.StatusChanged != null)
+			StatusChangedEventHandler statusChanged = this.StatusChanged;
+			if (statusChanged != null)
 			{	
-				lock (this.StatusChanged)
+				lock (statusChanged)
 				{
-					Delegate[] eventHandlerList = this.StatusChanged.GetInvocationList();
+					Delegate[] eventHandlerList = statusChanged.GetInvocationList();
 	
 					foreach (Delegate eventHandler in eventHandlerList)
 					{
@@ -238,11 +252,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		public void LoggingApplicationServerArray_DatabaseContentChanged(object sender, EventArgs arguments)
 		{
-			if (this.DatabaseContentChanged != null)
+			DatabaseContentChangedEventHandler databaseContentChanged = this.DatabaseContentChanged;
+			if (databaseContentChanged != null)
 			{	
-				lock (this.DatabaseContentChanged)
+				lock (databaseContentChanged)
 				{
-					Delegate[] eventHandlerList = this.DatabaseContentChanged.GetInvocationList();
+					Delegate[] eventHandlerList = databaseContentChanged.GetInvocationList();
 	
 					foreach (Delegate eventHandler in eventHandlerList)
 					{
@@ -298,9 +313,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			while (this.alive)
 			{
 				Thread.Sleep(100);
-				if (this.EventChanged != null)
+				// Read once: a client may unsubscribe its last handler at any moment.
+				MultiEventChangedEventHandler eventChanged = this.EventChanged;
+				if (eventChanged != null)
 				{
-					lock (this.EventChanged)
+					lock (eventChanged)
 					{
 						EventChangedEventArgs[] events = null;
 						lock (this.eventChanges)
@@ -314,7 +331,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 						}
 						if (events != null)
 						{
-							Delegate[] eventHandlerList = this.EventChanged.GetInvocationList();
+							Delegate[] eventHandlerList = eventChanged.GetInvocationList();
 	
 							foreach (Delegate eventHandler in eventHandlerList)
 							{

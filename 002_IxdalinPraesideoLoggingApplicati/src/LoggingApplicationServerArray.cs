@@ -102,11 +102,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		private void ServerApplication_StatusChanged(object sender, StatusChangedEventArgs arguments)
 		{
-			if (this.StatusChanged != null)
+			StatusChangedEventHandler statusChanged = this.StatusChanged;
+			if (statusChanged != null)
 			{	
-				lock (this.StatusChanged)
+				lock (statusChanged)
 				{
-					Delegate[] eventHandlerList = this.StatusChanged.GetInvocationList();
+					Delegate[] eventHandlerList = statusChanged.GetInvocationList();
 	
 					foreach (Delegate eventHandler in eventHandlerList)
 					{
@@ -127,11 +128,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		private void ServerApplication_DatabaseContentChanged(object sender, EventArgs arguments)
 		{
-			if (this.DatabaseContentChanged != null)
+			DatabaseContentChangedEventHandler databaseContentChanged = this.DatabaseContentChanged;
+			if (databaseContentChanged != null)
 			{	
-				lock (this.DatabaseContentChanged)
+				lock (databaseContentChanged)
 				{
-					Delegate[] eventHandlerList = this.DatabaseContentChanged.GetInvocationList();
+					Delegate[] eventHandlerList = databaseContentChanged.GetInvocationList();
 	
 					foreach (Delegate eventHandler in eventHandlerList)
 					{
@@ -152,11 +154,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 		private void OpenInterfaceClientArray_EventChanged(object sender, EventChangedEventArgs arguments)
 		{
-			if (this.EventChanged != null)
+			EventChangedEventHandler eventChanged = this.EventChanged;
+			if (eventChanged != null)
 			{	
-				lock (this.EventChanged)
+				lock (eventChanged)
 				{
-					Delegate[] eventHandlerList = this.EventChanged.GetInvocationList();
+					Delegate[] eventHandlerList = eventChanged.GetInvocationList();
 	
 					foreach (Delegate eventHandler in eventHandlerList)
 					{

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Remoting.Lifetime;
 using System.Runtime.Serialization.Formatters;
 using System.Security.Cryptography;
 using System.Text;
@@ -487,6 +488,36 @@ namespace Tests.ServerProgram
 				{
 					ChannelServices.UnregisterChannel(channel);
 				}
+			}
+		}
+
+		[Fact]
+		public void ViewerGoneWithoutDisposeIsLetGo()
+		{
+			using (ServerHost host = ServerHost.Start(new string[0]))
+			{
+				// Short leases: a viewer's server lives on its calls, KeepAlive among them.
+				host.Run(server =>
+				{
+					LifetimeServices.LeaseTime = TimeSpan.FromSeconds(5);
+					LifetimeServices.RenewOnCallTime = TimeSpan.FromSeconds(5);
+					LifetimeServices.LeaseManagerPollTime = TimeSpan.FromMilliseconds(100);
+				});
+				TcpClientChannel channel = new TcpClientChannel();
+				ChannelServices.RegisterChannel(channel, false);
+				try
+				{
+					Viewer().KeepAlive();
+				}
+				finally
+				{
+					ChannelServices.UnregisterChannel(channel);
+				}
+				host.Run(server =>
+				{
+					Assert.NotNull(LoggingApplicationServerArray.getInstance()[0]);
+					ServerHost.Wait(() => LoggingApplicationServerArray.getInstance()[0] == null);
+				});
 			}
 		}
 
