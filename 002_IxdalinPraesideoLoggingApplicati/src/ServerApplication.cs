@@ -371,9 +371,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             get
             {
-                // Creates a new icon scaled to 16×16 for the tray on every call, by going through
-                // a bitmap and GetHicon.
-                return Icon.FromHandle(new Icon(OkIcon, SYSTRAYICONSIZE, SYSTRAYICONSIZE).ToBitmap().GetHicon());
+                // Creates a new icon of 16×16 for the tray on every call. It owns its handle, which
+                // is released with it; no bitmap or GetHicon handle is left behind.
+                return new Icon(OkIcon, SYSTRAYICONSIZE, SYSTRAYICONSIZE);
             }
         }
 
@@ -396,7 +396,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             get
             {
                 // Same scaling as OkIconSystray, applied to the error icon.
-                return Icon.FromHandle(new Icon(ErrorIcon, SYSTRAYICONSIZE, SYSTRAYICONSIZE).ToBitmap().GetHicon());
+                return new Icon(ErrorIcon, SYSTRAYICONSIZE, SYSTRAYICONSIZE);
             }
         }
 
@@ -465,12 +465,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
             // Register the ILoggingApplicationFactory class on the
             // remoting system.
-            string configurationFile = String.Format("{0}.config", Path.GetFileName(Application.ExecutablePath));
+            string configurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
 
             try
             {
-                // Reads the remoting channels from the file named after the executable with
-                // ".config" appended, in the current directory.
+                // Reads the remoting channels from the program's configuration file, the
+                // executable's name with ".config" appended, beside it, whatever the current
+                // directory (a service's is the system folder).
                 RemotingConfiguration.Configure(configurationFile, false);
                 // Each singleton type is served at a fixed URI, which remote clients must use
                 // unchanged.
@@ -525,10 +526,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // Just to prevent error dialog on installation
             Log("Starting service");
 
-            // Initialize ends in Application.Run, which blocks until Exit is called. OnStart
-            // therefore does not return while the server is running.
+            // Initialize ends in Application.Run, which blocks until Exit is called. It runs on a
+            // thread of its own, so that OnStart returns to the service manager.
             base.OnStart(args);
-            Initialize();
+            Thread initialize = new Thread(new ThreadStart(Initialize));
+            initialize.SetApartmentState(ApartmentState.STA);
+            initialize.IsBackground = true;
+            initialize.Start();
         }
 
         protected override void OnStop()
@@ -587,11 +591,17 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // Free database
             database.Dispose();
 
-            // Deinitialize clients
-            clients.Deinitialize();
+            // Deinitialize clients; both are unset when Initialize stopped at the version check
+            if (clients != null)
+            {
+                clients.Deinitialize();
+            }
 
             // Destroy application servers
-            servers.Dispose();
+            if (servers != null)
+            {
+                servers.Dispose();
+            }
             components.Dispose();
         }
 
@@ -696,17 +706,17 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             Status newStatus;
             lock (this)
             {
-                // Unlike the other handlers, this one replaces the whole status instead of OR-ing
-                // into it. A conversion result therefore clears every earlier flag, including
-                // ConnectionLost, even while connectionLost still has entries.
-                newStatus = Status.OK;
+                // Unlike the other handlers, this one replaces the status instead of OR-ing into
+                // it. A conversion result clears every earlier flag but ConnectionLost, which stays
+                // while connectionLost has entries: no repeat event would set it again.
+                newStatus = status & Status.ConnectionLost;
                 if (!conversionError)
                 {
-                    newStatus = Status.DatabaseConversionSuccess;
+                    newStatus |= Status.DatabaseConversionSuccess;
                 }
                 else
                 {
-                   newStatus = Status.DatabaseConversionFailed;  
+                   newStatus |= Status.DatabaseConversionFailed;  
                 }
 
                 // Reporting the same conversion result twice in a row does not refresh the status

@@ -105,10 +105,7 @@ namespace Tests.ServerProgram
 				// database touch it: its quit message goes to the thread it started on.
 				Application.Idle += CreatePump;
 				Database = new TestDatabase(sql);
-				// The server reads its remoting file, named after the running exe, from the
-				// current folder; here the running exe is the test host.
 				Environment.CurrentDirectory = Database.Folder;
-				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, EXE + ".config"), Path.GetFileName(Application.ExecutablePath) + ".config");
 				watcher = new Thread(Watch);
 				watcher.IsBackground = true;
 				watcher.Start();

@@ -199,8 +199,9 @@ namespace Tests.ServerProgram
 							status.Skip(2).ToArray());
 						server.Ui(() => Assert.Equal(string.Join("\r\n", status) + "\r\n", ServerHost.Field<TextBox>(Window, "loggingStatus").Text));
 
+						// The lost systems stay: no repeat of their loss would list them again.
 						Application.DatabaseConversionFailed();
-						Assert.Equal(new[] { Text("SM_DatabaseConversionFailed") }, Status(out error));
+						Assert.Equal(status.Take(2).Concat(new[] { Text("SM_DatabaseConversionFailed") }), Status(out error));
 						Assert.True(error);
 					});
 				}
@@ -558,7 +559,6 @@ namespace Tests.ServerProgram
 			using (Process tray = Process.Start("trayer", "--edge top --align left --widthtype pixel --width 40 --heighttype pixel --height 40"))
 			{
 				string bin = AppDomain.CurrentDomain.BaseDirectory;
-				File.Copy(Path.Combine(bin, ServerHost.EXE + ".config"), Path.Combine(database.Folder, ServerHost.EXE + ".config"));
 				ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, ServerHost.EXE) + "\"");
 				start.UseShellExecute = false;
 				start.WorkingDirectory = database.Folder;
