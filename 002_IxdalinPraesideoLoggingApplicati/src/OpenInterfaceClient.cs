@@ -105,7 +105,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             client.connect(address, port, userName, password);        
             
             // The client is marked connected before the subscriptions are set. If subscribing
-            // fails, the error is only logged and the client still counts as connected.
+            // fails, the error is logged and the link, which would bring no events, is closed and
+            // counted as broken, so that CheckClients connects and subscribes again.
             OnConnectionEstablished(new ConnectionEventArgs(systemName, ConnectionReason.Established));
 
             try
@@ -118,6 +119,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             catch (Exception ex)
             {
                 ServerApplication.getInstance().Log(ex.ToString());
+                client.disconnect();
+                OnConnectionBroken(new ConnectionEventArgs(systemName));
             }
         }
 
@@ -289,7 +292,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             try
             {
                 // The cast throws if eventInfo is not this interface. Any exception from here on
-                // is logged below, and the release at the end is then not reached.
+                // is logged below, where the event is released as at the end.
                 IDiagEvent_V0410 serverEvent = (IDiagEvent_V0410)eventInfo;
 
                 DiagEvent diagEvent = DiagEvent.Create(serverEvent, action, eventId);
@@ -327,6 +330,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             catch (Exception ex)
             {
                 ServerApplication.getInstance().Log(String.Format("client_diagEvent: {0}", ex.ToString()));
+                if (Marshal.IsComObject(eventInfo)) Marshal.ReleaseComObject(eventInfo);
             }
         }
 

@@ -94,6 +94,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     this.Text,
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Warning);
+                // The button's own OK result would still close the dialog.
+                this.DialogResult = DialogResult.None;
             }
             else
             {
