@@ -97,7 +97,12 @@ namespace Tests.Server
 			AssertConnection("Hall", ConnectionReason.Unknown);
 			using (PlayedSystem system = new PlayedSystem())
 			{
-				AssertConnection("Hall", ConnectionReason.Established);
+				// A retry that came before the system listened failed, and is told as well.
+				ConnectionEventArgs connection;
+				while ((connection = Take(connections)).Reason == ConnectionReason.Unknown)
+				{
+				}
+				Assert.Equal(ConnectionReason.Established, connection.Reason);
 				system.Drop();
 				AssertConnection("Hall", ConnectionReason.Unknown);
 				AssertConnection("Hall", ConnectionReason.Established);
