@@ -108,8 +108,6 @@ namespace Tests.ServerProgram
 			server.UiLater(() => ((Button)window.AcceptButton).PerformClick());
 		}
 
-		// Job 1
-
 		[Fact]
 		public void StartConnectsSystemsAndServesViewersFromTheTray()
 		{
@@ -152,8 +150,6 @@ namespace Tests.ServerProgram
 			}
 		}
 
-		// Job 2
-
 		[Fact]
 		public void SecondStartSaysAlreadyActiveAndExits()
 		{
@@ -168,8 +164,6 @@ namespace Tests.ServerProgram
 				first.Run(server => Assert.True(server.Running));
 			}
 		}
-
-		// Job 3
 
 		[Fact]
 		public void StatusListsEachConditionUntilAConversionResultReplacesThem()
@@ -228,8 +222,6 @@ namespace Tests.ServerProgram
 			}
 		}
 
-		// Job 4
-
 		[Fact]
 		public void TrayDoubleClickOpensStatusWindowOnceTheServerUserLogsOn()
 		{
@@ -253,8 +245,6 @@ namespace Tests.ServerProgram
 				});
 			}
 		}
-
-		// Job 5
 
 		[Fact]
 		public void OptionsAreStoredAndRaiseOptionsChanged()
@@ -418,8 +408,6 @@ namespace Tests.ServerProgram
 			}
 		}
 
-		// Job 6
-
 		[Fact]
 		public void ViewersAreServedOverTcpAndGetChangesPushed()
 		{
@@ -521,8 +509,6 @@ namespace Tests.ServerProgram
 				});
 			}
 		}
-
-		// Job 7
 
 		[Fact]
 		public void AboutAndExitAfterConfirmation()

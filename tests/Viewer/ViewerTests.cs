@@ -49,8 +49,6 @@ namespace Tests.Viewer
 			return server;
 		}
 
-		// Job 1
-
 		[Fact]
 		public void StartShowsNoContactThenRefreshConnectsAndShowsRecentEvents()
 		{
@@ -88,8 +86,6 @@ namespace Tests.Viewer
 			}
 		}
 	
-		// Job 2
-
 		[Fact]
 		public void NewEventsAppearLiveAndOldInactiveRowsDropPastTheMaximum()
 		{
@@ -128,8 +124,6 @@ namespace Tests.Viewer
 			}
 		}
 	
-		// Job 3
-
 		[Fact]
 		public void HistoricalEventsComeWithProgressInBlocks()
 		{
@@ -166,8 +160,6 @@ namespace Tests.Viewer
 			viewer.Later(((Button)dates.AcceptButton).PerformClick);
 		}
 
-		// Job 4
-
 		[Fact]
 		public void SystemsMenuFiltersRecentAndRequeriesHistoricalEvents()
 		{
@@ -187,8 +179,6 @@ namespace Tests.Viewer
 				Assert.Equal(2, viewer.Rows("viewGeneralEvents"));
 			}
 		}
-
-		// Job 5
 
 		/// <summary>The next command the system gets, its subscriptions aside.</summary>
 		private static string Command(PlayedSystem system)
@@ -238,8 +228,6 @@ namespace Tests.Viewer
 			}
 		}
 	
-		// Job 6
-
 		[Fact]
 		public void ShowActiveFaultsHidesResetFaults()
 		{
@@ -260,8 +248,6 @@ namespace Tests.Viewer
 				Assert.Equal("Show active faults", viewer.Text("hideShowEventButton"));
 			}
 		}
-
-		// Job 7
 
 		[Fact]
 		public void ExportWritesTheVisibleTabAsCsv()
@@ -287,8 +273,6 @@ namespace Tests.Viewer
 					File.ReadAllLines(file));
 			}
 		}
-
-		// Job 12
 
 		[Fact]
 		public void PrintWritesTheVisibleTabOverAsManyPagesAsItNeeds()
@@ -369,8 +353,6 @@ namespace Tests.Viewer
 			return Regex.Replace(text, @"[^\S\f]", "");
 		}
 
-		// Job 8
-
 		[Fact]
 		public void LoggingStatusListsTheServersStatusLines()
 		{
@@ -386,8 +368,6 @@ namespace Tests.Viewer
 				}
 			}
 		}
-
-		// Job 9
 
 		/// <summary>Enters a server name in the options window and clicks its OK.</summary>
 		private static void Options(ViewerWindow viewer, string serverName)
@@ -415,8 +395,6 @@ namespace Tests.Viewer
 			}
 		}
 
-		// Job 10
-
 		[Fact]
 		public void WindowColumnsAndSystemsAreKeptForTheNextStart()
 		{
@@ -439,8 +417,6 @@ namespace Tests.Viewer
 				}
 			}
 		}
-
-		// Job 11
 
 		[Fact]
 		public void AboutShowsTheProduct()
