@@ -41,12 +41,12 @@ namespace ServerDetector
 			int result = ERROR_LOGGINGSERVERRUNNING;
 
 			// Open the channel
-			TcpClientChannel oResourceServerClientChannel = new TcpClientChannel();
+			TcpClientChannel clientChannel = new TcpClientChannel();
 
 			try 
 			{
 				// Register the channel
-				ChannelServices.RegisterChannel( oResourceServerClientChannel, false );
+				ChannelServices.RegisterChannel( clientChannel, false );
 		
 				DetectorHelper remoteObject = 
 					(DetectorHelper)Activator.GetObject (typeof(DetectorHelper), 
@@ -61,12 +61,12 @@ namespace ServerDetector
 			{
 				// No server answered on the port, so the uninstall may continue.
 				result = ERROR_OK;
-				ChannelServices.UnregisterChannel( oResourceServerClientChannel );
+				ChannelServices.UnregisterChannel( clientChannel );
 			}
 			catch(SocketException)
 			{
 				result = ERROR_OK;
-				ChannelServices.UnregisterChannel( oResourceServerClientChannel );
+				ChannelServices.UnregisterChannel( clientChannel );
 			}
 
 			if (ERROR_LOGGINGSERVERRUNNING == result)

@@ -206,7 +206,7 @@ namespace Tests.Viewer
 		/// </summary>
 		public void UntilRetrieved(Func<bool> condition)
 		{
-			Until(() => condition() && Get<Thread>("getHistoricalEvents") == null, 60000);
+			Until(() => condition() && Get<Thread>("historicalEventsThread") == null, 60000);
 		}
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace Tests.Viewer
 		/// </summary>
 		public void Dispose()
 		{
-			Thread keepAlive = Get<Thread>("keepAlive");
+			Thread keepAlive = Get<Thread>("keepAliveThread");
 			List<string> notices = new List<string>();
 			try
 			{

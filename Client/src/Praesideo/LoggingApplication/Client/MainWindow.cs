@@ -90,12 +90,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		private readonly string CONFIGURATION_FILE = string.Format ("{0}.config", Application.ExecutablePath.Replace (Application.StartupPath, "")).Trim (new char[]{ '\\', '/' });
 
 		// general decleration
-		private LoggingStatusWindow logStatus;
-		private int[][] primaryKeys = new int[3][];
+		private LoggingStatusWindow loggingStatusWindow;
+		private int[][] primaryKeyIndices = new int[(int)EventGroup.NumberOfGroups][];
 		private int numberOfPagesToPrint;
 		private int currentPrintPage = 1;
 		private float printerYPosition;
-		private bool recentEvents;
+		private bool viewingRecentEvents;
 		private bool showResetEvent = true;
 		private int maxNumberRecentEvents;
 		static private ColumnInformation[,] columns;
@@ -130,7 +130,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		private EventGrid viewCallEvents;
 		private EventGrid viewGeneralEvents;
 
-		private Thread getHistoricalEvents;
+		private Thread historicalEventsThread;
 		private DateTime startDate;
 		private DateTime endDate;
 
@@ -146,7 +146,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			public DateTime endDate;
 			public int      nrEvents;
 
-			public void HistoryDate ()
+			public void Reset ()
 			{
 				startDate = DateTime.Now;
 				endDate   = DateTime.Now;
@@ -160,7 +160,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		// server information (server seem to be alive or not)
 		private bool serverOk;
 		private bool appRunning;
-		private Thread keepAlive;
+		private Thread keepAliveThread;
 
 		// reasons why the logging server does not function properly
 		private ArrayList status = new ArrayList ();
@@ -310,7 +310,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// <param name="arguments">The changed events</param>
 		public void eventRepeater_EventChanged (object sender, EventChangedEventArgs[] arguments)
 		{
-			if (recentEvents) {
+			if (viewingRecentEvents) {
 				if (InvokeRequired) {
 					MultiEventChangedEventHandler eh = new MultiEventChangedEventHandler (eventRepeater_EventChanged);
 					Invoke (eh, new object[] { sender, arguments });
@@ -324,24 +324,21 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 						for (int i = 0; i < arguments.Length; i ++) {
 							switch (arguments[i].Group) {
 								case EventGroup.Fault:
-									UpdateRow (viewFaultEvents, dataFaultEvents, arguments[i].Group, (object[])arguments[i].ItemArray);
+									UpdateRow (viewFaultEvents, dataFaultEvents, arguments[i].Group, arguments[i].ItemArray);
 									if (mainPage.SelectedTab.Name == faultEventsPage.Name) {
-										int faultRows = dataFaultEvents.Tables[0].DefaultView.Count;
-										blockPanel.Text = String.Format (GetResourceString (RECENT_EVENTS), faultRows);
+										blockPanel.Text = String.Format (GetResourceString (RECENT_EVENTS), dataFaultEvents.Tables[0].DefaultView.Count);
 									}
 									break;
 								case EventGroup.General:
-									UpdateRow (viewGeneralEvents, dataGeneralEvents, arguments[i].Group, (object[])arguments[i].ItemArray);
+									UpdateRow (viewGeneralEvents, dataGeneralEvents, arguments[i].Group, arguments[i].ItemArray);
 									if (mainPage.SelectedTab.Name == generalEventsPage.Name) {
-										int generalRows = dataGeneralEvents.Tables[0].DefaultView.Count;
-										blockPanel.Text = String.Format (GetResourceString (RECENT_EVENTS), generalRows);
+										blockPanel.Text = String.Format (GetResourceString (RECENT_EVENTS), dataGeneralEvents.Tables[0].DefaultView.Count);
 									}
 									break;
 								case EventGroup.Call:
-									UpdateRow (viewCallEvents, dataCallEvents, arguments[i].Group, (object[])arguments[i].ItemArray);
+									UpdateRow (viewCallEvents, dataCallEvents, arguments[i].Group, arguments[i].ItemArray);
 									if (mainPage.SelectedTab.Name == callEventsPage.Name) {
-										int callRows = dataCallEvents.Tables[0].DefaultView.Count;
-										blockPanel.Text = String.Format (GetResourceString (RECENT_EVENTS), callRows);
+										blockPanel.Text = String.Format (GetResourceString (RECENT_EVENTS), dataCallEvents.Tables[0].DefaultView.Count);
 									}
 									break;
 							}
@@ -379,9 +376,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			}
 
 			// update the logging status window
-			if (logStatus != null) {
-				ArrayList statusList = GetCurrentStatus ();
-				logStatus.SetLoggingStatus (statusList);
+			if (loggingStatusWindow != null) {
+				loggingStatusWindow.SetLoggingStatus (GetCurrentStatus ());
 			}
 		}
 
@@ -400,7 +396,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			}
 			this.Refresh ();
 			if (serverOk) {
-				if (recentEvents) {
+				if (viewingRecentEvents) {
 					this.Cursor = Cursors.WaitCursor;
 					UpdateStatusBar (GET_RECENT_EVENTS);
 					try {
@@ -503,7 +499,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			// connect to logging server and request recent events
 			UpdateStatusBar (CONNECTING_TO_SERVER);
 			try {
-				recentEvents = true;
+				viewingRecentEvents = true;
 				menuAction.Enabled = true;
 				InitializeServer ();
 				InitializeSystemMenu ();
@@ -522,10 +518,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				ServerNotOk ();
 			}
 
-			if (keepAlive == null) {
-				keepAlive = new Thread (new ThreadStart (KeepAlive));
-				keepAlive.Name = "KeepAlive";
-				keepAlive.Start ();
+			if (keepAliveThread == null) {
+				keepAliveThread = new Thread (new ThreadStart (KeepAlive));
+				keepAliveThread.Name = "KeepAlive";
+				keepAliveThread.Start ();
 			}
 			ClearStatusBar ();
 
@@ -603,10 +599,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				ServerOk ();
 
 				// retrieve the status of the logging server
-				bool status = false;
+				bool error = false;
 				string[] statusReasons = null;
-				server.GetStatus (out statusReasons, out status);
-				eventRepeater_StatusChanged (this, new StatusChangedEventArgs (statusReasons, status));
+				server.GetStatus (out statusReasons, out error);
+				eventRepeater_StatusChanged (this, new StatusChangedEventArgs (statusReasons, error));
 			} catch {
 				factory = null;
 				server = null;
@@ -626,7 +622,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					try {
 						server.StatusChanged -= new StatusChangedEventHandler (eventRepeater.StatusChangedEventHandler);
 						server.DatabaseContentChanged -= new DatabaseContentChangedEventHandler (eventRepeater.DatabaseContentChangedEventHandler);
-						if (recentEvents) {
+						if (viewingRecentEvents) {
 							server.EventChanged -= new MultiEventChangedEventHandler (eventRepeater.EventChangedEventHandler);
 						}
 						eventRepeater.StatusChangedLocally -= new StatusChangedEventHandler (eventRepeater_StatusChanged);
@@ -662,9 +658,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			((System.ComponentModel.ISupportInitialize)(this.viewGeneralEvents)).BeginInit ();
 
 			this.faultEventsPage.Controls.Add (this.viewFaultEvents);
-			this.viewFaultEvents.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-			| System.Windows.Forms.AnchorStyles.Left)
-			| System.Windows.Forms.AnchorStyles.Right)));
+			this.viewFaultEvents.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			this.viewFaultEvents.DataMember = "";
 			this.viewFaultEvents.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			this.viewFaultEvents.Location = new System.Drawing.Point (1, 1);
@@ -674,9 +668,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			this.viewFaultEvents.Size = new System.Drawing.Size (679, 318);
 			this.viewFaultEvents.TabIndex = 0;
 			this.callEventsPage.Controls.Add (this.viewCallEvents);
-			this.viewCallEvents.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-			| System.Windows.Forms.AnchorStyles.Left)
-			| System.Windows.Forms.AnchorStyles.Right)));
+			this.viewCallEvents.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			this.viewCallEvents.DataMember = "";
 			this.viewCallEvents.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			this.viewCallEvents.Location = new System.Drawing.Point (1, 1);
@@ -686,9 +678,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			this.viewCallEvents.Size = new System.Drawing.Size (679, 318);
 			this.viewCallEvents.TabIndex = 0;
 			this.generalEventsPage.Controls.Add (this.viewGeneralEvents);
-			this.viewGeneralEvents.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-			| System.Windows.Forms.AnchorStyles.Left)
-			| System.Windows.Forms.AnchorStyles.Right)));
+			this.viewGeneralEvents.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			this.viewGeneralEvents.DataMember = "";
 			this.viewGeneralEvents.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			this.viewGeneralEvents.Location = new System.Drawing.Point (1, 1);
@@ -724,13 +714,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			historicalEndDate   = DateTime.MinValue;
 
 			// no logging status
-			this.logStatus = null;
+			this.loggingStatusWindow = null;
 		}
 
 		/// <summary>
 		/// Returns all the system names which are checked in the menu
 		/// </summary>
-		private string[] GetCheckedSystems {
+		private string[] CheckedSystems {
 			get {
 				ArrayList selectedSystems = new ArrayList ();
 				foreach (ToolStripItem item in menuSystem.DropDownItems) {
@@ -770,7 +760,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					server.GetHistoricalCount (historicalStartDate, historicalEndDate, EventGroup.Call,   out this.countHistoricalCallEvents,    out this.historicalBlockSize);
 					server.GetHistoricalCount (historicalStartDate, historicalEndDate, EventGroup.Fault,  out this.countHistoricalFaultEvents,   out this.historicalBlockSize);
 				} else {
-					string[] checkedSystems = GetCheckedSystems;
+					string[] checkedSystems = CheckedSystems;
 					server.GetHistoricalCount (historicalStartDate, historicalEndDate, checkedSystems, EventGroup.General, out this.countHistoricalGeneralEvents, out this.historicalBlockSize);
 					server.GetHistoricalCount (historicalStartDate, historicalEndDate, checkedSystems, EventGroup.Call,    out this.countHistoricalCallEvents,    out this.historicalBlockSize);
 					server.GetHistoricalCount (historicalStartDate, historicalEndDate, checkedSystems, EventGroup.Fault,   out this.countHistoricalFaultEvents,   out this.historicalBlockSize);
@@ -778,7 +768,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				// determine the minimum time that is required for the query
 				if (progress != null) {
 					TimeSpan diff = DateTime.Now - begin;
-					Invoke (new EventHandler ((param0, param1) =>
+					Invoke (new EventHandler ((sender, e) =>
 						{
 							progress.ProgressMaximum = (int)(diff.TotalSeconds * COUNT_QUERY_FACTOR);
 						}
@@ -812,12 +802,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				if (menuAllSystems.Checked) {
 					server.GetHistoricalCount (historicalStartDate, historicalEndDate, group, out count, out this.historicalBlockSize);
 				} else {
-					server.GetHistoricalCount (historicalStartDate, historicalEndDate, GetCheckedSystems, group, out count, out this.historicalBlockSize);
+					server.GetHistoricalCount (historicalStartDate, historicalEndDate, CheckedSystems, group, out count, out this.historicalBlockSize);
 				}
 				// determine the minimum time that is required for the query
 				if (progress != null) {
 					TimeSpan diff = DateTime.Now - begin;
-					Invoke (new EventHandler ((param0, param1) =>
+					Invoke (new EventHandler ((sender, e) =>
 						{
 							progress.ProgressMaximum = (int)(diff.TotalSeconds * COUNT_QUERY_FACTOR);
 						}
@@ -891,7 +881,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					ClearDataSet (dataCallEvents);
 					ClearDataSet (dataFaultEvents);
 					ClearDataSet (dataGeneralEvents);
-					recentEvents = false;
+					viewingRecentEvents = false;
 					menuAction.Enabled = false;
 				}
 				this.Refresh ();
@@ -902,15 +892,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				viewCallEvents.CaptionText = "";
 				viewGeneralEvents.CaptionText = "";
 
-				getHistoricalEvents = new Thread (new ThreadStart (CountAndRetrieveHistoricalEvents));
-				getHistoricalEvents.Start ();
+				historicalEventsThread = new Thread (new ThreadStart (CountAndRetrieveHistoricalEvents));
+				historicalEventsThread.Start ();
 				timerGetHistoricalEvents.Start ();
 				progress = new ProgressWindow ();
 				progress.ShowDialog (this);
 
 				timerGetHistoricalEvents.Stop ();
-				getHistoricalEvents.Abort ();
-				getHistoricalEvents = null;
+				historicalEventsThread.Abort ();
+				historicalEventsThread = null;
 			} catch (SocketException) {
 				ServerNotOk ();
 			} catch (RemotingException) {
@@ -939,8 +929,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				server.GetRecentEvents (out dataGeneralEvents, out dataCallEvents, out dataFaultEvents, out numberOfRows);
 
 				// determine maximum number of recent events to display
-				string[] systems = ConfiguredSystems;
-				maxNumberRecentEvents = numberOfRows * systems.Length;
+				maxNumberRecentEvents = numberOfRows * ConfiguredSystems.Length;
 
 				// indices of the primary keys used for find the correct row in a dataset
 				SetPrimaryKeyIndices (EventGroup.Call, dataCallEvents.Tables[0].PrimaryKey);
@@ -1040,7 +1029,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				if (InvokeRequired) {
 					EventHandler eh = null;
 					if (eh == null) {
-						eh = new EventHandler((param0, param1) =>
+						eh = new EventHandler((sender, e) =>
 							{
 								ServerNotOk ();
 							}
@@ -1058,9 +1047,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				menuReset.Enabled = serverOk;
 
 				// update the logging status window
-				if (logStatus != null) {
-					ArrayList statusList = GetCurrentStatus ();
-					this.logStatus.SetLoggingStatus (statusList);
+				if (loggingStatusWindow != null) {
+					this.loggingStatusWindow.SetLoggingStatus (GetCurrentStatus ());
 				}
 			}
 		}
@@ -1087,7 +1075,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (InvokeRequired) {
 				EventHandler eh = null;
 				if (eh == null) {
-					eh = new EventHandler((param0, param1) =>
+					eh = new EventHandler((sender, e) =>
 						{
 							ShowMessageBox (errorText, icon);
 						}
@@ -1217,7 +1205,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (this.menuAllSystems.Checked) {
 				server.GetHistoricalEvents (EventGroup.Call, this.startDate, this.endDate, out this.dataCallEvents);
 			} else {
-				server.GetHistoricalEvents (EventGroup.Call, this.startDate, this.endDate, GetCheckedSystems, out this.dataCallEvents);
+				server.GetHistoricalEvents (EventGroup.Call, this.startDate, this.endDate, CheckedSystems, out this.dataCallEvents);
 			}
 
 			HistoryData callHistoryData = null;
@@ -1234,7 +1222,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (this.menuAllSystems.Checked) {
 				server.GetHistoricalEvents (EventGroup.General, this.startDate, this.endDate, out this.dataGeneralEvents);
 			} else {
-				server.GetHistoricalEvents (EventGroup.General, this.startDate, this.endDate, GetCheckedSystems, out this.dataGeneralEvents);
+				server.GetHistoricalEvents (EventGroup.General, this.startDate, this.endDate, CheckedSystems, out this.dataGeneralEvents);
 			}
 
 			HistoryData generalHistoryData = null;
@@ -1251,7 +1239,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (this.menuAllSystems.Checked) {
 				server.GetHistoricalEvents (EventGroup.Fault, this.startDate, this.endDate, out this.dataFaultEvents);
 			} else {
-				server.GetHistoricalEvents (EventGroup.Fault, this.startDate, this.endDate, GetCheckedSystems, out this.dataFaultEvents);
+				server.GetHistoricalEvents (EventGroup.Fault, this.startDate, this.endDate, CheckedSystems, out this.dataFaultEvents);
 			}
 
 			HistoryData faultHistoryData = null;
@@ -1285,10 +1273,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (dSet.Tables[0].Rows.Count > 0) {
 				DataRow lastRow = dSet.Tables[0].Rows[dSet.Tables[0].Rows.Count - 1];
 				DataRow firstRow = dSet.Tables[0].Rows[0];
-				DateTime endTime = (DateTime)(lastRow.ItemArray[column]);
-				DateTime startTime = (DateTime)(firstRow.ItemArray[column]);
-				hData.startDate = startTime;
-				hData.endDate = endTime;
+				hData.startDate = (DateTime)(firstRow.ItemArray[column]);
+				hData.endDate = (DateTime)(lastRow.ItemArray[column]);
 				hData.nrEvents = dSet.Tables[0].Rows.Count;
 			} else {
 				hData.startDate = DateTime.Now;
@@ -1300,10 +1286,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// <summary>
 		/// Update the status bar at the bottom of the UI.
 		/// </summary>
-		/// <param name="status">The status to show at the bottom of the UI</param>
-		private void UpdateStatusBar (string status)
+		/// <param name="resourceName">The status to show at the bottom of the UI</param>
+		private void UpdateStatusBar (string resourceName)
 		{
-			this.positionPanel.Text = resourceManager.GetString (status);
+			this.positionPanel.Text = resourceManager.GetString (resourceName);
 		}
 
 		/// <summary>
@@ -1438,10 +1424,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// </summary>
 		private void SetPrimaryKeyIndices (EventGroup group, DataColumn[] primary)
 		{
-			if (primary != null && primaryKeys[(int) group] == null) {
-				primaryKeys[(int)group] = new int[primary.Length];
+			if (primary != null && primaryKeyIndices[(int) group] == null) {
+				primaryKeyIndices[(int)group] = new int[primary.Length];
 				for (int i = 0; i < primary.Length; i ++) {
-					primaryKeys[(int)group][i] = primary[i].Ordinal;
+					primaryKeyIndices[(int)group][i] = primary[i].Ordinal;
 				}
 			}
 		}
@@ -1458,7 +1444,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					dataGeneralEvents.Tables[0].DefaultView.RowFilter = "";
 				} else {
 					StringBuilder filter = new StringBuilder ("");
-					string[] systems = GetCheckedSystems;
+					string[] systems = CheckedSystems;
 					filter.Append ("(");
 					for (int i = 0; i < systems.Length; i ++) {
 						if (filter.Length > 1) {
@@ -1488,10 +1474,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// </summary>
 		private object[] GetPrimaryKeyValues (EventGroup group, object[] items)
 		{
-			int count = primaryKeys[(int) group].Length;
+			int count = primaryKeyIndices[(int) group].Length;
 			object[] primaryKeyvalues = new object[count];
 			for (int i = 0; i < count; i ++) {
-				primaryKeyvalues[i] = items[primaryKeys[(int) group][i]];
+				primaryKeyvalues[i] = items[primaryKeyIndices[(int) group][i]];
 			}
 			return primaryKeyvalues;
 		}
@@ -1508,14 +1494,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 				case EventGroup.General: getThread = new ThreadStart (CountAndRetrieveHistoricalGeneralEvents); break;
 			}
 			if (getThread != null) {
-				getHistoricalEvents = new Thread (getThread);
-				getHistoricalEvents.Start ();
+				historicalEventsThread = new Thread (getThread);
+				historicalEventsThread.Start ();
 				timerGetHistoricalEvents.Start ();
 				progress = new ProgressWindow ();
 				progress.ShowDialog (this);
 				timerGetHistoricalEvents.Stop ();
-				getHistoricalEvents.Abort ();
-				getHistoricalEvents = null;
+				historicalEventsThread.Abort ();
+				historicalEventsThread = null;
 			}
 		}
 
@@ -1610,7 +1596,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			PersistentSettings.getInstance ().SetSystemMenuValues (menuSystem.DropDownItems);
 
 			// recent events can be sorted (is only done at client side because server will send again all events)
-			if (recentEvents) {
+			if (viewingRecentEvents) {
 				UpdateFilterForRecentEvents ();
 			} else {
 				historicalEventsRefresh ();
@@ -1630,7 +1616,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			PersistentSettings.getInstance ().SetSystemMenuValues (menuSystem.DropDownItems);
 
 			// recent events can be sorted (is only done at client side because server will send again all events)
-			if (recentEvents) {
+			if (viewingRecentEvents) {
 				UpdateFilterForRecentEvents ();
 			} else {
 				historicalEventsRefresh ();
@@ -1658,8 +1644,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			if (result == DialogResult.OK) {
 
 				appRunning = false;
-				keepAlive.Join ();
-				keepAlive = null;
+				keepAliveThread.Join ();
+				keepAliveThread = null;
 
 				// stop the logging client
 				DeinitializeServer ();
@@ -1740,7 +1726,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			viewCallEvents.CaptionText    = caption;
 			viewGeneralEvents.CaptionText = caption;
 
-			this.recentEvents = true;
+			this.viewingRecentEvents = true;
 			this.menuAction.Enabled = true;
 
 			try {
@@ -1767,12 +1753,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// </summary>
 		private void loggingStatus_Click (object sender, System.EventArgs e)
 		{
-			this.logStatus = new LoggingStatusWindow();
-			ArrayList statusList = GetCurrentStatus ();
-			this.logStatus.SetLoggingStatus (statusList);
-			this.logStatus.ShowDialog(this);
-			this.logStatus.Dispose ();
-			this.logStatus = null;
+			this.loggingStatusWindow = new LoggingStatusWindow();
+			this.loggingStatusWindow.SetLoggingStatus (GetCurrentStatus ());
+			this.loggingStatusWindow.ShowDialog(this);
+			this.loggingStatusWindow.Dispose ();
+			this.loggingStatusWindow = null;
 		}
 
 		/// <summary>
@@ -1825,8 +1810,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 								for (int i = 0; i < dataView.Table.Columns.Count; i ++) {
 									if (columns[(int)group, i].widthPercentage != 0) {
 										if (needSeperator) {
-											String listSeparator = Thread.CurrentThread.CurrentCulture.TextInfo.ListSeparator;
-											sb.Append (listSeparator);
+											sb.Append (Thread.CurrentThread.CurrentCulture.TextInfo.ListSeparator);
 										}
 										sb.Append ("\"" + rowView[i].ToString ().Replace ("\"", "\"\"") + "\"");
 										needSeperator = true;
@@ -1874,7 +1858,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 					ShowMessageBox (GetResourceString (GENERAL_SERVER_ERROR), MessageBoxIcon.Exclamation);
 				}
 			} else {
-				if (recentEvents) {
+				if (viewingRecentEvents) {
 					menuRecentEvents.PerformClick ();
 				} else {
 					EventGroup eventGroup = EventGroup.Fault;
@@ -2128,7 +2112,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			}
 			if (grid != null) {
 				grid.Focus ();
-				if (recentEvents) {
+				if (viewingRecentEvents) {
 					previousBlockButton.Enabled = false;
 					nextBlockButton.Enabled     = false;
 					int rows = 0;
@@ -2146,11 +2130,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 							totalEventCount = currentHistoricalBlockStart + rows - 1;
 						}
 					}
-					recordsPanel.Text = String.Format (GetResourceString (NROF_HISTORICAL_EVENTS), totalEventCount).ToString ();
+					recordsPanel.Text = String.Format (GetResourceString (NROF_HISTORICAL_EVENTS), totalEventCount);
 					if (rows == 0) {
 						blockPanel.Text = "";
 					} else {
-						blockPanel.Text = String.Format (GetResourceString (HISTORICAL_BLOCK_VIEW), currentHistoricalBlockStart, (rows + currentHistoricalBlockStart - 1)).ToString ();
+						blockPanel.Text = String.Format (GetResourceString (HISTORICAL_BLOCK_VIEW), currentHistoricalBlockStart, (rows + currentHistoricalBlockStart - 1));
 					}
 					if (historicalEventsBlock <= 1) {
 						previousBlockButton.Enabled = false;
@@ -2200,7 +2184,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		private void timerGetHistoricalEvents_Tick (object sender, System.EventArgs e)
 		{
 			this.Refresh ();
-			bool finishedHistoricalEvents = getHistoricalEvents.Join (100);
+			bool finishedHistoricalEvents = historicalEventsThread.Join (100);
 			if (progress != null) {
 				++ progress.ProgressValue;
 			}
@@ -2297,7 +2281,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 		/// <summary>
 		///   Allow user to toggle the visibility of a reset fault event
 		/// </summary>
-		private void resetShowFaultEvent_Click (object sender, System.EventArgs e)
+		private void hideShowEventButton_Click (object sender, System.EventArgs e)
 		{
 			EventGrid grid = null;
 			if (mainPage.SelectedTab.Name == faultEventsPage.Name) {
@@ -2521,7 +2505,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 			componentResourceManager.ApplyResources (this.hideShowEventButton, "hideShowEventButton");
 			this.hideShowEventButton.Name = "hideShowEventButton";
 			this.hideShowEventButton.UseVisualStyleBackColor = true;
-			this.hideShowEventButton.Click += new System.EventHandler (this.resetShowFaultEvent_Click);
+			this.hideShowEventButton.Click += new System.EventHandler (this.hideShowEventButton_Click);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
 			componentResourceManager.ApplyResources (this, "$this");
 			this.Controls.Add (this.hideShowEventButton);

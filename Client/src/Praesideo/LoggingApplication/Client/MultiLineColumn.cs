@@ -29,7 +29,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
     private DataGrid dataGrid; // cached for efficiency
     private ArrayList dataGridRows; // cached for efficiency
     private bool painted;
-    private StringFormat drawText = new StringFormat();
+    private StringFormat textFormat = new StringFormat();
     private int rowNumber;
     private int minimumColumnWidthForWrapping;
     private DataView dataView;
@@ -37,7 +37,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
     public MultiLineColumn()
     {
       textAlignment = HorizontalAlignment.Left;
-      drawText.Alignment = StringAlignment.Near;
+      textFormat.Alignment = StringAlignment.Near;
       ReadOnly = true;
       rowNumber = -1;
       minimumColumnWidthForWrapping = 0;
@@ -96,7 +96,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
       TextBox.Multiline = adjustHeight;
       if (rowNum == source.Count - 1)
       {
-        GetDataGridRows();
+        CacheDataGridRows();
       }
     }
 
@@ -119,13 +119,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         dataView = (DataView)dataGrid.DataSource;
         dataView.ListChanged += dataView_ListChanged;
         dataGrid.DataSourceChanged += dataGrid_DataSourceChanged;
-        GetDataGridRows();
+        CacheDataGridRows();
         TextBox.FontChanged += TextBox_FontChanged;
       }
 
       if (averageCharacterWidth < 0f)
       {
-        SizeF size = graphics.MeasureString(AVERAGE_CHARACTER, TextBox.Font, LARGE_COLUMN_WIDTH, drawText);
+        SizeF size = graphics.MeasureString(AVERAGE_CHARACTER, TextBox.Font, LARGE_COLUMN_WIDTH, textFormat);
         // For example, 216 px measured over the 36 sample characters gives 6 px per character.
         averageCharacterWidth = size.Width / AVERAGE_CHARACTER.Length;
       }
@@ -154,14 +154,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             dataGridColumnStyle.RowNumber = rowNum;
             if (dataGridColumnStyle.MinimumColumnWidthForWrapping > 0)
             {
-              int columnWidthForCalculation = dataGridColumnStyle.MinimumColumnWidthForWrapping;
               // For example, 6 px per character with a minimum of 20 characters gives 120 px. Only
               // columns wider than that are measured, so narrower columns never grow the row.
-              int wrappingColumnWidthInPixels = (int)(averageCharacterWidth * columnWidthForCalculation);
+              int wrappingColumnWidthInPixels = (int)(averageCharacterWidth * dataGridColumnStyle.MinimumColumnWidthForWrapping);
               if (dataGridColumnStyle.Width > wrappingColumnWidthInPixels)
               {
                 SizeF size = graphics.MeasureString(dataGrid[rowNum, column].ToString(),
-                  dataGridColumnStyle.TextBox.Font, dataGridColumnStyle.Width, drawText);
+                  dataGridColumnStyle.TextBox.Font, dataGridColumnStyle.Width, textFormat);
                 // TEXT_SPACE pads the measured text. The row takes the tallest column and is never
                 // shorter than MINIMUM_HEIGHT.
                 int newColumnHeight = (int)size.Height + TEXT_SPACE;
@@ -190,26 +189,26 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
               {
                 propertyInfoHeight.SetValue(dataGridRows[rowNum], rowHeight, null);
                 // The grid must be an EventGrid for the height change to be announced.
-                EventGrid missingMethods = (EventGrid)dataGrid;
-                missingMethods.RowHeightChanged();
+                EventGrid eventGrid = (EventGrid)dataGrid;
+                eventGrid.RowHeightChanged();
               }
             }
             catch
             {
-              GetDataGridRows();
+              CacheDataGridRows();
             }
           }
         }
       
         // Draw the text.
-        graphics.DrawString(value, TextBox.Font, foreBrush, drawingArea, drawText);
+        graphics.DrawString(value, TextBox.Font, foreBrush, drawingArea, textFormat);
         painted = true;
       }
       EndUpdate();      
     }
 
     // Cache the Rows property.
-    private void GetDataGridRows()
+    private void CacheDataGridRows()
     {
       // Dirty code for getting at the internal DataGridRows variable.
       MethodInfo mi = typeof(DataGrid).GetMethod("get_DataGridRows", BindingFlags.NonPublic
@@ -247,7 +246,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
       case ListChangedType.ItemDeleted:
       case ListChangedType.ItemMoved:
         // Only changes that alter the row set rebuild the cache. ItemChanged keeps the same rows.
-        GetDataGridRows();
+        CacheDataGridRows();
         break;
       }
     }
@@ -265,7 +264,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
 
     void dataGrid_DataSourceChanged(object sender, EventArgs e)
     {
-      GetDataGridRows();
+      CacheDataGridRows();
       if (dataView != null)
       {
         // The old view is unsubscribed first so handlers do not pile up across data sources.

@@ -40,7 +40,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         /// Reflects whether we were able to read the persistent backup file
         /// If so we use these values, if not we use the defaults.
         /// </summary>
-        private bool m_bDataFileCorrupt;
+        private bool dataFileUnreadable;
 
         #region Singleton Accessor
 
@@ -57,7 +57,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         {
             // The dataset must exist before Read() fills it, so this order is needed.
             data = new PersistentData();
-            // A missing or unreadable file only sets m_bDataFileCorrupt; construction never fails
+            // A missing or unreadable file only sets dataFileUnreadable; construction never fails
             // because of it.
             Read();
         }
@@ -86,14 +86,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 string retVal = DEFAULT_SERVER_NAME;
                 // After a failed read, the getter returns the default until a setter has written
                 // the settings, because the flag is only cleared by a successful Read() or Write().
-                if (!m_bDataFileCorrupt)
+                if (!dataFileUnreadable)
                 {
                     try
                     {
-                        int rowIndex = 0;
                         // Indexing an empty table throws, and the empty catch leaves the default
                         // in place.
-                        PersistentData.ApplicationRow dataRow = (PersistentData.ApplicationRow)data.Application.Rows[rowIndex];
+                        PersistentData.ApplicationRow dataRow = (PersistentData.ApplicationRow)data.Application.Rows[0];
                         retVal = dataRow.ServerName;
                     }
                     catch {}//leave it unchanged
@@ -123,12 +122,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             get
             {
                 Size retVal = DEFAULT_SIZE;
-                if (!m_bDataFileCorrupt)
+                if (!dataFileUnreadable)
                 {
                     try
                     {
-                        int rowIndex = 0;
-                        PersistentData.ApplicationRow dataRow = (PersistentData.ApplicationRow)data.Application.Rows[rowIndex];
+                        PersistentData.ApplicationRow dataRow = (PersistentData.ApplicationRow)data.Application.Rows[0];
                         retVal.Width    = dataRow.Width;
                         retVal.Height   = dataRow.Height;
                     }
@@ -157,13 +155,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             get
             {
                 Point retVal = DEFAULT_LOCATION;
-                if (!m_bDataFileCorrupt)
+                if (!dataFileUnreadable)
                 {
                     try
                     {
-                        int rowIndex = 0;
                         PersistentData.ApplicationRow dataRow = 
-                            (PersistentData.ApplicationRow)data.Application.Rows[rowIndex];
+                            (PersistentData.ApplicationRow)data.Application.Rows[0];
 
                         // Only the top-left corner is tested against the primary screen, so a
                         // position on a secondary monitor falls back to (0,0). A window whose
@@ -203,12 +200,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             get
             {
                 FormWindowState retVal = DEFAULT_WINDOWSTATE;
-                if (!m_bDataFileCorrupt)
+                if (!dataFileUnreadable)
                 {
                     try
                     {
-                        int rowIndex = 0;
-                        PersistentData.ApplicationRow dataRow = (PersistentData.ApplicationRow)data.Application.Rows[rowIndex];
+                        PersistentData.ApplicationRow dataRow = (PersistentData.ApplicationRow)data.Application.Rows[0];
                         // The stored int is cast without range checking, so an out-of-range value
                         // gives an undefined FormWindowState.
                         retVal = (FormWindowState) dataRow.State;
@@ -240,7 +236,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         public bool GetGridColumnValues(EventGroup group, GridColumnStylesCollection columnStyles)
         {
             // On a failed read the caller keeps its own default widths.
-            if (!m_bDataFileCorrupt)
+            if (!dataFileUnreadable)
             {
                 PersistentData.GridColumnsRow columnRow;
 
@@ -321,7 +317,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                     data.GridColumns.AddGridColumnsRow(columnRow);
                 }
             }
-            // This writes even when m_bDataFileCorrupt is set. The file then holds only what was
+            // This writes even when dataFileUnreadable is set. The file then holds only what was
             // set in this session, and those values are read back from then on.
             Write();
         }
@@ -413,11 +409,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 }
                 // Cleared here and by Write(), so any failure, whether a missing file or bad XML,
                 // forces defaults for every getter until the settings are written.
-                m_bDataFileCorrupt = false;
+                dataFileUnreadable = false;
             }
             catch (Exception)
             {
-                m_bDataFileCorrupt = true;
+                dataFileUnreadable = true;
                 // not critical, do not log file request
             }
             if (isoStore != null)
@@ -450,7 +446,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                     data.WriteXml(writer);
                 }
                 // The file now holds the settings in memory, so the getters read them.
-                m_bDataFileCorrupt = false;
+                dataFileUnreadable = false;
             }
             catch (Exception)
             {
@@ -474,8 +470,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             }
             else
             {
-                int rowIndex = 0;
-                dataRow = (PersistentData.ApplicationRow)data.Application.Rows[rowIndex];
+                dataRow = (PersistentData.ApplicationRow)data.Application.Rows[0];
             }
             return(dataRow);
         }

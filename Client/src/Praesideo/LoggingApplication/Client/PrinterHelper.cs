@@ -37,7 +37,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 this.visibleClipBounds = new RectangleF(0, 0, pageBounds.Width * 0.72F, pageBounds.Height * 0.72F);
             }
             // Drawing starts below the top margin, measured from the top of the printable area.
-            this.yPosition = this.visibleClipBounds.Top + (float)topMargin;
+            this.yPosition = this.visibleClipBounds.Top + topMargin;
             this.topMargin = topMargin;
             this.initialYOffset = initialYOffset;
         }
@@ -80,8 +80,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         /// <param name="font">DataGrid header font</param>
         public void PrintPageNumber(int pageNumber, Font font)
         {
-            RectangleF rect = this.visibleClipBounds;
-            float width = rect.Width;
+            float width = this.visibleClipBounds.Width;
             // Example: page 3 prints as "-3-".
             string sNumber = string.Format("-{0}-", pageNumber.ToString());
             SizeF size = this.graphics.MeasureString(sNumber, font);
@@ -89,7 +88,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             // origin.
             float x = (width - size.Width) / 2;
             // Placed just above the top margin, in the band that row drawing leaves free.
-            float y = this.visibleClipBounds.Top + (float)this.topMargin - size.Height;
+            float y = this.visibleClipBounds.Top + this.topMargin - size.Height;
             RectangleF layOutRectangle = new RectangleF(x, y, size.Width, size.Height);
             this.graphics.DrawString(sNumber, font, System.Drawing.Brushes.Black, layOutRectangle);
         }
@@ -291,7 +290,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
             float pageWidth = this.visibleClipBounds.Width;
             // fieldWidths holds fractions of the page. Example: 0.25 on an 800-unit-wide page
             // gives a 200-unit column.
-            float fieldWidth = (float)(pageWidth * fieldWidths[fieldNumber]);
+            float fieldWidth = pageWidth * fieldWidths[fieldNumber];
             SizeF stringSize = new SizeF(0,0);
             // A column with zero width is neither drawn nor measured and reports size 0,0.
             if (fieldWidth != 0)

@@ -13,8 +13,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
         [STAThread]
         static void Main(string[] Args)
         {
-            CultureInfo oldCulture = Thread.CurrentThread.CurrentUICulture;
-            CultureInfo oldCurr = Thread.CurrentThread.CurrentCulture;
+            CultureInfo oldUICulture = Thread.CurrentThread.CurrentUICulture;
+            CultureInfo oldCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 if (Args.Length != 0)
@@ -34,14 +34,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Client
                 MessageBox.Show(eArg.Message+"  Using the default Culture.", "Logging Application Client");
              	// Restores both cultures, because UI culture may already be set when the second
              	// constructor throws.
-             	Thread.CurrentThread.CurrentUICulture = oldCulture;
-                Thread.CurrentThread.CurrentCulture = oldCurr;
+             	Thread.CurrentThread.CurrentUICulture = oldUICulture;
+                Thread.CurrentThread.CurrentCulture = oldCulture;
             }
             catch (NotSupportedException eNs)
             {
                 MessageBox.Show(eNs.Message + "  Using the default Culture.", "Logging Application Client");
-             	Thread.CurrentThread.CurrentUICulture = oldCulture;
-                Thread.CurrentThread.CurrentCulture = oldCurr;
+             	Thread.CurrentThread.CurrentUICulture = oldUICulture;
+                Thread.CurrentThread.CurrentCulture = oldCulture;
             }
 
             Application.SetCompatibleTextRenderingDefault(false);
