@@ -34,8 +34,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
 			if (loggingAppUserName.Equals(LoggingApplicationDatabase.getInstance().getSecurity().GetUserName(UserType.LoggingServer)))
 			{
-				string HashPassword = LoggingApplicationDatabase.getInstance().getSecurity().HashPassword(UserType.LoggingServer, loggingAppPassword);
-				if (HashPassword.Equals(LoggingApplicationDatabase.getInstance().getSecurity().GetPasswordHash(UserType.LoggingServer)))
+				string passwordHash = LoggingApplicationDatabase.getInstance().getSecurity().HashPassword(UserType.LoggingServer, loggingAppPassword);
+				if (passwordHash.Equals(LoggingApplicationDatabase.getInstance().getSecurity().GetPasswordHash(UserType.LoggingServer)))
 				{
 					userVerified = true;
 					this.DialogResult = DialogResult.OK;

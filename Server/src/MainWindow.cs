@@ -44,14 +44,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             InitializeComponent();
 
             String version = "";
-            String productKey = Application.ProductVersion;
-
-            String[] productVersion = productKey.Split('.');
+            String[] versionParts = Application.ProductVersion.Split('.');
 
             // Only a four-part version is reformatted. Any other shape is shown unchanged.
-            if (productVersion.Length == 4)
+            if (versionParts.Length == 4)
             {
-                version = String.Format("{0:D1}.{1:D2}.{2:D4}", Int16.Parse(productVersion[0]), Int16.Parse(productVersion[1]), Int16.Parse(productVersion[2]));
+                version = String.Format("{0:D1}.{1:D2}.{2:D4}", Int16.Parse(versionParts[0]), Int16.Parse(versionParts[1]), Int16.Parse(versionParts[2]));
             }
             else
             {

@@ -286,52 +286,52 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 dataConnections = LoggingApplicationDatabase.getInstance().Connections;
                 
                 // Bind the dataset connections with the data grid connections
-                string connections = dataConnections.DataSetName;
-                viewConnections.SetDataBinding(dataConnections, connections);
+                string tableName = dataConnections.DataSetName;
+                viewConnections.SetDataBinding(dataConnections, tableName);
 
                 // Set the default value of columns
-                dataConnections.Tables[connections].Columns[0].DefaultValue = true;
+                dataConnections.Tables[tableName].Columns[(int)ConnectionsAccess.ConnectionColumns.Enabled].DefaultValue = true;
                 // Column order is fixed: 0 Enabled (bool), 1 system name, 2 system name or IP
                 // address. New grid rows start with these values, and ColumnChanged replaces them
                 // when they are not unique.
-                dataConnections.Tables[connections].Columns[1].DefaultValue = "System..";
-                dataConnections.Tables[connections].Columns[2].DefaultValue = "localhost";
+                dataConnections.Tables[tableName].Columns[(int)ConnectionsAccess.ConnectionColumns.SystemName].DefaultValue = "System..";
+                dataConnections.Tables[tableName].Columns[(int)ConnectionsAccess.ConnectionColumns.SystemNameOrIpAddress].DefaultValue = "localhost";
         
                 // Add event handlers after the datagrid is properly binded
-                dataConnections.Tables[connections].ColumnChanged += new DataColumnChangeEventHandler(OptionsWindow_ColumnChanged);
-                dataConnections.Tables[connections].ColumnChanging += new DataColumnChangeEventHandler(OptionsWindow_ColumnChanging);
-                dataConnections.Tables[connections].RowDeleted += new DataRowChangeEventHandler(OptionsWindow_RowDeleted);
+                dataConnections.Tables[tableName].ColumnChanged += new DataColumnChangeEventHandler(OptionsWindow_ColumnChanged);
+                dataConnections.Tables[tableName].ColumnChanging += new DataColumnChangeEventHandler(OptionsWindow_ColumnChanging);
+                dataConnections.Tables[tableName].RowDeleted += new DataRowChangeEventHandler(OptionsWindow_RowDeleted);
                 // Define a table style and set dataset table name as table mapping 
                 DataGridTableStyle connectionsStyle = new DataGridTableStyle();
                 // MappingName must equal the table name for the grid to use this style. Adding the
                 // style to the bound grid fills GridColumnStyles from the table columns, which the
                 // loop and the casts below rely on.
-                connectionsStyle.MappingName = connections;
+                connectionsStyle.MappingName = tableName;
                 viewConnections.TableStyles.Add(connectionsStyle);
             
                 // Set the column width; the order of the array corresponds to the column order
                 int[] columnWidth = {75,212,212};
 
                 // columnWidth needs one entry per generated column style, three here.
-                for (int index = 0; index < viewConnections.TableStyles[connections].GridColumnStyles.Count; index++)
+                for (int index = 0; index < viewConnections.TableStyles[tableName].GridColumnStyles.Count; index++)
                 {
-                    DataGridColumnStyle columnStyle = viewConnections.TableStyles[connections].GridColumnStyles[index];
+                    DataGridColumnStyle columnStyle = viewConnections.TableStyles[tableName].GridColumnStyles[index];
                     columnStyle.Width = columnWidth[index];
                 }
             
                 // Configure columns header, maximum length and enable nullable property
-                DataGridBoolColumn enabledColumnStyle = (DataGridBoolColumn)(viewConnections.TableStyles[connections].GridColumnStyles[0]);
+                DataGridBoolColumn enabledColumnStyle = (DataGridBoolColumn)(viewConnections.TableStyles[tableName].GridColumnStyles[(int)ConnectionsAccess.ConnectionColumns.Enabled]);
                 // With AllowNull false, the check box only toggles between true and false, with no
                 // null state.
                 enabledColumnStyle.AllowNull = false;
                 enabledColumnStyle.HeaderText = ServerApplication.getInstance().GetResourceString(ENABLED);
     
-                DataGridTextBoxColumn systemNameColumnStyle = (DataGridTextBoxColumn)(viewConnections.TableStyles[connections].GridColumnStyles[1]);
+                DataGridTextBoxColumn systemNameColumnStyle = (DataGridTextBoxColumn)(viewConnections.TableStyles[tableName].GridColumnStyles[(int)ConnectionsAccess.ConnectionColumns.SystemName]);
                 // Limits typing in the grid cell to 16 characters, or 32 for the address column.
                 systemNameColumnStyle.TextBox.MaxLength = SYSTEM_NAME_MAX_LENGTH;
                 systemNameColumnStyle.HeaderText = ServerApplication.getInstance().GetResourceString(SYSTEM_NAME);
             
-                DataGridTextBoxColumn systemIPColumnStyle = (DataGridTextBoxColumn)(viewConnections.TableStyles[connections].GridColumnStyles[2]);
+                DataGridTextBoxColumn systemIPColumnStyle = (DataGridTextBoxColumn)(viewConnections.TableStyles[tableName].GridColumnStyles[(int)ConnectionsAccess.ConnectionColumns.SystemNameOrIpAddress]);
                 systemIPColumnStyle.TextBox.MaxLength = SYSTEM_NAME_OR_IP_ADDRESS_MAX_LENGTH;
                 systemIPColumnStyle.HeaderText = ServerApplication.getInstance().GetResourceString(SYSTEM_NAME_OR_IP_ADDRESS);
 
@@ -604,15 +604,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// <returns><b>true</b> if column value is unique.</returns>
         private bool IsConnectionsValueUnique(DataRow currentRow, int columnIndex, object columnValue)
         {
-            string connections = dataConnections.DataSetName;
+            string tableName = dataConnections.DataSetName;
             bool unique = true;
 
-            foreach (DataRow iterator in dataConnections.Tables[connections].Rows)
+            foreach (DataRow row in dataConnections.Tables[tableName].Rows)
             {
                 // Object.Equals on the cell values compares strings ordinally and
                 // case-sensitively, so "Host" and "host" count as different. currentRow itself is
                 // skipped, so a row never clashes with its own value.
-                if (!iterator.Equals(currentRow) && iterator[columnIndex].Equals(columnValue))
+                if (!row.Equals(currentRow) && row[columnIndex].Equals(columnValue))
                 {
                     unique = false;
                     break;
@@ -629,17 +629,17 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// <returns>The default value.</returns>
         private object GetConnectionsUniqueValue(int columnIndex)
         {
-            string connections = dataConnections.DataSetName;
+            string tableName = dataConnections.DataSetName;
 
             // Get all column values
             ArrayList usedValues = new ArrayList();
-            foreach (DataRow iterator in dataConnections.Tables[connections].Rows)
+            foreach (DataRow row in dataConnections.Tables[tableName].Rows)
             {
-                usedValues.Add(iterator[columnIndex]);
+                usedValues.Add(row[columnIndex]);
             }
 
             // Create a new column value that is unique and not empty
-            DataGridColumnStyle columnStyle = viewConnections.TableStyles[connections].GridColumnStyles[columnIndex];
+            DataGridColumnStyle columnStyle = viewConnections.TableStyles[tableName].GridColumnStyles[columnIndex];
             bool unique = false;
             int index = 1;
             object uniqueValue = null;
@@ -814,16 +814,16 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 // get the connections list
                 string[] connections = LoggingApplicationDatabase.getInstance().ConnectionsSystemNames;
 
-                int newEvent = MAX_RECENT_EVENTS;
+                int maxEvents = MAX_RECENT_EVENTS;
 
                 if (connections.Length > 0)
                 {
                     // Integer division: 10000 over 3 connections gives 3333. With no connections
                     // the full 10000 applies, which also avoids dividing by zero.
-                    newEvent = MAX_RECENT_EVENTS / connections.Length;
+                    maxEvents = MAX_RECENT_EVENTS / connections.Length;
                 }
 
-                return newEvent;
+                return maxEvents;
             }
         }
 
@@ -878,7 +878,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     if (e.Row.RowState == DataRowState.Detached)
                     {
                         // Check unique value for system name
-                        int fieldIndex = 1;
+                        int fieldIndex = (int)ConnectionsAccess.ConnectionColumns.SystemName;
 
                         // The untouched columns of a new row still hold the defaults "System.."
                         // and "localhost", which clash once a second row is added. Assigning a
@@ -891,7 +891,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                         }
 
                         // Check unique value for IP address
-                        fieldIndex = 2;
+                        fieldIndex = (int)ConnectionsAccess.ConnectionColumns.SystemNameOrIpAddress;
 
                         if (!IsConnectionsValueUnique(e.Row, fieldIndex, e.Row[fieldIndex]))
                         {
@@ -924,7 +924,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             if (m_updateHandlersEnabled)
             {
-                string connections = dataConnections.DataSetName;
+                string tableName = dataConnections.DataSetName;
 
                 // Save old value column
                 object old = e.Row[e.Column];
@@ -935,18 +935,18 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 // Columns are matched through the grid style's MappingName, which is the table
                 // column name. Only style indexes 1 (system name) and 2 (name or address) are
                 // checked.
-                if (e.Column.ColumnName.Equals(viewConnections.TableStyles[connections].GridColumnStyles[1].MappingName))
+                if (e.Column.ColumnName.Equals(viewConnections.TableStyles[tableName].GridColumnStyles[(int)ConnectionsAccess.ConnectionColumns.SystemName].MappingName))
                 {
-                    columnIndex = 1;
+                    columnIndex = (int)ConnectionsAccess.ConnectionColumns.SystemName;
                 }
-                else if (e.Column.ColumnName.Equals(viewConnections.TableStyles[connections].GridColumnStyles[2].MappingName))
+                else if (e.Column.ColumnName.Equals(viewConnections.TableStyles[tableName].GridColumnStyles[(int)ConnectionsAccess.ConnectionColumns.SystemNameOrIpAddress].MappingName))
                 {
-                    columnIndex = 2;
+                    columnIndex = (int)ConnectionsAccess.ConnectionColumns.SystemNameOrIpAddress;
                 }
 
                 if (columnIndex != int.MinValue)
                 {
-                    DataGridColumnStyle columnStyle = viewConnections.TableStyles[connections].GridColumnStyles[columnIndex];
+                    DataGridColumnStyle columnStyle = viewConnections.TableStyles[tableName].GridColumnStyles[columnIndex];
 
                     // An empty name or address is never stored; the old value is put back as the
                     // proposed value.
@@ -1344,9 +1344,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 // before Start. ShowFolderBrowser then finds InvokeRequired true on this thread
                 // and runs the dialog on the window thread. This thread stays blocked in Invoke
                 // until the dialog closes.
-                Thread ShowFolderBrowseThread = new Thread(ShowFolderBrowser);
-                ShowFolderBrowseThread.SetApartmentState(ApartmentState.STA);
-                ShowFolderBrowseThread.Start();
+                Thread folderBrowserThread = new Thread(ShowFolderBrowser);
+                folderBrowserThread.SetApartmentState(ApartmentState.STA);
+                folderBrowserThread.Start();
             }
         }
 

@@ -20,8 +20,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         [STAThread]
         static void Main(string[] args)
         {
-            CultureInfo ci = Thread.CurrentThread.CurrentUICulture;
-            CultureInfo cic = Thread.CurrentThread.CurrentCulture;
+            CultureInfo originalUICulture = Thread.CurrentThread.CurrentUICulture;
+            CultureInfo originalCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 if (args.Length > 0)
@@ -36,14 +36,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             catch (ArgumentException ae)
             {
                 MessageBox.Show(ae.Message + "  " + "Using the default culture.", "Logging Application Server");
-                Thread.CurrentThread.CurrentUICulture = ci;
-                Thread.CurrentThread.CurrentCulture = cic;
+                Thread.CurrentThread.CurrentUICulture = originalUICulture;
+                Thread.CurrentThread.CurrentCulture = originalCulture;
             }
             catch (NotSupportedException nse)
             {
                 MessageBox.Show(nse.Message + "  " + "Using the default culture.", "Logging Application Server");
-                Thread.CurrentThread.CurrentUICulture = ci;
-                Thread.CurrentThread.CurrentCulture = cic;
+                Thread.CurrentThread.CurrentUICulture = originalUICulture;
+                Thread.CurrentThread.CurrentCulture = originalCulture;
             }
 
             // This section of code tests to see if the Logging Display Server is already active.

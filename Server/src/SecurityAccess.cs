@@ -115,8 +115,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 }
                 else
                 {
-                    string pass = GetPassword(userType);
-                    retValue = HashPassword(userType, pass);
+                    retValue = HashPassword(userType, GetPassword(userType));
                 }
                 return retValue;
             }
@@ -133,19 +132,19 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 string retValue = String.Empty;
                 if (userType == UserType.NetworkController)
                 {
-                    string tempPassword = (string)dataSet.Tables[tableName].Rows[(int)userType].ItemArray[(int)SecurityColumns.Password];
-                    byte[] temp = new byte[tempPassword.Length];
-                    byte[] pass = new byte[temp.Length / 2];
-                    char[] passChar = tempPassword.ToCharArray();
+                    string storedPassword = (string)dataSet.Tables[tableName].Rows[(int)userType].ItemArray[(int)SecurityColumns.Password];
+                    byte[] storedBytes = new byte[storedPassword.Length];
+                    byte[] pass = new byte[storedBytes.Length / 2];
+                    char[] passChar = storedPassword.ToCharArray();
                     for (int i = 0; i < passChar.Length; i++)
                     {
-                        temp[i] = (byte)passChar[i];
+                        storedBytes[i] = (byte)passChar[i];
                     }
-                    for (int i = 0; i < temp.Length; i++)
+                    for (int i = 0; i < storedBytes.Length; i++)
                     {
                         if (i % 2 == 0)
                         {
-                            pass[i / 2] = (byte)((temp[i] + i / 2) / 2);
+                            pass[i / 2] = (byte)((storedBytes[i] + i / 2) / 2);
                         }
                     }
                     retValue = "";

@@ -348,9 +348,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 cultureInfo = this.mainWindow.MainCulture;
             }
 
-            string result = this.resourceManager.GetString(resource, cultureInfo);
-
-            return result;
+            return this.resourceManager.GetString(resource, cultureInfo);
         }
 
         /// <summary>
@@ -529,10 +527,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // Initialize ends in Application.Run, which blocks until Exit is called. It runs on a
             // thread of its own, so that OnStart returns to the service manager.
             base.OnStart(args);
-            Thread initialize = new Thread(new ThreadStart(Initialize));
-            initialize.SetApartmentState(ApartmentState.STA);
-            initialize.IsBackground = true;
-            initialize.Start();
+            Thread initializeThread = new Thread(new ThreadStart(Initialize));
+            initializeThread.SetApartmentState(ApartmentState.STA);
+            initializeThread.IsBackground = true;
+            initializeThread.Start();
         }
 
         protected override void OnStop()
@@ -826,16 +824,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             if (mainWindow.InvokeRequired)
             {
                 // We are running on a different thread
-                LoggingStatusEventHandler d = new LoggingStatusEventHandler(mainWindow.SetLoggingStatus);
                 // BeginInvoke does not wait, so the handler can release its lock without blocking
                 // on the UI thread.
-                mainWindow.BeginInvoke(d, new object[] { this, statusText, statusIcon });
+                mainWindow.BeginInvoke(new LoggingStatusEventHandler(mainWindow.SetLoggingStatus), new object[] { this, statusText, statusIcon });
 
                 // Set convert database button; using another delegate, when update again fails we need to clear the statement
                 if ((status & Status.DatabaseVersionNotCompatible) == Status.DatabaseVersionNotCompatible)
                 {
-                    EnableConvertDatabase ecd = new EnableConvertDatabase(mainWindow.SetConvertDatabaseEnabled);
-                    mainWindow.BeginInvoke(ecd, new object[] { this, true });
+                    mainWindow.BeginInvoke(new EnableConvertDatabase(mainWindow.SetConvertDatabaseEnabled), new object[] { this, true });
                 }
             }
             else
@@ -935,16 +931,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 m_openInterface = new PRAESIDEOOPENINTERFACECOMSERVERLib.PraesideoOpenInterfaceClass();
                 string apiVersion = m_openInterface.getVersion();
 
-                Version winVersion = new Version(Application.ProductVersion);
-                string zzAssemblyVersion = "";
-                zzAssemblyVersion = winVersion.Major + "." + winVersion.Minor.ToString("d2") + "." + winVersion.Build.ToString();
+                Version productVersion = new Version(Application.ProductVersion);
+                string assemblyVersion = productVersion.Major + "." + productVersion.Minor.ToString("d2") + "." + productVersion.Build.ToString();
 
                 // if different versions, prompt user and exit
-                if (!apiVersion.Equals(zzAssemblyVersion))
+                if (!apiVersion.Equals(assemblyVersion))
                 {
                     // Prompt user that the version numbers don't match and exit
                     MessageBox.Show(null,
-                        string.Format(getInstance().GetResourceString(INCORRECT_OPEN_INTERFACE_VERSION), apiVersion, zzAssemblyVersion),
+                        string.Format(getInstance().GetResourceString(INCORRECT_OPEN_INTERFACE_VERSION), apiVersion, assemblyVersion),
                         Application.ProductVersion,
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
