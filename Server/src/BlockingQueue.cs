@@ -93,7 +93,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             // -1 is the infinite timeout for Monitor.Wait, so this call only returns once an item
             // arrives or the queue is closed.
-            return Dequeue(-1);
+            return Dequeue(Timeout.Infinite);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // Monitor.Wait accepts only -1 (infinite) or a non-negative value, so any other
             // negative becomes 0, an immediate check. Large spans are capped: 30 days is
             // 2,592,000,000 ms and becomes 2,147,483,647 ms.
-            if (milliseconds < -1)
+            if (milliseconds < Timeout.Infinite)
                 milliseconds = 0;
             if (milliseconds > int.MaxValue)
                 milliseconds = int.MaxValue;

@@ -117,8 +117,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		{
 			// append the data source to the connection string for the
 			// provided data source
-			StringBuilder modifiedConnectionString = new StringBuilder(String.Format("{0}Data Source={1}", connection.ConnectionString, dataSource));
-			connection.ConnectionString = modifiedConnectionString.ToString();
+			connection.ConnectionString = String.Format("{0}Data Source={1}", connection.ConnectionString, dataSource);
 
 			// create the column mappings for the table in the database
 			DataColumnMapping[] mappings = new DataColumnMapping[columns.Length];
@@ -139,36 +138,36 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			//
 			// initialize the data adapter commands
 			//
-			StringBuilder sqlColumnText;
+			StringBuilder sqlText;
 
             // build the select command
-            sqlColumnText = new StringBuilder("SELECT ");
-            sqlColumnText.Append(SELECT_TOP);
+            sqlText = new StringBuilder("SELECT ");
+            sqlText.Append(SELECT_TOP);
 			for (columnsIndex = 0; columnsIndex < (columns.Length); columnsIndex++)
 			{
-				sqlColumnText.Append(String.Format("[{0}]", columns[columnsIndex].Name));
+				sqlText.Append(String.Format("[{0}]", columns[columnsIndex].Name));
 				if (columnsIndex < (columns.Length - 1))
 				{
-					sqlColumnText.Append(", ");
+					sqlText.Append(", ");
 				}
 			}
 
-			sqlColumnText.Append(String.Format(" FROM [{0}]", tableName));
-			selectCommand.CommandText = sqlColumnText.ToString();
+			sqlText.Append(String.Format(" FROM [{0}]", tableName));
+			selectCommand.CommandText = sqlText.ToString();
 
 			// build the insert command
 			StringBuilder valuesAppender = new StringBuilder("");
 
-			sqlColumnText = new StringBuilder(String.Format("INSERT INTO [{0}] (", tableName));
+			sqlText = new StringBuilder(String.Format("INSERT INTO [{0}] (", tableName));
 			for (columnsIndex = 0; columnsIndex < (columns.Length); columnsIndex++)
 			{
-				sqlColumnText.Append(String.Format("[{0}]", columns[columnsIndex].Name));
+				sqlText.Append(String.Format("[{0}]", columns[columnsIndex].Name));
 				// The placeholders are positional, so the parameters are added in the same order
 				// as the columns in the statement.
 				valuesAppender.Append("?");
 				if (columnsIndex < (columns.Length - 1))
 				{
-					sqlColumnText.Append(", ");
+					sqlText.Append(", ");
 					valuesAppender.Append(", ");
 				}
 
@@ -176,8 +175,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 				insertCommand.Parameters.Add(new OleDbParameter(columns[columnsIndex].Name, columns[columnsIndex].Type, columns[columnsIndex].Size, columns[columnsIndex].Name));
 			}
 
-			sqlColumnText.Append(String.Format(") VALUES ({0})", valuesAppender));
-			insertCommand.CommandText = sqlColumnText.ToString();
+			sqlText.Append(String.Format(") VALUES ({0})", valuesAppender));
+			insertCommand.CommandText = sqlText.ToString();
 
 			// build the compound primary key
 			int numberOfPrimaryKeys = 0;
@@ -195,10 +194,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			StringBuilder whereClause = new StringBuilder(" WHERE ");
 
 			// build the update command
-			sqlColumnText = new StringBuilder(String.Format("UPDATE [{0}] SET ", tableName));
+			sqlText = new StringBuilder(String.Format("UPDATE [{0}] SET ", tableName));
 			for (columnsIndex = 0; columnsIndex < columns.Length; columnsIndex++)
 			{
-				sqlColumnText.Append(String.Format("[{0}] = ?", columns[columnsIndex].Name));
+				sqlText.Append(String.Format("[{0}] = ?", columns[columnsIndex].Name));
 				if (columns[columnsIndex].Primary)
 				{
 					whereClause.Append(String.Format("([{0}] = ?)", columns[columnsIndex].Name));
@@ -210,7 +209,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 				}
 				if (columnsIndex < (columns.Length - 1))
 				{
-					sqlColumnText.Append(", ");
+					sqlText.Append(", ");
 				}
 
 				// add the parameter
@@ -228,12 +227,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					updateCommand.Parameters.Add(new OleDbParameter(String.Format("Original{0}", columns[columnsIndex].Name), columns[columnsIndex].Type, columns[columnsIndex].Size, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), columns[columnsIndex].Name, DataRowVersion.Original, null));
 				}
 			}
-			sqlColumnText.Append(whereClause.ToString());
-			updateCommand.CommandText = sqlColumnText.ToString();
+			sqlText.Append(whereClause.ToString());
+			updateCommand.CommandText = sqlText.ToString();
 
 
 			// build the delete command
-			sqlColumnText = new StringBuilder(String.Format("DELETE FROM [{0}]{1}", tableName, whereClause));
+			sqlText = new StringBuilder(String.Format("DELETE FROM [{0}]{1}", tableName, whereClause));
 			for (columnsIndex = 0; columnsIndex < columns.Length; columnsIndex++)
 			{
 				if (columns[columnsIndex].Primary)
@@ -241,7 +240,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					deleteCommand.Parameters.Add(new OleDbParameter(String.Format("Original{0}", columns[columnsIndex].Name), columns[columnsIndex].Type, columns[columnsIndex].Size, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), columns[columnsIndex].Name, DataRowVersion.Original, null));
 				}
 			}
-			deleteCommand.CommandText = sqlColumnText.ToString();
+			deleteCommand.CommandText = sqlText.ToString();
 
 			//
 			// initialize the dataset
@@ -257,15 +256,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			{
 				DataColumn[] primaryKeys;
 				primaryKeys = new DataColumn[numberOfPrimaryKeys];
-				DataColumnCollection iColumns = dataSet.Tables[tableName].Columns;
+				DataColumnCollection tableColumns = dataSet.Tables[tableName].Columns;
 
-				int founded = 0;
+				int primaryKeyIndex = 0;
 				for (columnsIndex = 0; columnsIndex < columns.Length; columnsIndex++)
 				{
 					if (columns[columnsIndex].Primary)
 					{
-						primaryKeys[founded] = iColumns[columns[columnsIndex].Name];
-						founded++;
+						primaryKeys[primaryKeyIndex] = tableColumns[columns[columnsIndex].Name];
+						primaryKeyIndex++;
 					}
 				}
 

@@ -28,9 +28,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         public DatabaseConvert(string databasePath)
         {
             string oleProp = "Jet OLEDB:Global Partial Bulk Ops=2;Jet OLEDB:Registry Path=;Jet OLEDB:Database Locking Mode=1;Jet OLEDB:Database Password=;Password=;Jet OLEDB:Engine Type=5;Jet OLEDB:Global Bulk Transactions=1;Provider=\"Microsoft.Jet.OLEDB.4.0\";Jet OLEDB:System database=;Jet OLEDB:SFP=False;Extended Properties=;Mode=Share Deny None;Jet OLEDB:New Database Password=;Jet OLEDB:Create System Database=False;Jet OLEDB:Don't Copy Locale on Compact=False;Jet OLEDB:Compact Without Replica Repair=False;User ID=Admin;Jet OLEDB:Encrypt Database=False;";
-            StringBuilder sb = new StringBuilder(string.Format("{0}Data Source={1}", oleProp, databasePath));
-
-            this.connection = new OleDbConnection(sb.ToString());
+            this.connection = new OleDbConnection(string.Format("{0}Data Source={1}", oleProp, databasePath));
             this.databaseOriginalFilename = databasePath;
         }
 
@@ -113,12 +111,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             {
                 connection.Open();
                 OleDbCommand command = new OleDbCommand("SELECT TOP 1 [Database Version] FROM [Database Version]", connection);
-                OleDbDataReader r = command.ExecuteReader();
-                if (r.Read() && r[0] != System.DBNull.Value)
+                OleDbDataReader reader = command.ExecuteReader();
+                if (reader.Read() && reader[0] != System.DBNull.Value)
                 {
-                    returnValue = r[0].ToString();
+                    returnValue = reader[0].ToString();
                 }
-                r.Dispose();
+                reader.Dispose();
                 command.Dispose();
                 connection.Close();
             }
@@ -177,7 +175,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
         private bool addColumnToTable(ref OleDbConnection connection, string tableName, string columnName, string fieldType)
         {
-            bool returnResult = false;
+            bool columnExists = false;
             string sqlText = "";
             try
             {
@@ -185,19 +183,19 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 string[] restrictions = new string[4];
                 // The existence check always looks in "Call Events", whatever tableName is passed.
                 restrictions[2] = "Call Events";
-                DataTable res = connection.GetSchema("Columns", restrictions);
-                foreach (DataRow r in res.Rows)
+                DataTable columnSchema = connection.GetSchema("Columns", restrictions);
+                foreach (DataRow r in columnSchema.Rows)
                 {
                     if (r["COLUMN_NAME"].ToString() == columnName)
                     {
                         // Already there.  Ignore
-                        returnResult = true;
+                        columnExists = true;
                         break;
                     }
                 }
 
                 // It's not there, create it.
-                if (!returnResult)
+                if (!columnExists)
                 {
                     sqlText = "ALTER TABLE [" + tableName + "] ADD COLUMN [" + columnName + "] " + fieldType + " NULL";
                     OleDbCommand command = new OleDbCommand(sqlText, connection);

@@ -32,21 +32,20 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         #region Constructors
         public DatabaseOptions()
         {
-            string productVersion = System.Windows.Forms.Application.ProductVersion;
-            string[] fourPartVersion = productVersion.Split('.');
+            string[] fourPartVersion = System.Windows.Forms.Application.ProductVersion.Split('.');
             // The versioned folder is used only for a four-part version that exists on disk;
             // otherwise the executable's folder is used.
             if (fourPartVersion.Length == 4)
             {
                 //convert version to the format: 
                 // 1.02.3333
-                string availableVersion = string.Format("{0:D1}.{1:D2}.{2:D4}",
+                string formattedVersion = string.Format("{0:D1}.{1:D2}.{2:D4}",
                                                            Int16.Parse(fourPartVersion[0]), Int16.Parse(fourPartVersion[1]), Int16.Parse(fourPartVersion[2]));
                 m_defaultDatabaseLocation = string.Format(DatabaseOptions.DEFAULT_DATABASE_PATH,
                                                             System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData),
                                                             BrandInfo.getInstance().CompanyShort,
                                                             BrandInfo.getInstance().ProductName,
-                                                            availableVersion);
+                                                            formattedVersion);
                 if (!Directory.Exists(m_defaultDatabaseLocation))
                 {
                     m_defaultDatabaseLocation = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);

@@ -340,8 +340,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 				
 				//Copy the resultant FilteredTable to a New table.
 				
-				DataSet table = dataSet.Clone();
-				DataTable newTable = table.Tables[tableName];
+				DataSet filteredEvents = dataSet.Clone();
+				DataTable newTable = filteredEvents.Tables[tableName];
 				
 				// Rows are copied by value into a clone, so the caller's set is independent of the
 				// live set and its row states.
@@ -356,9 +356,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					newRow.ItemArray = row.ItemArray;
 					
 					//attach the new row to the table.
-					table.Tables[tableName].Rows.Add(newRow);
+					filteredEvents.Tables[tableName].Rows.Add(newRow);
 				}
-				returnObject = table;
+				returnObject = filteredEvents;
 			}
 			return returnObject;
 		}
@@ -778,7 +778,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			StreamWriter streamWriter = null;
 			try
 			{
-				bool fileFlag = false;
+				bool fileOpened = false;
 			
 				if (overflowEnabled)
 				{
@@ -804,7 +804,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 						//open file for writing only
 						fileStream = File.Open(overflowFolder + overflowFile, FileMode.Append, FileAccess.Write, FileShare.Read);
 						streamWriter = new StreamWriter(fileStream);
-						fileFlag = true;
+						fileOpened = true;
 					}
 
 					catch (Exception ex)
@@ -813,9 +813,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					}
 				}
 
-				//if the overflow is not enabled or if it is enabled and the fileflag is also true
+				//if the overflow is not enabled or if it is enabled and the file was opened
 
-				if (!overflowEnabled || overflowEnabled && (fileFlag != false))
+				if (!overflowEnabled || overflowEnabled && (fileOpened != false))
 				{
 					bool continueRemoving;
 					object[] previousLastItems = null;
@@ -824,7 +824,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					do
 					{
 						DataSet events = GetExpiredEvents(dateTime);
-						DateTime earliestTimeOfRemainingEventsInDB = DateTime.MinValue;
+						DateTime latestExpiredEventTime = DateTime.MinValue;
 
 						//detect if there are any expired events
 						int numberOfRecords = events.Tables[tableName].Rows.Count;
@@ -839,7 +839,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 							// The rows are in ascending time order, so the last row holds the
 							// latest expired time in this chunk. The batch delete removes
 							// everything in the database up to this time.
-							earliestTimeOfRemainingEventsInDB = EventTime(row);
+							latestExpiredEventTime = EventTime(row);
 
 							//stop when the last expired event equals the one of the previous pass
 							if (previousLastItems != null)
@@ -922,7 +922,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 						//update the database using dataAdapter delete
 						if (numberOfDeletedEvents > numberOfRecords / 2)
 						{
-							BatchDeleteEventsFromDB(earliestTimeOfRemainingEventsInDB, events);
+							BatchDeleteEventsFromDB(latestExpiredEventTime, events);
 						}
 						else
 						{
@@ -993,8 +993,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			
 				if (i < row.ItemArray.Length - 1)
 				{
-					string separator = Thread.CurrentThread.CurrentCulture.TextInfo.ListSeparator;
-					sb.Append(separator);
+					sb.Append(Thread.CurrentThread.CurrentCulture.TextInfo.ListSeparator);
 				}
 			}
 
@@ -1083,11 +1082,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 			string selectCommandText = selectCommand.CommandText;
 			// Only the number inside SELECT_TOP is replaced, giving a TOP limited to
 			// maxRecentEvents.
-			string newMaxRecentEvents = SELECT_TOP.Replace(
+			string limitedSelectTop = SELECT_TOP.Replace(
 				SELECT_TOP_MAXIMUM_NUMBER.ToString(),
 				maxRecentEvents.ToString());
 
-			selectCommandText = selectCommandText.Replace(SELECT_TOP, newMaxRecentEvents);
+			selectCommandText = selectCommandText.Replace(SELECT_TOP, limitedSelectTop);
 
 			cmd.CommandText = selectCommandText;
 
@@ -1390,12 +1389,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 				// times the number of systems.
 				dataSet.Clear();
 			
-				int recentEvents = LoggingApplicationDatabase.getInstance().DatabaseMaxRecentEvents;
+				int maxRecentEvents = LoggingApplicationDatabase.getInstance().DatabaseMaxRecentEvents;
 
 				for (int i = 0; i < systems.Length; i++)
 				{
-					DataSet tmp = new DataSet(tableName);
-					OleDbCommand cmd = CreateSelectCommand(recentEvents);
+					DataSet systemEvents = new DataSet(tableName);
+					OleDbCommand cmd = CreateSelectCommand(maxRecentEvents);
 					StringBuilder sb = new StringBuilder(cmd.CommandText);
 
 					int orderByIndex = sb.ToString().IndexOf(ORDER_BY_TEXT);
@@ -1410,13 +1409,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 					lock(dataAdapter)
 					{
 						dataAdapter.SelectCommand = cmd;
-						dataAdapter.Fill(tmp, tableName);
+						dataAdapter.Fill(systemEvents, tableName);
 						// Rows are merged one system at a time, and each temporary set is released
 						// afterwards to keep peak memory at one system's rows.
-						dataSet.Merge(tmp);
+						dataSet.Merge(systemEvents);
 						dataAdapter.SelectCommand = selectCommand;
 					}
-					tmp.Dispose();
+					systemEvents.Dispose();
 					GC.Collect();
 				}
 			}

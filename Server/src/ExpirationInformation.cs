@@ -15,7 +15,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 	{
 		#region Constants
 		private const int DEFAULT_PERIOD = 1;
-		private const int DEFAULT_UNIT = 0;
+		private const int DEFAULT_UNIT = (int)ExpirationUnit.Year;
 		private const bool DEFAULT_OVERFLOW = true;
 		/// <summary>
 		/// Maps the executable folder under Program Files to the same path under common application

@@ -261,21 +261,21 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
                 lock (dataSet)
                 {
-                    for (int system = 0; system < systems.Length; ++system)
+                    for (int systemIndex = 0; systemIndex < systems.Length; ++systemIndex)
                     {
                         DataSet activeEvents = new DataSet(tableName);
                         OleDbCommand activeEventsCommand = CreateSelectCommand();
-                        StringBuilder whereToInsert = new StringBuilder(activeEventsCommand.CommandText);
+                        StringBuilder commandText = new StringBuilder(activeEventsCommand.CommandText);
                         // The WHERE clause must come before ORDER BY, so it is inserted at the
                         // position of the ORDER BY text.
-                        int positionOfInsert = whereToInsert.ToString().IndexOf(ORDER_BY_TEXT);
+                        int positionOfInsert = commandText.ToString().IndexOf(ORDER_BY_TEXT);
                         String whereCondition = String.Format(" WHERE ([{0}] = '{1}') AND ([{2}] <> '{3}')",
                             columns[(int)FaultEventColumns.SystemName].Name,
-                            systems[system].Replace("'", "''"),
+                            systems[systemIndex].Replace("'", "''"),
                             columns[(int)FaultEventColumns.Status].Name,
                             TranslateEventItem.Status(EventState.Reset));
-                        whereToInsert = whereToInsert.Insert(positionOfInsert, whereCondition);
-                        activeEventsCommand.CommandText = whereToInsert.ToString();
+                        commandText = commandText.Insert(positionOfInsert, whereCondition);
+                        activeEventsCommand.CommandText = commandText.ToString();
                         lock (dataAdapter)
                         {
                             dataAdapter.SelectCommand = activeEventsCommand;
@@ -383,20 +383,20 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         protected override void BatchDeleteEventsFromDB(DateTime lastEventTime, DataSet expiredEvents)
         {
             // Only reset events up to the last saved time are deleted, so active faults are kept.
-            String deleteCommand = "DELETE FROM [{0}] WHERE ([{1}] <= ?) AND ([{2}] = '{3}')";
+            String deleteCommandText = "DELETE FROM [{0}] WHERE ([{1}] <= ?) AND ([{2}] = '{3}')";
             Object[] columnValues = new Object[4];
             columnValues[0] = tableName;
             columnValues[1] = columns[(int)FaultEventColumns.Time].Name;
             columnValues[2] = columns[(int)FaultEventColumns.Status].Name;
             columnValues[3] = TranslateEventItem.Status(EventState.Reset);
-            OleDbCommand deleteCommand2 = new OleDbCommand(String.Format(deleteCommand, columnValues), connection);
-            deleteCommand2.Parameters.AddWithValue("@lastEventTime", lastEventTime);
+            OleDbCommand batchDeleteCommand = new OleDbCommand(String.Format(deleteCommandText, columnValues), connection);
+            batchDeleteCommand.Parameters.AddWithValue("@lastEventTime", lastEventTime);
             lock (dataAdapter)
             {
                 connection.Open();
                 try
                 {
-                    deleteCommand2.ExecuteNonQuery();
+                    batchDeleteCommand.ExecuteNonQuery();
                 }
                 finally
                 {
@@ -434,17 +434,17 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             DataSet expiredEvents = new DataSet();
 
-            OleDbCommand selectCommand = new OleDbCommand();
-            selectCommand.Connection = connection;
-            StringBuilder whereToInsert = new StringBuilder(this.selectCommand.CommandText);
+            OleDbCommand expiredEventsCommand = new OleDbCommand();
+            expiredEventsCommand.Connection = connection;
+            StringBuilder commandText = new StringBuilder(this.selectCommand.CommandText);
             // Lowers the row limit of the default select to the batch size, so expired events are
             // handled in batches over several passes.
             String selectTopText = SELECT_TOP.Replace(SELECT_TOP_MAXIMUM_NUMBER.ToString(),
                 REMOVE_EXPIRED_EVENTS_NUMBER.ToString());
-            whereToInsert = whereToInsert.Replace(SELECT_TOP, selectTopText);
+            commandText = commandText.Replace(SELECT_TOP, selectTopText);
             // Oldest events first, so each batch removes the oldest expired events.
-            whereToInsert = whereToInsert.Replace(ORDER_DESCENDING_TEXT, ORDER_ASCENDING_TEXT);
-            int positionOfInsert = whereToInsert.ToString().IndexOf(ORDER_BY_TEXT);
+            commandText = commandText.Replace(ORDER_DESCENDING_TEXT, ORDER_ASCENDING_TEXT);
+            int positionOfInsert = commandText.ToString().IndexOf(ORDER_BY_TEXT);
             // The cutoff is midnight of the given date, so every event on that day itself is kept.
             String whereCondition = String.Format(" WHERE ([{0}] < #{1}/{2}/{3} 00:00:00#) AND ([{4}] = '{5}')",
                 columns[(int)FaultEventColumns.Time].Name,
@@ -453,13 +453,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 dateTime.Year.ToString(),
                 columns[(int)FaultEventColumns.Status].Name,
                 TranslateEventItem.Status(EventState.Reset));
-            whereToInsert = whereToInsert.Insert(positionOfInsert, whereCondition);
-            selectCommand.CommandText = whereToInsert.ToString();
+            commandText = commandText.Insert(positionOfInsert, whereCondition);
+            expiredEventsCommand.CommandText = commandText.ToString();
 
             expiredEvents.Clear();
             lock (dataAdapter)
             {
-                dataAdapter.SelectCommand = selectCommand;
+                dataAdapter.SelectCommand = expiredEventsCommand;
                 dataAdapter.Fill(expiredEvents, tableName);
                 dataAdapter.SelectCommand = this.selectCommand;
             }
@@ -668,15 +668,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         private void ResetUpdateValuesOfActiveFaultEvents(String systemName)
         {
             OleDbCommand activeEventsCommand = CreateSelectCommand();
-            StringBuilder whereToInsert = new StringBuilder(activeEventsCommand.CommandText);
-            int positionOfInsert = whereToInsert.ToString().IndexOf(ORDER_BY_TEXT);
+            StringBuilder commandText = new StringBuilder(activeEventsCommand.CommandText);
+            int positionOfInsert = commandText.ToString().IndexOf(ORDER_BY_TEXT);
             String whereCondition = String.Format(" WHERE ([{0}] = '{1}') AND ([{2}] <> '{3}')",
                 columns[(int)FaultEventColumns.SystemName].Name,
                 systemName.Replace("'", "''"),
                 columns[(int)FaultEventColumns.Status].Name,
                 TranslateEventItem.Status(EventState.Reset));
-            whereToInsert = whereToInsert.Insert(positionOfInsert, whereCondition);
-            activeEventsCommand.CommandText = whereToInsert.ToString();
+            commandText = commandText.Insert(positionOfInsert, whereCondition);
+            activeEventsCommand.CommandText = commandText.ToString();
 
             DataSet activeEvents = null;
             lock (dataAdapter)
@@ -688,13 +688,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 dataAdapter.SelectCommand = selectCommand;
             }
             int numberOfActiveEvents = activeEvents.Tables[tableName].Rows.Count;
-            for (int event_ = 0; event_ < numberOfActiveEvents; ++event_)
+            for (int eventIndex = 0; eventIndex < numberOfActiveEvents; ++eventIndex)
             {
-                DataRow fromLogging = activeEvents.Tables[tableName].Rows[event_];
-                Object[] searchKey = new Object[3] {
-                    fromLogging[(int)FaultEventColumns.SystemName], 
-                    fromLogging[(int)FaultEventColumns.Time], 
-                    fromLogging[(int)FaultEventColumns.ID]  };
+                DataRow databaseRow = activeEvents.Tables[tableName].Rows[eventIndex];
+                Object[] searchKey = new Object[PRIMARY_KEY_NUMBER_OF_ITEMS] {
+                    databaseRow[(int)FaultEventColumns.SystemName], 
+                    databaseRow[(int)FaultEventColumns.Time], 
+                    databaseRow[(int)FaultEventColumns.ID]  };
 
                 DataRow change = dataSet.Tables[tableName].Rows.Find(searchKey);
                 if (change != null)
@@ -719,16 +719,16 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 dataAdapter.Update(dataSet, tableName);
             }
             OleDbCommand activeEventsCommand = CreateSelectCommand(SYNCHRONIZE_MAX_NUMBER_OF_EVENTS);
-            StringBuilder whereToInsert = new StringBuilder(activeEventsCommand.CommandText);
-            int positionOfInsert = whereToInsert.ToString().IndexOf(ORDER_BY_TEXT);
+            StringBuilder commandText = new StringBuilder(activeEventsCommand.CommandText);
+            int positionOfInsert = commandText.ToString().IndexOf(ORDER_BY_TEXT);
             // Rows still at Updated = 0 were not reported during this resync. At most 300 of them
             // are handled in one pass.
             String whereCondition = String.Format(" WHERE ([{0}] = '{1}') AND ([{2}] = 0)",
                 columns[(int)FaultEventColumns.SystemName].Name,
                 systemName.Replace("'", "''"),
                 columns[(int)FaultEventColumns.Updated].Name);
-            whereToInsert = whereToInsert.Insert(positionOfInsert, whereCondition);
-            activeEventsCommand.CommandText = whereToInsert.ToString();
+            commandText = commandText.Insert(positionOfInsert, whereCondition);
+            activeEventsCommand.CommandText = commandText.ToString();
 
             DataSet activeEvents = null;
             lock (dataAdapter)
@@ -741,13 +741,13 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             String resetEventString = TranslateEventItem.Status(EventState.Reset);
             lock (dataSet)
             {
-                for (int event_ = 0; event_ < numberOfActiveEvents; ++event_)
+                for (int eventIndex = 0; eventIndex < numberOfActiveEvents; ++eventIndex)
                 {
-                    DataRow fromLogging = activeEvents.Tables[tableName].Rows[event_];
-                    Object[] searchKey = new Object[3] { 
-                        fromLogging[(int)FaultEventColumns.SystemName],
-                        fromLogging[(int)FaultEventColumns.Time],
-                        fromLogging[(int)FaultEventColumns.ID]  };
+                    DataRow databaseRow = activeEvents.Tables[tableName].Rows[eventIndex];
+                    Object[] searchKey = new Object[PRIMARY_KEY_NUMBER_OF_ITEMS] { 
+                        databaseRow[(int)FaultEventColumns.SystemName],
+                        databaseRow[(int)FaultEventColumns.Time],
+                        databaseRow[(int)FaultEventColumns.ID]  };
 
                     DataRow change = dataSet.Tables[tableName].Rows.Find(searchKey);
                     if (change != null)

@@ -27,8 +27,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             tableName = "General Events";
             try
             {
-                // Unlike fault events, no column list is passed here, and no descending sort order
-                // is added.
+                // Unlike fault events, no column list is passed here: the base class's columns are
+                // used.
                 Initialize(dataSource);
             }
             catch (Exception e)

@@ -584,8 +584,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                         EventGroup group = (EventGroup)i;
                         ExpirationInformation info = expirations.GetExpirationInformation(group);
 
-                        FileInfo[] list = di.GetFiles(string.Format("{0}.{1:D2}", group.ToString().ToLowerInvariant(), EventsAccess.OVERFLOW_FILE_EXTENSION));
-                        if (list.Length > 0)
+                        FileInfo[] overflowFiles = di.GetFiles(string.Format("{0}.{1:D2}", group.ToString().ToLowerInvariant(), EventsAccess.OVERFLOW_FILE_EXTENSION));
+                        if (overflowFiles.Length > 0)
                         {
                             // The limit is widened to long before multiplying, so large megabyte
                             // limits cannot overflow. For example, 3000 MB becomes 3000 * FROM_MB
@@ -594,7 +594,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                             maxSize = maxSize * EventsAccess.FROM_MB;
                             // The loop keeps running after one file is over its limit, so the
                             // result is true if any group is over its limit.
-                            if (list[0].Length > maxSize)
+                            if (overflowFiles[0].Length > maxSize)
                             {
                                 result = true;
                             }
@@ -746,12 +746,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 this.connections = new ConnectionsAccess(database.File);
                 this.expirations = new ExpirationsAccess(database.File);
                 this.security = new SecurityAccess(database.File);
-                ExpirationInformation eventInformation = expirations.GetExpirationInformation(EventGroup.Fault);
-                events[(int)EventGroup.Fault] = new FaultEventsAccess(database.File, eventInformation);
-                eventInformation = expirations.GetExpirationInformation(EventGroup.General);
-                events[(int)EventGroup.General] = new GeneralEventsAccess(database.File, eventInformation);
-                eventInformation = expirations.GetExpirationInformation(EventGroup.Call);
-                events[(int)EventGroup.Call] = new CallEventsAccess(database.File, eventInformation);
+                ExpirationInformation expirationInformation = expirations.GetExpirationInformation(EventGroup.Fault);
+                events[(int)EventGroup.Fault] = new FaultEventsAccess(database.File, expirationInformation);
+                expirationInformation = expirations.GetExpirationInformation(EventGroup.General);
+                events[(int)EventGroup.General] = new GeneralEventsAccess(database.File, expirationInformation);
+                expirationInformation = expirations.GetExpirationInformation(EventGroup.Call);
+                events[(int)EventGroup.Call] = new CallEventsAccess(database.File, expirationInformation);
             }
         #endregion
 

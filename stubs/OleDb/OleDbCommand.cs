@@ -47,15 +47,15 @@ namespace System.Data.OleDb
 		/// <summary>Jet hands back no 64-bit integers, so COUNT(*) comes as an int.</summary>
 		public override object ExecuteScalar()
 		{
-			using (SqliteCommand command = Sqlite())
+			using (SqliteCommand command = CreateSqliteCommand())
 			{
-				return OleDbDataReader.Jet(OleDbException.Run(command.ExecuteScalar));
+				return OleDbDataReader.ToJetValue(OleDbException.Run(command.ExecuteScalar));
 			}
 		}
 
 		public override int ExecuteNonQuery()
 		{
-			using (SqliteCommand command = Sqlite())
+			using (SqliteCommand command = CreateSqliteCommand())
 			{
 				return OleDbException.Run(command.ExecuteNonQuery);
 			}
@@ -68,7 +68,7 @@ namespace System.Data.OleDb
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			SqliteCommand command = Sqlite();
+			SqliteCommand command = CreateSqliteCommand();
 			try
 			{
 				return new OleDbDataReader(command, OleDbException.Run(() => command.ExecuteReader(behavior)));
@@ -83,15 +83,15 @@ namespace System.Data.OleDb
 		/// <summary>The values are bound by position to the ? marks, as Jet does. Text holding a NUL
 		/// character (the server's password hashes can) goes as its UTF-8 bytes, which SQLite keeps
 		/// whole; Mono.Data.Sqlite would read its text back only up to the NUL.</summary>
-		private SqliteCommand Sqlite()
+		private SqliteCommand CreateSqliteCommand()
 		{
 			SqliteCommand command = new SqliteCommand(ToSqlite(CommandText), connection.Sqlite);
 			foreach (OleDbParameter parameter in parameters)
 			{
-				SqliteParameter value = new SqliteParameter();
+				SqliteParameter sqliteParameter = new SqliteParameter();
 				string text = parameter.Value as string;
-				value.Value = text != null && text.IndexOf('\0') >= 0 ? Encoding.UTF8.GetBytes(text) : parameter.Value;
-				command.Parameters.Add(value);
+				sqliteParameter.Value = text != null && text.IndexOf('\0') >= 0 ? Encoding.UTF8.GetBytes(text) : parameter.Value;
+				command.Parameters.Add(sqliteParameter);
 			}
 			return command;
 		}

@@ -11,8 +11,8 @@ namespace System.Data.OleDb
 {
 	public sealed class OleDbDataReader : DbDataReader
 	{
-		private static readonly MethodInfo StoredType = typeof(SqliteDataReader).GetMethod("GetSQLiteType", BindingFlags.NonPublic | BindingFlags.Instance);
-		private static readonly FieldInfo Stored = StoredType.ReturnType.GetField("Affinity", BindingFlags.NonPublic | BindingFlags.Instance);
+		private static readonly MethodInfo GetSqliteTypeMethod = typeof(SqliteDataReader).GetMethod("GetSQLiteType", BindingFlags.NonPublic | BindingFlags.Instance);
+		private static readonly FieldInfo AffinityField = GetSqliteTypeMethod.ReturnType.GetField("Affinity", BindingFlags.NonPublic | BindingFlags.Instance);
 
 		private readonly SqliteCommand command;
 		private readonly SqliteDataReader reader;
@@ -24,7 +24,7 @@ namespace System.Data.OleDb
 		}
 
 		/// <summary>SQLite's 64-bit integers (COUNT, a column added as LONG) as Jet's 32-bit ones.</summary>
-		internal static object Jet(object value)
+		internal static object ToJetValue(object value)
 		{
 			return value is long ? (object)(int)(long)value : value;
 		}
@@ -86,13 +86,13 @@ namespace System.Data.OleDb
 		public override object GetValue(int ordinal)
 		{
 			// Asked first: reading a value as text makes SQLite forget how it was stored.
-			if ((TypeAffinity)Stored.GetValue(StoredType.Invoke(reader, new object[] { ordinal })) == TypeAffinity.Blob)
+			if ((TypeAffinity)AffinityField.GetValue(GetSqliteTypeMethod.Invoke(reader, new object[] { ordinal })) == TypeAffinity.Blob)
 			{
 				byte[] bytes = new byte[reader.GetBytes(ordinal, 0, null, 0, 0)];
 				reader.GetBytes(ordinal, 0, bytes, 0, bytes.Length);
 				return Encoding.UTF8.GetString(bytes);
 			}
-			return Jet(OleDbException.Run(() => reader.GetValue(ordinal)));
+			return ToJetValue(OleDbException.Run(() => reader.GetValue(ordinal)));
 		}
 
 		public override int GetValues(object[] values)
