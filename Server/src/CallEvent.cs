@@ -64,20 +64,20 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             {
                 case EventType.CallStart:
                     {
-                        StringBuilder fultiText = new StringBuilder();
-                        fultiText.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}",
+                        StringBuilder extraText = new StringBuilder();
+                        extraText.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}",
                             ServerApplication.getInstance().GetResourceString(PRIORITY),
                             idiagEvent.getCallPriority().ToString(CultureInfo.InvariantCulture)));
 
-                        string tmpString = idiagEvent.getCallStartChimesNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        string names = idiagEvent.getCallStartChimesNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", names));
                         }
                         // The messages to play.
                         //----------------------
-                        tmpString = idiagEvent.getCallMessagesNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getCallMessagesNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
                             int messageRepeatCount = idiagEvent.getCallMessageRepeatCount();
                             string repeatCountMessage;
@@ -92,25 +92,25 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                                 repeatCountMessage = messageRepeatCount.ToString(CultureInfo.InvariantCulture);
                             }
 
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}, {1} {2}", tmpString,
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}, {1} {2}", names,
                                 ServerApplication.getInstance().GetResourceString(REPEAT), repeatCountMessage));
                         }
 
                         if (idiagEvent.isCallLiveSpeech())
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                 ServerApplication.getInstance().GetResourceString(SPEECH)));
                         }
-                        tmpString = idiagEvent.getCallEndChimesNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getCallEndChimesNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", names));
                         }
                         // The output list is always appended, even when it is empty, so the text
                         // always ends with "[...]".
-                        fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", [{0}]", idiagEvent.getCallOutputsNames()));
+                        extraText.Append(string.Format(CultureInfo.InvariantCulture, ", [{0}]", idiagEvent.getCallOutputsNames()));
 
-                        extraInformation = fultiText.ToString();
+                        extraInformation = extraText.ToString();
                         break;
                     }
                 // The V2 start text runs in this order: replay note, macro or NoMacro, priority,
@@ -119,7 +119,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 // nothing.
                 case EventType.CallStartV2:
                     {
-                        StringBuilder fultiText = new StringBuilder();
+                        StringBuilder extraText = new StringBuilder();
                         callId = (uint)idiagEvent.getCallId();
                         // Clearing bit 31 keeps the stored ID non-negative when read as a signed
                         // 32-bit value, so the same call keeps the same number in every V2 event.
@@ -135,74 +135,70 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                             // This uses the same 31-bit mask as callId, so a replayed call shows
                             // the number its original was logged under.
                             originalCallId &= 0x7fffffff;
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}, ",
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}, ",
                                 ServerApplication.getInstance().GetResourceString(REPLAY_ORIGINAL_CALL),
                                 originalCallId.ToString(CultureInfo.InvariantCulture)));
                         }
                         
                         // A macro name or the NoMacro text is always written first after any
                         // replay note, so the later parts can safely start with ", ".
-                        string tmpString = idiagEvent.getCallMacroName();
-                        if(!(string.IsNullOrEmpty(tmpString)))
+                        string names = idiagEvent.getCallMacroName();
+                        if(!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "{0}" , tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "{0}" , names));
                         }
                         else
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "{0}", 
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "{0}", 
                                 ServerApplication.getInstance().GetResourceString(NO_MACRO)));
                         }
 
-                        fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0} {1}",
+                        extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0} {1}",
                             ServerApplication.getInstance().GetResourceString(PRIORITY),
                             idiagEvent.getCallPriority().ToString(CultureInfo.InvariantCulture)));
 
-                        // part 2
                         switch (idiagEvent.getCallOutputHandling())
                         {
                             case PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallOutputHandling.toOutputPartial:
-                                fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                                extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                     ServerApplication.getInstance().GetResourceString(PARTIAL)));
                                 break;
                             case PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallOutputHandling.toOutputNonPartial:
-                                fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                                extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                     ServerApplication.getInstance().GetResourceString(NON_PARTIAL)));
                                 break;
                             case PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallOutputHandling.toOutputStacked:
-                                fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                                extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                     ServerApplication.getInstance().GetResourceString(STACKED)));
                                 break;
                         } // switch
                         
-                        //part 3
                             switch (idiagEvent.getCallTiming())
                             {
                                 case PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallTiming.toCallTimingImmediate:
-                                    fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                                    extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                         ServerApplication.getInstance().GetResourceString(IMMEDIATE)));
                                     break;
                                 case PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallTiming.toCallTimingTimeShifted:
-                                    fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                                    extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                         ServerApplication.getInstance().GetResourceString(TIME_SHIFTED)));
                                     break;
                                 case PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallTiming.toCallTimingSurveillance:
-                                    fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                                    extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                         ServerApplication.getInstance().GetResourceString(PRE_MONITORED)));
                                     break;
                             } // switch
 
-                        // part 4
-                        tmpString = idiagEvent.getCallStartChimesNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getCallStartChimesNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", names));
                         }
 
-                        // part 5
                         // The messages to play.
                         //----------------------
-                        tmpString = idiagEvent.getCallMessagesNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getCallMessagesNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
                             int messageRepeatCount = idiagEvent.getCallMessageRepeatCount();
                             string repeatCountMessage;
@@ -215,28 +211,25 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                                 repeatCountMessage = messageRepeatCount.ToString(CultureInfo.InvariantCulture);
                             }
 
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}, {1} {2}", tmpString,
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}, {1} {2}", names,
                                 ServerApplication.getInstance().GetResourceString(REPEAT), repeatCountMessage));
                         }
 
-                        // part 6
                         if (idiagEvent.isCallLiveSpeech())
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}",
                                 ServerApplication.getInstance().GetResourceString(SPEECH)));
                         }
 
-                        tmpString = idiagEvent.getCallEndChimesNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getCallEndChimesNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ", {0}", names));
                         }
 
-                        // part 7
-                        fultiText.Append(string.Format(CultureInfo.InvariantCulture, ", [{0}]", idiagEvent.getCallOutputsNames()));
+                        extraText.Append(string.Format(CultureInfo.InvariantCulture, ", [{0}]", idiagEvent.getCallOutputsNames()));
 
-                        // done
-                        extraInformation = fultiText.ToString();
+                        extraInformation = extraText.ToString();
                         break;
                     }
 
@@ -244,66 +237,66 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     {
                         // Change resources means add some and/or remove some.
                         // ---------------------------------------------------
-                        StringBuilder fultiText = new StringBuilder();
+                        StringBuilder extraText = new StringBuilder();
 
                         //  The text for resources to add.
                         //-------------------------------
-                        string tmpString = idiagEvent.getAddedResourceNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        string names = idiagEvent.getAddedResourceNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "+[{0}]", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "+[{0}]", names));
                         }
 
                         //  The text for resources to remove.
                         //----------------------------------
-                        tmpString = idiagEvent.getRemovedResourceNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getRemovedResourceNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
                             // The separator is added only when an added list was written first. A
                             // removal-only change then reads "-[x]" rather than ", -[x]".
-                            if (fultiText.Length != 0)
+                            if (extraText.Length != 0)
                             {
-                                fultiText.Append(", ");
+                                extraText.Append(", ");
                             }
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "-[{0}]", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "-[{0}]", names));
                         }
 
-                        extraInformation = fultiText.ToString();
+                        extraInformation = extraText.ToString();
                         break;
                     }
                     case EventType.CallChangeResourceV2:
                     {
                         // Change resources means add some and/or remove some.
                         // ---------------------------------------------------
-                        StringBuilder fultiText = new StringBuilder();
+                        StringBuilder extraText = new StringBuilder();
                         callId = (uint)idiagEvent.getCallId();
                         callId &= 0x7fffffff;
 
                         // The text for resources to add.
                         //-------------------------------
-                        string tmpString = idiagEvent.getAddedResourceNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        string names = idiagEvent.getAddedResourceNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "+[{0}]", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "+[{0}]", names));
                         }
 
                         // The text for resources to remove.
                         //----------------------------------
-                        tmpString = idiagEvent.getRemovedResourceNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        names = idiagEvent.getRemovedResourceNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            if (fultiText.Length != 0)
+                            if (extraText.Length != 0)
                             {
-                                fultiText.Append(", ");
+                                extraText.Append(", ");
                             }
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "-[{0}]", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "-[{0}]", names));
                         }
-                        extraInformation = fultiText.ToString();
+                        extraInformation = extraText.ToString();
                         break;
                     }
                 case EventType.CallEndV2:
                     {
-                        StringBuilder fultiText = new StringBuilder();
+                        StringBuilder extraText = new StringBuilder();
                         PRAESIDEOOPENINTERFACECOMSERVERLib.TOICallState endState = idiagEvent.getCallStateCompleted();
                         callId = (uint)idiagEvent.getCallId();
                         callId &= 0x7fffffff;
@@ -327,37 +320,37 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                             // The enum names are used as resource keys, so every TOICallEndReason
                             // and TOICallState value that can reach this line needs a matching
                             // resource string.
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ServerApplication.getInstance().GetResourceString("CallEndDiagEventEndReason"),
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ServerApplication.getInstance().GetResourceString("CallEndDiagEventEndReason"),
                                 ServerApplication.getInstance().GetResourceString(endReason.ToString()), ServerApplication.getInstance().GetResourceString(endState.ToString())));
                         }
                         else
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, ServerApplication.getInstance().GetResourceString("CallEndDiagEventStateCompleted"),
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, ServerApplication.getInstance().GetResourceString("CallEndDiagEventStateCompleted"),
                                 ServerApplication.getInstance().GetResourceString(endState.ToString())));
                         }
-                        extraInformation = fultiText.ToString();
+                        extraInformation = extraText.ToString();
                         break;
                     }
                 case EventType.CallTimeOutV2:
                     {
-                        StringBuilder fultiText = new StringBuilder();
+                        StringBuilder extraText = new StringBuilder();
                         callId = (uint)idiagEvent.getCallId();
                         callId &= 0x7fffffff;
 
                         // The empty second argument leaves a trailing space after the label, so
                         // the bracketed zone list follows directly. When no zones are reported,
                         // only the label and that space remain.
-                        fultiText.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}",
+                        extraText.Append(string.Format(CultureInfo.InvariantCulture, "{0} {1}",
                             ServerApplication.getInstance().GetResourceString(UNREACHED_ZONES),
                             string.Empty));
 
-                        string tmpString = idiagEvent.getUnreachedResourceNames();
-                        if (!(string.IsNullOrEmpty(tmpString)))
+                        string names = idiagEvent.getUnreachedResourceNames();
+                        if (!(string.IsNullOrEmpty(names)))
                         {
-                            fultiText.Append(string.Format(CultureInfo.InvariantCulture, "[{0}]", tmpString));
+                            extraText.Append(string.Format(CultureInfo.InvariantCulture, "[{0}]", names));
                         }
 
-                        extraInformation = fultiText.ToString();
+                        extraInformation = extraText.ToString();
                         break;
                     }
 

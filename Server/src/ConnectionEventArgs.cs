@@ -18,10 +18,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             systemName = name;
             reason = ConnectionReason.Unknown;
         }
-        public ConnectionEventArgs(string name, ConnectionReason rs)
+        public ConnectionEventArgs(string name, ConnectionReason connectionReason)
         {
             systemName = name;
-            reason = rs;
+            reason = connectionReason;
         }
 		#endregion
 

@@ -57,15 +57,15 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             type = TranslateEventItem.Type(idiagEvent.getEventType());
 
             //Get the event generator if available
-            IEventOriginator_V0410 orginator = idiagEvent.getAddEventOriginatorObject() as IEventOriginator_V0410;
+            IEventOriginator_V0410 originatorObject = idiagEvent.getAddEventOriginatorObject() as IEventOriginator_V0410;
             // The originator object may not implement IEventOriginator_V0410. In that case
             // originator stays null, not empty, and Originator returns null.
-            if (orginator != null)
+            if (originatorObject != null)
             {
-                this.originator = getOriginator(orginator);
+                this.originator = getOriginator(originatorObject);
                 // getOriginator has already read every string it needs, so the COM reference is
                 // released here at once instead of waiting for finalization.
-                if (Marshal.IsComObject(orginator)) Marshal.ReleaseComObject(orginator);
+                if (Marshal.IsComObject(originatorObject)) Marshal.ReleaseComObject(originatorObject);
             }
 
             //Set default second level of detail values
@@ -342,12 +342,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // the name is null or empty.
             if (string.IsNullOrEmpty(ipDeviceName))
             {
-                int address = ioriginator.getIpAddress();
                 // The value from getIpAddress is treated as host order with the first octet in the
                 // high byte. Swapping puts the bytes in the order IPAddress(long) expects. For
                 // example, 0xC0A80001 becomes 0x0100A8C0 on a little-endian host and prints as
                 // 192.168.0.1.
-                long addr = IPAddress.HostToNetworkOrder(address);
+                long addr = IPAddress.HostToNetworkOrder(ioriginator.getIpAddress());
                 addr = addr & 0xFFFFFFFF;
                 IPAddress ip = new IPAddress(addr);
 

@@ -142,19 +142,19 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server {
                                     idiagEvent.getMinimalHWVersion());
           break;
         case EventType.MemoryError:
-          StringBuilder builder2 = new StringBuilder();
+          StringBuilder memoryErrors = new StringBuilder();
           if (idiagEvent.isFlashMemoryError()) {
-            builder2.Append(ServerApplication.getInstance().GetResourceString(FaultEvent.FLASH));
+            memoryErrors.Append(ServerApplication.getInstance().GetResourceString(FaultEvent.FLASH));
           }
           if (idiagEvent.isEepromMemoryError()) {
             // The comma is added only when Flash was already written. Both errors give "Flash,
             // Eeprom" (as localised), and neither gives an empty string.
-            if (builder2.Length != 0) {
-              builder2.Append(", ");
+            if (memoryErrors.Length != 0) {
+              memoryErrors.Append(", ");
             }
-            builder2.Append(ServerApplication.getInstance().GetResourceString(FaultEvent.EEPROM));
+            memoryErrors.Append(ServerApplication.getInstance().GetResourceString(FaultEvent.EEPROM));
           }
-          extraInfo = builder2.ToString();
+          extraInfo = memoryErrors.ToString();
           break;
         case EventType.PrerecordedMessagesNames:
           extraInfo = idiagEvent.getMissingMessages();

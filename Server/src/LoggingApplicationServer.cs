@@ -74,12 +74,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// </summary>
 		public void GetRecentEvents(string[] selectedSystems, out DataSet generalEvents, out DataSet callEvents, out DataSet faultEvents, out int maxRecentEvents)
 		{
-			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
+			LoggingApplicationDatabase database = LoggingApplicationDatabase.getInstance();
 
-			faultEvents = d.GetRecentEvents(EventGroup.Fault, selectedSystems);
-			generalEvents = d.GetRecentEvents(EventGroup.General, selectedSystems);
-			callEvents = d.GetRecentEvents(EventGroup.Call, selectedSystems);
-			maxRecentEvents = d.DatabaseMaxRecentEvents;
+			faultEvents = database.GetRecentEvents(EventGroup.Fault, selectedSystems);
+			generalEvents = database.GetRecentEvents(EventGroup.General, selectedSystems);
+			callEvents = database.GetRecentEvents(EventGroup.Call, selectedSystems);
+			maxRecentEvents = database.DatabaseMaxRecentEvents;
 		}
 
 		/// <summary>
@@ -88,14 +88,14 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// </summary>
 		public void GetRecentEvents(out DataSet generalEvents, out DataSet callEvents, out DataSet faultEvents, out int maxRecentEvents)
 		{
-			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
+			LoggingApplicationDatabase database = LoggingApplicationDatabase.getInstance();
 
 			string[] systemNames = LoggingApplicationDatabase.getInstance().ConnectionsSystemNames;
 
-			faultEvents = d.GetRecentEvents(EventGroup.Fault);
-			generalEvents = d.GetRecentEvents(EventGroup.General);
-			callEvents = d.GetRecentEvents(EventGroup.Call);
-			maxRecentEvents = d.DatabaseMaxRecentEvents;
+			faultEvents = database.GetRecentEvents(EventGroup.Fault);
+			generalEvents = database.GetRecentEvents(EventGroup.General);
+			callEvents = database.GetRecentEvents(EventGroup.Call);
+			maxRecentEvents = database.DatabaseMaxRecentEvents;
 		}
 
 		/// <summary>
@@ -103,9 +103,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// </summary>
 		public void GetHistoricalEvents(EventGroup group, DateTime startDate, DateTime endDate, string[] selectedSystems, out DataSet events)
 		{
-			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
+			LoggingApplicationDatabase database = LoggingApplicationDatabase.getInstance();
 		
-			events = d.GetHistoricalEvents(group, startDate, endDate, selectedSystems);
+			events = database.GetHistoricalEvents(group, startDate, endDate, selectedSystems);
 		}
 
 		/// <summary>
@@ -113,9 +113,9 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// </summary>
 		public void GetHistoricalEvents(EventGroup group, DateTime startDate, DateTime endDate, out DataSet events)
 		{
-			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
+			LoggingApplicationDatabase database = LoggingApplicationDatabase.getInstance();
 		
-			events = d.GetHistoricalEvents(group, startDate, endDate);
+			events = database.GetHistoricalEvents(group, startDate, endDate);
 		}
 
 		/// <summary>
@@ -124,10 +124,10 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// <param name="blockSize">Maximum block of data to be downloaded at once from the server</param>
 		public void GetHistoricalCount(DateTime startDate, DateTime endDate, string[] selectedSystems, EventGroup group, out int count, out int blockSize)
 		{
-			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
+			LoggingApplicationDatabase database = LoggingApplicationDatabase.getInstance();
 
-			count = d.GetHistoricalCount(group, startDate, endDate, selectedSystems);
-			blockSize = d.GetHistoricalBlockSize();
+			count = database.GetHistoricalCount(group, startDate, endDate, selectedSystems);
+			blockSize = database.GetHistoricalBlockSize();
 		}
 
 		/// <summary>
@@ -136,11 +136,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// <param name="blockSize">Maximum block of data to be downloaded at once from the server</param>
 		public void GetHistoricalCount(DateTime startDate, DateTime endDate, EventGroup group, out int count, out int blockSize)
 		{
-			LoggingApplicationDatabase d = LoggingApplicationDatabase.getInstance();
+			LoggingApplicationDatabase database = LoggingApplicationDatabase.getInstance();
 			
 			 //count all the events during that time period
-			count = d.GetHistoricalCount(group, startDate, endDate);
-			blockSize = d.GetHistoricalBlockSize();
+			count = database.GetHistoricalCount(group, startDate, endDate);
+			blockSize = database.GetHistoricalBlockSize();
 		}
 
 		/// <summary>
@@ -298,8 +298,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 		/// </summary>
 		public string translateResetStatus()
 		{
-			EventState state = EventState.Reset;
-			return TranslateEventItem.Status(state);
+			return TranslateEventItem.Status(EventState.Reset);
 		}
 
 		/// <summary>

@@ -228,8 +228,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                 this.connected = true;
             }
 
-            string message = String.Format("OnConnectionEstablished: {0}", systemName);
-            ServerApplication.getInstance().LogInfo(message);
+            ServerApplication.getInstance().LogInfo(String.Format("OnConnectionEstablished: {0}", systemName));
 
             if (ConnectionEstablished != null)
             {
@@ -243,8 +242,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// <param name="arguments">connection arguments</param>
         protected virtual void OnConnectionBroken(ConnectionEventArgs arguments)
         {
-            string message = String.Format("OnConnectionBroken: {0}", systemName);
-            ServerApplication.getInstance().LogInfo(message);
+            ServerApplication.getInstance().LogInfo(String.Format("OnConnectionBroken: {0}", systemName));
 
             if (ConnectionBroken != null)
             {

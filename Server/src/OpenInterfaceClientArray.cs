@@ -32,7 +32,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// <summary>
         /// watching clients thread
         /// </summary>
-        private Thread checkClientConnections;
+        private Thread checkClientsThread;
         /// <summary>
         /// check clients indicator
         /// </summary>
@@ -40,7 +40,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         /// <summary>
         /// check client event queue thread
         /// </summary>
-        private Thread checkEventsQueue;
+        private Thread checkEventsThread;
         /// <summary>
         /// check events indicator
         /// </summary>
@@ -136,8 +136,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // The threads start only after the list is complete, because CheckClients enumerates
             // it without a lock. A second call throws, since a started Thread cannot be started
             // again.
-            checkEventsQueue.Start();
-            checkClientConnections.Start();
+            checkEventsThread.Start();
+            checkClientsThread.Start();
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // while they are being disconnected. The Join can wait through a 3 s pause and the 2 s
             // pass sleep.
             this.checkClients = false;
-            this.checkClientConnections.Join();
+            this.checkClientsThread.Join();
 
             // shut down open interface
             foreach (OpenInterfaceClient client in clients)
@@ -173,7 +173,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
             // Once the flag is false, items still in the queue are not processed.
             this.checkEvents = false;
-            this.checkEventsQueue.Join();
+            this.checkEventsThread.Join();
         }
 
         /// <summary>
@@ -248,12 +248,12 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
             // connection establisher threads
             checkEvents = true;
             // Started only by Initialize.
-            checkEventsQueue = new Thread(new ThreadStart(CheckEvents));
-            checkEventsQueue.Name = "checkEventsQueue";
+            checkEventsThread = new Thread(new ThreadStart(CheckEvents));
+            checkEventsThread.Name = "checkEventsQueue";
 
             checkClients = true;
-            checkClientConnections = new Thread(new ThreadStart(CheckClients));
-            checkClientConnections.Name = "CheckClientConnections";
+            checkClientsThread = new Thread(new ThreadStart(CheckClients));
+            checkClientsThread.Name = "CheckClientConnections";
         }
         #endregion
         #region request handling
@@ -347,19 +347,19 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
                     }
                     else
                     {
-                        ConnectionEventArgs connectionEventArgtument = queueItem as ConnectionEventArgs;
+                        ConnectionEventArgs connectionEventArgument = queueItem as ConnectionEventArgs;
 
-                        if (connectionEventArgtument != null)
+                        if (connectionEventArgument != null)
                         {
                             // Unknown, BadCredentials and every other reason are handled as
                             // broken.
-                            if (connectionEventArgtument.Reason == ConnectionReason.Established)
+                            if (connectionEventArgument.Reason == ConnectionReason.Established)
                             {
-                                this.ProcessConnectionEstablished(connectionEventArgtument);
+                                this.ProcessConnectionEstablished(connectionEventArgument);
                             }
                             else
                             {
-                                this.ProcessConnectionBroken(connectionEventArgtument);
+                                this.ProcessConnectionBroken(connectionEventArgument);
                             }
                         }
                         else
@@ -376,7 +376,7 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
 
         private void client_ConnectionBroken(object sender, ConnectionEventArgs arguments)
         {
-            // Callbacks only enqueue, so the processing runs on the checkEventsQueue thread and
+            // Callbacks only enqueue, so the processing runs on checkEventsThread and
             // not on the callback thread.
             this.eventQueue.Enqueue(arguments);
         }
