@@ -171,6 +171,16 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         private NotifyIcon notifyIcon;
 
         /// <summary>
+        /// The 'open interface running' systray icon, made once.
+        /// </summary>
+        private Icon okIconSystray = Icon.FromHandle(new Icon(Resources.App, SYSTRAYICONSIZE, SYSTRAYICONSIZE).ToBitmap().GetHicon());
+
+        /// <summary>
+        /// The 'error-condition' systray icon, made once.
+        /// </summary>
+        private Icon errorIconSystray = Icon.FromHandle(new Icon(Resources.Log_Server_Disc, SYSTRAYICONSIZE, SYSTRAYICONSIZE).ToBitmap().GetHicon());
+
+        /// <summary>
         /// The component container.
         /// </summary>
         private IContainer components;
@@ -369,9 +379,11 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             get
             {
-                // Creates a new icon of 16×16 for the tray on every call. It owns its handle, which
-                // is released with it; no bitmap or GetHicon handle is left behind.
-                return new Icon(OkIcon, SYSTRAYICONSIZE, SYSTRAYICONSIZE);
+                // Made once at the tray's size (16×16, or the nearest the icon holds) through a
+                // bitmap and GetHicon, and handed out again: the tray disposes and copies anew the
+                // bitmap it paints, on the thread that sets its icon, only when given another
+                // icon, and the copy is quick, as the icon's bitmap is made with it.
+                return okIconSystray;
             }
         }
 
@@ -393,8 +405,8 @@ namespace Ixdalin.Praesideo.LoggingApplication.Server
         {
             get
             {
-                // Same scaling as OkIconSystray, applied to the error icon.
-                return new Icon(ErrorIcon, SYSTRAYICONSIZE, SYSTRAYICONSIZE);
+                // Made once, like OkIconSystray, from the error icon.
+                return errorIconSystray;
             }
         }
 

@@ -184,6 +184,9 @@ namespace Tests.ServerProgram
 						Assert.Contains(Text("SM_BadUserNamePassword", "Beta"), status);
 						Assert.Contains(Text("SM_ConnectionLostPrefix", "Gamma"), status);
 
+						// The tray paints a bitmap of its own, which it disposes when given another
+						// icon: a status that stays an error must keep it for a paint meanwhile.
+						System.Drawing.Bitmap shown = ServerHost.Field<System.Drawing.Bitmap>(Tray, "icon_bitmap");
 						Database.DatabaseCriticalSize = 200;
 						ServerHost.Call(Database, "OnCriticalSizeReached", new CriticalSizeReachedEventArgs(CriticalSizeSource.Database));
 						ServerHost.Call(Database, "OnCriticalSizeReached", new CriticalSizeReachedEventArgs(CriticalSizeSource.OverflowFile));
@@ -192,6 +195,7 @@ namespace Tests.ServerProgram
 						Assert.Equal(new[] { Text("SM_OptionsChanged"), Text("SM_DatabaseCriticalSize"), Text("SM_OverflowFileCriticalSize"), Text("SM_DatabaseNotAccessible") },
 							status.Skip(2).ToArray());
 						server.Ui(() => Assert.Equal(string.Join("\r\n", status) + "\r\n", ServerHost.Field<TextBox>(Window, "loggingStatus").Text));
+						Assert.NotEqual(0, shown.Width);
 
 						// The lost systems stay: no repeat of their loss would list them again.
 						Application.DatabaseConversionFailed();
